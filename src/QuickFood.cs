@@ -1,0 +1,7 @@
+/// <summary>
+/// Marker subclass that adds nothing to FoodButton.
+/// </summary>
+public class QuickFood : FoodButton
+{
+
+}
