@@ -186,7 +186,7 @@ public class AccountHandler : MonoBehaviour {
 			return;
 		}
 		Toolbar.Instance.ShowYesNoDialog("Change your email address to " + newEmail + "?", (int value) => {
-			if (value == (int)MessageBox.DesiredButton.Yes) {
+			if (value == (int)Popup.DesiredButton.Yes) {
 				Toolbar.Instance.CurrentState.IsLoading = true;
 				Toolbar.Instance.CurrentState.LoadingMessage = "Processing Change...";
 				FitnessUser.Instance.ChangeUsernamePassword(newEmail, string.Empty, (bool failed, string error) => {
@@ -241,7 +241,7 @@ public class AccountHandler : MonoBehaviour {
 	/// lose purchases.
 	/// </summary>
 	void DoLogout(int response) {
-		if (response == (int)MessageBox.DesiredButton.Yes) {
+		if (response == (int)Popup.DesiredButton.Yes) {
 			SaveableManager.ClearLocalDataForAllManagers();
 
 			//Backup Pro Status
@@ -260,7 +260,7 @@ public class AccountHandler : MonoBehaviour {
 			FitnessUser.Instance.Logout();
 			
 			//Show Message
-			MessageBox message = Toolbar.Instance.ShowMessage("You have been logged out.", "OK");
+			Popup message = Toolbar.Instance.ShowMessage("You have been logged out.", "OK");
 			message.SelectionCallback = (int value) => {
 				LocalUser.Instance.HasPro = hasPro;
 				LocalUser.Instance.HasFastingPro = hasFastPro;
@@ -274,7 +274,7 @@ public class AccountHandler : MonoBehaviour {
 	}
 
 	void ConfirmDelete(int val) {
-		if (val == (int)MessageBox.DesiredButton.Yes) {
+		if (val == (int)Popup.DesiredButton.Yes) {
 			Toolbar.Instance.CurrentState.IsLoading = true;
 			Toolbar.Instance.CurrentState.LoadingMessage = "Deleting Account...";
 			FitnessUser.Instance.DeleteAccount( new FitnessUser.TaskCompleteCallback(Deleted));

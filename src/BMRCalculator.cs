@@ -1,4 +1,3 @@
-using RentaVik;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

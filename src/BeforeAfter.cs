@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using RentaVik;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.UI;
@@ -275,7 +274,7 @@ public class BeforeAfter : UIState
             if (texture != null)
             {
                 string sName = "SharedPic";
-                Analytics.CustomEvent(sName);
+                UnityEngine.Analytics.Analytics.CustomEvent(sName);
                 success = true;
             }
         }

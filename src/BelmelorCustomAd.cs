@@ -73,7 +73,7 @@ public class BelmelorCustomAd : MonoBehaviour
 
     public void Tapped()
     {
-        Analytics.CustomEvent(AdCheck+"_Clicked");
+        UnityEngine.Analytics.Analytics.CustomEvent(AdCheck+"_Clicked");
         string link = "https://play.google.com/store/apps/details?id=" + GoogleSKU;
         Application.OpenURL(link);
     }

@@ -34,6 +34,7 @@ public class CloudFileReference
         ServerOnly,         // Only a server copy
         Transfering,        // A transfer job has been initiated
         Syncronized,        // Local and Server are the same
+        NotSet = Empty,
     }
 
     public enum SupportedType

@@ -37,9 +37,9 @@ public class ExerciseDatabase : SaveableManager<BaseExercise> {
 
     public void LoadAllFromServer() {
         LoadAllFromServer(true);
-        LoadAllSubclassFromServer<ExerciseBlueprint>();
-        LoadAllSubclassFromServer<ExerciseInstance>();
-        m_workoutManager.LoadAllFromServer();
+        LoadAllSubclassFromServer<ExerciseBlueprint>(false);
+        LoadAllSubclassFromServer<ExerciseInstance>(false);
+        m_workoutManager.LoadAllFromServer(false);
     }
 
     public void AddWorkout(WorkoutBlueprint w) {

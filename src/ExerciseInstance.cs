@@ -138,11 +138,11 @@ public class ExerciseInstance : BaseExercise
                     kcalMinutes++;
 
                 // Modify value by weight, assuming 155 lbs (70 kg) average weight
-                float weightRatio = LocalUser.Instance.CurrentWeightInLbs / 155.0f;
+                float cardioWeightRatio = LocalUser.Instance.CurrentWeightInLbs / 155.0f;
 
                
                 // Calculate calories burned
-                int calories = Mathf.RoundToInt(kcalMinutes * Time *  weightRatio);
+                int calories = Mathf.RoundToInt(kcalMinutes * Time *  cardioWeightRatio);
 
                 // +50 Calories for males below age 50
                 if (LocalUser.Instance.IsMale && LocalUser.Instance.Age < 50)

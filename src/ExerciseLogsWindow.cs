@@ -8,7 +8,6 @@ using System.Linq;
 using Parse;
 
 using BeliefEngine.HealthKit;
-using VoxelBusters.NativePlugins;
 
 /// <summary>
 /// Displays the recorded exercise logs one at a time, with their exercises and calories burned,
@@ -474,7 +473,7 @@ public class ExerciseLogsWindow : UIState
 
 			// If permission was never asked for, this call only requests it and refreshes; no
 			// samples are read on this call.
-			if (status == HKAuthorizationStatus.HKAuthorizationStatusNotDetermined)
+			if (status == HKAuthorizationStatus.NotDetermined)
 			{
 				//if you can't, then request permission
 				healthStore.Authorize(types, delegate(bool allowed) {

@@ -283,8 +283,8 @@ public class FastScreen : UIState {
     void ChangeDisplayedDateTime(System.DateTime start_, System.DateTime end_) {
         bool twelveHourFormat = LocalUser.Instance.TwelveHourFormat;
 
-        StartTimeText.text = DisplayDateTime.DateTimeToClockFormat(start_);
-        EndTimeText.text = DisplayDateTime.DateTimeToClockFormat(end_);
+        StartTimeText.text = DisplayDateTime.DateTimeToClockFormat(start_, ":");
+        EndTimeText.text = DisplayDateTime.DateTimeToClockFormat(end_, ":");
 
         if (twelveHourFormat) {
             StartTimeText.text = StartTimeText.text + " " + DisplayDateTime.CheckAMPM(start_.Hour);

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using System;
-using DG.Tweening;
 
 /// <summary>
 /// One grid cell for a food: shows its name, icon and macro warning colour, opens a preview with a

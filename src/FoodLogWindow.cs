@@ -784,7 +784,7 @@ public class FoodLogWindow : UIState
             {
                 parameters.Add("Source", "FoodLog");
             }
-            Analytics.CustomEvent("VisitStore", parameters);
+            UnityEngine.Analytics.Analytics.CustomEvent("VisitStore", parameters);
             Toolbar.Instance.PushIAPMenu();
         }
     }

@@ -116,7 +116,7 @@ public class IAPButton : MonoBehaviour
                 parameters.Add(SKU, state.GetType().ToString());
             }
 
-            Analytics.CustomEvent("Purchase", parameters);
+            UnityEngine.Analytics.Analytics.CustomEvent("Purchase", parameters);
 
             BelmelorStoreManager.Instance.Purchase(SKU);
         }

@@ -892,7 +892,7 @@ public class LocalUser : MonoBehaviour
         {
             SaveSystem.SetBool("IsMale", value);
             FitnessUser.Instance.Set("IsMale", value);
-            Analytics.SetUserGender(value ? Gender.Male : Gender.Female);
+            UnityEngine.Analytics.Analytics.SetUserGender(value ? Gender.Male : Gender.Female);
         }
     }
 
@@ -946,7 +946,7 @@ public class LocalUser : MonoBehaviour
             FitnessUser.Instance.Set("Age", value);
             // Only the birth year is derived, from the current year minus age. Example: age 30 in
             // a year Y gives Y − 30.
-            Analytics.SetUserBirthYear(DateTime.Now.Year - value);
+            UnityEngine.Analytics.Analytics.SetUserBirthYear(DateTime.Now.Year - value);
         }
     }
 

@@ -478,7 +478,7 @@ public class MainMenu : UIState
 
     public void DownloadKetoKrash()
     {
-		Analytics.CustomEvent("KK_MenuAd_Clicked");
+		UnityEngine.Analytics.Analytics.CustomEvent("KK_MenuAd_Clicked");
 		string link = "https://play.google.com/store/apps/details?id=com.example.ketokrash";
 		Application.OpenURL(link);
     }

@@ -8,6 +8,7 @@ using UnityEngine.UI;
 public class Popup : UIState
 {
 	public delegate void DialogSelection(int value);
+	public enum DesiredButton { No = 1, Yes = 2 }
 	
 	public Text TitleField;
 	public Text MessageField;

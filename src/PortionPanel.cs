@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 
 /// <summary>
 /// Slide-down portion picker whose height collapses to zero when hidden; Multiplyer holds the

@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
-using UnityStandardAssets.ImageEffects;
 
 /// <summary>
 /// Looks up a scanned or typed UPC in the local grid, then the server, then Nutritionix, and ends

@@ -284,7 +284,7 @@ public class SettingsMenu : UIState
 
 				// The one-touch explanation is shown only the first time the setting is changed on
 				// this device.
-				if(!SaveSystem.GetBool("HasSeenOneTouchTutorial"))
+				if(!SaveSystem.GetBool("HasSeenOneTouchTutorial", false))
 				{
 					SaveSystem.SetBool("HasSeenOneTouchTutorial", true);
 					Toolbar.Instance.ShowMessage("With this enabled, tap a food once to record a full portion immediately. Hold down to view the nutrition and adjust portions.", "OK");

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections;
 using UnityEngine.UI;
-using DarkTonic.MasterAudio;
 using System.Collections.Generic;
 
 /// <summary>

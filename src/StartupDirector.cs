@@ -554,7 +554,7 @@ public class StartupDirector : MonoBehaviour
         float startupTime = (float)System.DateTime.Now.Subtract(m_startupTime).TotalSeconds;
         Debug.LogError("Total startup time: " + startupTime);
         // Sends connect seconds in x and total startup seconds in y, per platform.
-        Analytics.CustomEvent(Application.platform.ToString() + "_StartupTime", new Vector3((float)secondsToConnect, startupTime, 0));
+        UnityEngine.Analytics.Analytics.CustomEvent(Application.platform.ToString() + "_StartupTime", new Vector3((float)secondsToConnect, startupTime, 0));
         yield return StartCoroutine(LoadWhenTutorialComplete());
     }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 
 /// <summary>
 /// Root UI manager for the main app; each toolbar button pushes a window prefab onto the inherited

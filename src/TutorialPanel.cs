@@ -1,5 +1,4 @@
 using UnityEngine;
-using DG.Tweening;
 using UnityEngine.Analytics;
 
 public class TutorialPanel : UIState

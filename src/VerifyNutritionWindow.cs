@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using BarcodeScanner;
 
 /// <summary>
 /// Shows nutrition labels matched to a scan as a horizontal pager the user swipes and accepts from.

@@ -1,4 +1,3 @@
-using ZalteZo;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -175,7 +175,7 @@ public class WorkoutChangeEditor : UIState {
 		// saving.
 		for(int k = 0 ; k < CurrentExercises.Count ; k++){
 			string s = CurrentExercises[k].UniqueID;
-			for(int i = 0 ; i < MyWorkout.ExerciseIDs.Count ; i++){
+			for(int i = 0 ; i < MyWorkout.ExerciseIDs.Length ; i++){
 				if(s == MyWorkout.ExerciseIDs[i]){
 					// Clearing s marks a match, so the IsNullOrEmpty test below skips the delete.
 					s = string.Empty;

@@ -1,0 +1,16 @@
+// Skeleton generated from shared/surface.md; replaced by working stand-ins.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+using UnityEngine.Purchasing.Extension;
+using UnityEngine;
+public class MediaPlayerCtrl : global::UnityEngine.MonoBehaviour
+{
+    public VideoEnd OnEnd;
+    public void Play() { }
+    public void Pause() { }
+    public delegate void VideoEnd();
+}
