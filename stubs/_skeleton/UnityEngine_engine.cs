@@ -164,6 +164,7 @@ public class Debug
 }
 public class CustomYieldInstruction
 {
+    public virtual bool keepWaiting { get { return false; } }
 }
 public class SerializeField : System.Attribute
 {

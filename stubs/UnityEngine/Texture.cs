@@ -1,0 +1,12 @@
+// Stands in for UnityEngine.Texture: the base of images, with their size in pixels.
+namespace UnityEngine
+{
+    public class Texture : Object
+    {
+        internal int m_Width;
+        internal int m_Height;
+
+        public virtual int width { get { return m_Width; } }
+        public virtual int height { get { return m_Height; } }
+    }
+}
