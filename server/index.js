@@ -31,6 +31,8 @@ async function main() {
         filesAdapter: new FSFilesAdapter({ filesSubDirectory: '' }),
         fileUpload: { enableForPublic: true, enableForAnonymousUser: true, enableForAuthenticatedUser: true },
         emailAdapter: MailAdapter,
+        // The app tells the user when no account has that e-mail (job A9), so say so.
+        passwordPolicy: { resetPasswordSuccessOnInvalidEmail: false },
     });
     await server.start();
     const app = express();
