@@ -75,8 +75,11 @@ namespace StandIn
             return child;
         }
 
-        /// <summary>A prefab-like asset: in no scene, never awake; Instantiate gives live clones.</summary>
-        static Component Template(Type type)
+        /// <summary>
+        /// A prefab-like asset: in no scene, never awake; Instantiate gives live clones. Public for the
+        /// host, which sets a scene's prefab fields where the field's own type is not the one it holds.
+        /// </summary>
+        public static Component Template(Type type)
         {
             return new GameObject(type.Name, true).AddComponent(type);
         }

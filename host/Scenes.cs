@@ -1,0 +1,93 @@
+// The scenes' part: what each of the product's Unity scenes holds, built from code. Scene 0 holds
+// the persistent objects, scene 1 the product's main screen stack, scenes 2 and 3 the fasting and
+// workout parts of a diet app. Only the values that the code reads from a scene are set here; every
+// other serialized field is filled by the engine stand-in.
+using System.Collections.Generic;
+using StandIn;
+using UnityEngine;
+
+public static class Scenes
+{
+    public static void Register(string product)
+    {
+        Engine.RegisterScene(0, BuildStartup);
+        if (product == "Fasting")
+        {
+            Engine.RegisterScene(1, BuildFasting);
+        }
+        else if (product == "Workout")
+        {
+            Engine.RegisterScene(1, BuildWorkout);
+        }
+        else
+        {
+            Engine.RegisterScene(1, BuildDiet);
+        }
+        Engine.RegisterScene(2, BuildFasting);
+        Engine.RegisterScene(3, BuildWorkout);
+    }
+
+    /// <summary>
+    /// Scene 0: the persistent object with the director, the user, the server and the data
+    /// managers, and a plain screen stack for the tutorial and the password popup. The store
+    /// manager wakes before BelmelorNative, which hands it the product list.
+    /// </summary>
+    static void BuildStartup()
+    {
+        GameObject core = new GameObject("Core");
+        core.SetActive(false);
+        core.AddComponent<PersistentObject>();
+        core.AddComponent<BelmelorStoreManager>();
+        BelmelorNative native = core.AddComponent<BelmelorNative>();
+        native.myApps = new List<BelmelorNative.CoreAppInfo> { AppInfo(Application.productName) };
+        core.AddComponent<LocalUser>();
+        core.AddComponent<FitnessUser>();
+        core.AddComponent<FitnessLibrary>();
+        core.AddComponent<Server>();
+        core.AddComponent<ConnectionMonitor>();
+        core.AddComponent<FoodDatabase>();
+        core.AddComponent<FoodLogManager>();
+        core.AddComponent<FastLogManager>();
+        core.AddComponent<ExerciseDatabase>();
+        core.AddComponent<ExerciseLogManager>();
+        core.AddComponent<IconManager>();
+        core.AddComponent<StartupDirector>();
+        core.SetActive(true);
+
+        new GameObject("StartupScreens").AddComponent<UIManager>();
+    }
+
+    static void BuildDiet()
+    {
+        GameObject go = new GameObject("Toolbar");
+        go.SetActive(false);
+        Toolbar toolbar = go.AddComponent<Toolbar>();
+        toolbar.DefaultState = (UIState)Engine.Template(typeof(CalculatorWindow));
+        go.SetActive(true);
+    }
+
+    static void BuildFasting()
+    {
+        new GameObject("SplashManager").AddComponent<SplashManager>();
+    }
+
+    static void BuildWorkout()
+    {
+        new GameObject("WorkoutToolbar").AddComponent<WorkoutToolbar>();
+    }
+
+    /// <summary>
+    /// The product's entry in BelmelorNative.myApps: its name and its in-app products, with one id
+    /// per store.
+    /// </summary>
+    static BelmelorNative.CoreAppInfo AppInfo(string product)
+    {
+        List<IAPProduct> products = new List<IAPProduct>();
+        foreach (string id in new[] { "pro", "fasting_pro", "fastpro", "fastupgrade" })
+        {
+            string storeId = "com.example." + product.ToLowerInvariant() + "." + id;
+            products.Add(new IAPProduct { ID = id, iOS_ID = storeId, Mac_ID = storeId, Google_ID = storeId, Amazon_ID = storeId });
+        }
+        return new BelmelorNative.CoreAppInfo { m_appName = product, m_AppProducts = products };
+    }
+}
