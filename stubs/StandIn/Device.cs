@@ -47,6 +47,12 @@ namespace StandIn
             q.Answer(value);
         }
 
+        /// <summary>A plug-in stops asking (a picker hidden, a camera stopped): its open questions go.</summary>
+        public static void Withdraw(string what)
+        {
+            s_waiting.RemoveAll(q => q.What == what);
+        }
+
         /// <summary>Drops every open question and given value (a new start).</summary>
         public static void Reset()
         {
