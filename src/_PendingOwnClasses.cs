@@ -7,5 +7,4 @@ public class LinkButton : MonoBehaviour { public AppLink Link; }
 public class IconManager : MonoBehaviour { public static IconManager Instance; public Sprite DefaultSprite; public bool GetSpriteByName(string n, out Sprite s){s=null;return false;} public void LoadSprite(string id, CloudFileReference f){} }
 public class Suggestion : SyncObject { public CloudObjectReference Owner {get;set;} public string IconSuggestion {get;set;} }
 public class ReportedImage : SyncObject { public string ExtraNote {get;set;} public CloudFileReference Image{get;set;} public string UserNote{get;set;} }
-public class ScrollRectEnsureVisible : MonoBehaviour { public float YOffset; public void CenterOnItem(RectTransform t){} }
 namespace Belmelor { public static class Crypto { public static byte[] encrypt(byte[] d, string k)=>d; public static byte[] decrypt(byte[] d, string k)=>d; } }
