@@ -97,7 +97,7 @@ public static class Commands
         List<Component> found = new List<Component>();
         foreach (GameObject root in Engine.LiveRoots)
         {
-            foreach (Component c in root.GetComponentsInChildren<Component>())
+            foreach (Component c in root.GetComponentsInChildren<Component>(false))
             {
                 if (c.GetType().Name == typeName && (!(c is Behaviour b) || b.enabled))
                 {
@@ -170,7 +170,17 @@ public static class Commands
         {
             values[i] = i < args.Length ? Convert(args[i], parameters[i].ParameterType) : parameters[i].DefaultValue;
         }
-        object result = method.Invoke(target, values);
+        object result;
+        try
+        {
+            result = method.Invoke(target, values);
+        }
+        catch (TargetInvocationException e)
+        {
+            // A tap that throws is logged and the app goes on, as in Unity.
+            Debug.LogException(e.InnerException);
+            return "exception: " + e.InnerException.Message;
+        }
         if (result is IEnumerator routine && target is MonoBehaviour mb)
         {
             mb.StartCoroutine(routine);

@@ -27,7 +27,7 @@ public static class Program
             }
         }
         Start(args[0]);
-        Kept.Added += item => Console.WriteLine("[" + item.Kind + "] " + item.Text);
+        Kept.Added += item => { if (item.Kind != "error") Console.WriteLine("[" + item.Kind + "] " + item.Text); };
 
         BlockingCollection<string> input = new BlockingCollection<string>();
         new Thread(() =>

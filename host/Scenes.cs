@@ -5,11 +5,13 @@
 using System.Collections.Generic;
 using StandIn;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Scenes
 {
     public static void Register(string product)
     {
+        Engine.TemplateMade += ScreenPrefab;
         Engine.RegisterScene(0, BuildStartup);
         if (product == "Fasting")
         {
@@ -25,6 +27,15 @@ public static class Scenes
         }
         Engine.RegisterScene(2, BuildFasting);
         Engine.RegisterScene(3, BuildWorkout);
+    }
+
+    /// <summary>Every screen prefab fades in and out through its AlphaControl.</summary>
+    static void ScreenPrefab(Component template)
+    {
+        if (template is UIState)
+        {
+            template.gameObject.AddComponent<AlphaControl>();
+        }
     }
 
     /// <summary>
@@ -62,7 +73,9 @@ public static class Scenes
         GameObject go = new GameObject("Toolbar");
         go.SetActive(false);
         Toolbar toolbar = go.AddComponent<Toolbar>();
-        toolbar.DefaultState = (UIState)Engine.Template(typeof(CalculatorWindow));
+        CalculatorWindow calculator = (CalculatorWindow)Engine.Template(typeof(CalculatorWindow));
+        calculator.BankText = Text(calculator, "BankText", "0");
+        toolbar.DefaultState = calculator;
         go.SetActive(true);
     }
 
@@ -74,6 +87,16 @@ public static class Scenes
     static void BuildWorkout()
     {
         new GameObject("WorkoutToolbar").AddComponent<WorkoutToolbar>();
+    }
+
+    /// <summary>A Text child of a screen or prefab that holds what the scene holds.</summary>
+    static Text Text(Component owner, string name, string text)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(owner.transform);
+        Text label = child.AddComponent<Text>();
+        label.text = text;
+        return label;
     }
 
     /// <summary>

@@ -47,6 +47,7 @@ namespace StandIn
             s_destroys.Clear();
             s_loads.Clear();
             s_builders.Clear();
+            TemplateMade = null;
             s_frame = 0;
             s_scene = 0;
             s_clock.Restart();

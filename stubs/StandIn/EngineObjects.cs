@@ -81,8 +81,13 @@ namespace StandIn
         /// </summary>
         public static Component Template(Type type)
         {
-            return new GameObject(type.Name, true).AddComponent(type);
+            Component template = new GameObject(type.Name, true).AddComponent(type);
+            TemplateMade?.Invoke(template);
+            return template;
         }
+
+        /// <summary>Lets the host add what every prefab of a kind holds (a screen's AlphaControl).</summary>
+        public static event Action<Component> TemplateMade;
 
         // ---- Instantiate ----
 
@@ -152,7 +157,7 @@ namespace StandIn
                     object value = f.GetValue(from);
                     if (value is UnityEngine.Object o)
                         value = map.TryGetValue(o, out UnityEngine.Object mapped) ? mapped : o;
-                    else if (value is UnityEvent)
+                    else if (value is UnityEventBase)
                         value = Activator.CreateInstance(value.GetType());
                     else if (value is IList list && Serialized(f) && HoldsObjects(value.GetType()))
                         value = Remap(list, map);

@@ -39,7 +39,13 @@ namespace StandIn
         /// <summary>Rewrites an outside address to the stand-in server that serves it here.</summary>
         public static string MapUrl(string url)
         {
-            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri) || !HostMap.TryGetValue(uri.Host, out string local))
+            if (!Uri.TryCreate(url, UriKind.Absolute, out Uri uri))
+                return url;
+            // The local server speaks plain HTTP; the app asks for its files over HTTPS.
+            Uri server = new Uri(ServerUrl);
+            if (uri.Scheme == "https" && uri.Authority == server.Authority)
+                return server.Scheme + "://" + uri.Authority + uri.PathAndQuery;
+            if (!HostMap.TryGetValue(uri.Host, out string local))
                 return url;
             return local.TrimEnd('/') + uri.PathAndQuery;
         }
