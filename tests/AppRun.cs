@@ -1,0 +1,112 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts the program the way the host does, in a fresh data folder with a fresh device id, so that
+/// each test has its own anonymous user on the shared local server. Tests share one process, so the
+/// app's static state is put back to how a new process finds it before each start.
+/// </summary>
+public static class AppRun
+{
+    static readonly List<(FieldInfo Field, object Value)> s_statics = Snapshot();
+
+    public static string DataFolder { get; private set; }
+
+    /// <summary>A fresh start of the product; runs frames until the condition holds.</summary>
+    public static void Start(string product, Func<bool> until = null, float timeout = 30f)
+    {
+        DataFolder = Path.Combine(Path.GetTempPath(), "app-tests", Guid.NewGuid().ToString("N"));
+        Settings.DeviceId = "test-" + Guid.NewGuid().ToString("N");
+        Restart(product, until, timeout);
+    }
+
+    /// <summary>Starts the product again on the same device and data folder, as a new process would.</summary>
+    public static void Restart(string product, Func<bool> until = null, float timeout = 30f)
+    {
+        Engine.Reset();
+        RestoreStatics();
+        Settings.DataFolder = DataFolder;
+        Program.Start(product);
+        if (until != null)
+        {
+            Assert.True(Engine.RunUntil(until, timeout), "the condition did not hold within " + timeout + " s");
+        }
+    }
+
+    /// <summary>Starts the product and closes the first-run tutorial, landing on its main screen.</summary>
+    public static void StartToMainScreen(string product)
+    {
+        Start(product, () => Commands.CurrentScreen is IntroTutorial);
+        Run("tap IntroTutorial.Close");
+    }
+
+    public static string Run(string command)
+    {
+        string output = Commands.Run(command);
+        Engine.Frame();
+        return output;
+    }
+
+    public static bool Until(Func<bool> condition, float timeout = 20f)
+    {
+        return Engine.RunUntil(condition, timeout);
+    }
+
+    public static T Find<T>() where T : Component
+    {
+        return Commands.Find(typeof(T).Name).FirstOrDefault() as T;
+    }
+
+    static List<(FieldInfo, object)> Snapshot()
+    {
+        List<(FieldInfo, object)> statics = new List<(FieldInfo, object)>();
+        foreach (Assembly assembly in new[] { typeof(StartupDirector).Assembly, typeof(GameObject).Assembly })
+        {
+            foreach (Type type in assembly.GetTypes())
+            {
+                if (type.ContainsGenericParameters || type.Namespace == "StandIn")
+                {
+                    continue;
+                }
+                RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsLiteral)
+                    {
+                        statics.Add((field, field.GetValue(null)));
+                    }
+                }
+            }
+        }
+        return statics;
+    }
+
+    static void RestoreStatics()
+    {
+        foreach ((FieldInfo field, object value) in s_statics)
+        {
+            if (!field.IsInitOnly)
+            {
+                field.SetValue(null, value);
+            }
+            if (value is IList list && !list.IsFixedSize && !list.IsReadOnly)
+            {
+                list.Clear();
+            }
+            else if (value is IDictionary dictionary && !dictionary.IsReadOnly)
+            {
+                dictionary.Clear();
+            }
+        }
+    }
+}
