@@ -12,30 +12,54 @@ public static class Scenes
     public static void Register(string product)
     {
         Engine.TemplateMade += ScreenPrefab;
-        Engine.RegisterScene(0, BuildStartup);
+        Register(0, BuildStartup);
         if (product == "Fasting")
         {
-            Engine.RegisterScene(1, BuildFasting);
+            Register(1, BuildFasting);
         }
         else if (product == "Workout")
         {
-            Engine.RegisterScene(1, BuildWorkout);
+            Register(1, BuildWorkout);
         }
         else
         {
-            Engine.RegisterScene(1, BuildDiet);
+            Register(1, BuildDiet);
         }
-        Engine.RegisterScene(2, BuildFasting);
-        Engine.RegisterScene(3, BuildWorkout);
+        Register(2, BuildFasting);
+        Register(3, BuildWorkout);
     }
 
-    /// <summary>Every screen prefab fades in and out through its AlphaControl.</summary>
+    static void Register(int buildIndex, System.Action build)
+    {
+        Engine.RegisterScene(buildIndex, () =>
+        {
+            build();
+            AccountScene.Scene(buildIndex);
+            DiaryScene.Scene(buildIndex);
+            FoodScene.Scene(buildIndex);
+            GoalScene.Scene(buildIndex);
+            FastingScene.Scene(buildIndex);
+            WorkoutScene.Scene(buildIndex);
+            SharedScene.Scene(buildIndex);
+            SpareScene.Scene(buildIndex);
+        });
+    }
+
+    /// <summary>Every screen prefab fades in and out through its AlphaControl; each area adds its own values.</summary>
     static void ScreenPrefab(Component template)
     {
         if (template is UIState)
         {
             template.gameObject.AddComponent<AlphaControl>();
         }
+        AccountScene.Prefab(template);
+        DiaryScene.Prefab(template);
+        FoodScene.Prefab(template);
+        GoalScene.Prefab(template);
+        FastingScene.Prefab(template);
+        WorkoutScene.Prefab(template);
+        SharedScene.Prefab(template);
+        SpareScene.Prefab(template);
     }
 
     /// <summary>
