@@ -1,7 +1,9 @@
 // Stands in for UnityEngine.AndroidJavaObject, AndroidJavaClass and AndroidJavaProxy. There is no
-// Android runtime; every call is answered with the type's default, as an iOS build would never
-// reach them. BelmelorNative makes its plug-in calls on every platform (notifications, permissions),
-// so each call is kept as "android" for the host to print.
+// Android runtime; every call is answered with the type's default (a static object field with a
+// handle to that object), as an iOS build would never reach them, except the two plug-in answers
+// the app waits for (AndroidPlugins.cs). BelmelorNative makes its plug-in calls on every platform
+// (notifications, permissions, the image picker), so each call is kept as "android" for the host
+// to print.
 using System;
 using StandIn;
 
@@ -23,8 +25,7 @@ namespace UnityEngine
 
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
-            Keep(methodName, args);
-            return default(ReturnType);
+            return (ReturnType)(Keep(methodName, args) ?? default(ReturnType));
         }
 
         public void CallStatic(string methodName, params object[] args)
@@ -34,12 +35,13 @@ namespace UnityEngine
 
         public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
         {
-            Keep(methodName, args);
-            return default(ReturnType);
+            return (ReturnType)(Keep(methodName, args) ?? default(ReturnType));
         }
 
         public FieldType GetStatic<FieldType>(string fieldName)
         {
+            if (typeof(FieldType) == typeof(AndroidJavaObject))
+                return (FieldType)(object)new AndroidJavaObject(m_ClassName + "." + fieldName);
             return default(FieldType);
         }
 
@@ -47,9 +49,10 @@ namespace UnityEngine
         {
         }
 
-        void Keep(string methodName, object[] args)
+        object Keep(string methodName, object[] args)
         {
             Kept.Keep("android", m_ClassName + "." + methodName + "(" + string.Join(", ", args) + ")");
+            return AndroidPlugins.Answer(m_ClassName, methodName);
         }
     }
 
