@@ -194,6 +194,7 @@ public static class Commands
         {
             return Enum.Parse(type, text);
         }
+        if (!type.IsValueType && type != typeof(string)) return Engine.LiveRoots.SelectMany(r => r.GetComponentsInChildren<Component>(false)).FirstOrDefault(c => c.name == text && type.IsInstanceOfType(c)); // an object: the live one of that name, else null
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 

@@ -335,11 +335,12 @@ public class FitnessUser : MonoBehaviour
 	
 	public void CreateFriendsRole()
 	{
+		StartCoroutine(DoCreateFriendRole());
 	}
 	
 	private IEnumerator DoCreateFriendRole()
 	{
-		if(FriendRole == null && string.IsNullOrEmpty( FitnessLibrary.Instance.Get<string>("FriendRole") ) )
+		if(FriendRole == null && string.IsNullOrEmpty( FitnessLibrary.Instance.GetKey("FriendRole") ) )
 		{
 			ParseRole shareRole = new ParseRole(ParseUser.CurrentUser.ObjectId + "-friends", 
 			                                    new ParseACL(ParseUser.CurrentUser));
@@ -361,7 +362,7 @@ public class FitnessUser : MonoBehaviour
 		}
 		else if(FriendRole == null)
 		{
-			string roleID = FitnessLibrary.Instance.Get<string>("FriendRole");
+			string roleID = FitnessLibrary.Instance.GetKey("FriendRole");
 			ParseRole role = ParseObject.CreateWithoutData<ParseRole>(roleID);
 			System.Threading.Tasks.Task<ParseRole> fetchTask = role.FetchAsync();
 			

@@ -30,7 +30,7 @@ public class FriendManager : SaveableManager<FriendCard>
 
         QueryPair[] pairs = new QueryPair[2];
         pairs[0] = new QueryPair("FriendEmail", FitnessUser.Instance.Username);
-        pairs[1] = new QueryPair("Status", "Requested");
+        pairs[1] = new QueryPair("State", "Requested");
 
         Server.Instance.FindObjectByField("FriendCard", pairs, delegate (List<string> serverIDs)
          {
