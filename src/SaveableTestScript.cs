@@ -45,10 +45,10 @@ public class SaveableTestScript : MonoBehaviour
             testObj.Set("TestStringArray", testStringArray);
             testObj.Set("TestDate", testDate);
 
+            testObj.Dirty = true;
             // Kept before testObj is replaced by the copy read back from this path.
             string filename = testObj.SavePath;
             Debug.Log("SAVING: " + filename);
-            testObj.Dirty = true;
             // The read below assumes the dirty record has reached disk within this one-second
             // wait.
             yield return new WaitForSeconds(1);

@@ -89,4 +89,81 @@ public class SpareTests
         Assert.Equal(a, requests[0].RequesterEmail);
         Assert.Equal(FriendCard.FriendState.Requested, requests[0].State);
     }
+
+    [Fact]
+    public void S3_PluginTestPanel()
+    {
+        AppRun.StartToMainScreen("Keto");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is CalculatorWindow || Commands.CurrentScreen is SettingsMenu));
+        AppRun.Run("tap SpareParts.Hold BelmelorNativeManager");
+        BelmelorNativeManager panel = AppRun.Find<BelmelorNativeManager>();
+
+        // Pickers and the list popup.
+        AppRun.Run("tap BelmelorNativeManager.PickDateAndTime DateResult");
+        AppRun.Run("give 2026-12-14 08:30");
+        DateTime picked = new DateTime(2026, 12, 14, 8, 30, 0);
+        Assert.Equal(picked.ToShortDateString() + " @ " + picked.ToShortTimeString(), panel.DateResult.text);
+        AppRun.Run("tap BelmelorNativeManager.PickDate DateResult");
+        AppRun.Run("give 2026-12-15");
+        AppRun.Run("tap BelmelorNativeManager.PickTime TimeResult");
+        AppRun.Run("give 21:05");
+        AppRun.Run("tap BelmelorNativeManager.PickCustomList CustomResult");
+        AppRun.Run("give item 2");
+        AppRun.Run("tap BelmelorNativeManager.PushListPopup");
+        Assert.Contains("Pick an item", Commands.Texts(Commands.CurrentScreen));
+        AppRun.Run("give item 3");
+        Assert.True(AppRun.Until(() => !(Commands.CurrentScreen is ListSelectionPopup)));
+        Assert.Equal(new[] { "2026-12-15", "21:05", "item 2", "item 3" }, new[] { panel.DateResult.text, panel.TimeResult.text, panel.CustomResult.text, panel.ListResultText.text });
+
+        // Mail, notifications, ads.
+        AppRun.Run("type BelmelorNativeManager.To friend@example.com");
+        AppRun.Run("type BelmelorNativeManager.Subject Hi");
+        AppRun.Run("tap BelmelorNativeManager.MailSend");
+        Assert.StartsWith("To: friend@example.com\nSubject: Hi", Kept.Of("mail").Single());
+        AppRun.Run("tap BelmelorNativeManager.LocalNotificationSend");
+        AppRun.Run("tap BelmelorNativeManager.LocalNotificationsCancelAll");
+        Assert.Contains(Kept.Of("android"), c => c.Contains("SetNotification") && c.Contains("Notification with app icon"));
+        Assert.Contains(Kept.Of("android"), c => c.Contains("CancelAllScheduledNotifications"));
+        foreach (string tap in new[] { "AdsRequestInterstitial", "AdsShowReward", "AdsRequestBanner", "AdsDestroyBanner" })
+        {
+            AppRun.Run("tap BelmelorNativeManager." + tap);
+        }
+        Assert.Equal(new[] { "interstitial : no fill", "reward : no fill", "banner : show", "banner : destroy" }, Kept.Of("ad").Skip(Kept.Of("ad").Count - 4));
+
+        // A picture from the gallery is shown, then saved back to it.
+        string picture = System.IO.Path.Combine(AppRun.DataFolder, "picked.png");
+        System.IO.File.WriteAllBytes(picture, new Texture2D(4, 3).EncodeToPNG());
+        AppRun.Run("tap BelmelorNativeManager.ImagePickerFromGallery");
+        AppRun.Run("give " + picture);
+        Assert.Equal(3, panel.ImagePicked.sprite.texture.height);
+        AppRun.Run("tap BelmelorNativeManager.ImageSaveToGallery");
+        Assert.Single(Kept.Of("gallery"));
+
+        // The network checks: this device already has its account; a saved object reads back from
+        // whichever copy is newer.
+        AppRun.Run("tap BelmelorNativeManager.NetworkCreateUser AdRewardText");
+        Assert.Equal("FAIL: Already Logged In", panel.AdRewardText.text);
+        AppRun.Run("tap BelmelorNativeManager.NetworkReadNewestObject DateResult");
+        Assert.Equal("No OBJ: Save First", panel.DateResult.text);
+        AppRun.Run("tap BelmelorNativeManager.NetworkSaveObject DateResult");
+        Assert.True(AppRun.Until(() => panel.DateResult.text.StartsWith("Saved: ")));
+        ParseObject row = ParseObject.GetQuery("SaveableSyncObject").GetAsync(panel.DateResult.text.Substring(7)).Result;
+        Assert.StartsWith("Success! ", row.Get<string>("TestString"));
+        foreach ((string tap, string read) in new[] { ("NetworkMakeLocalNewest", "Read Local"), ("NetworkMakeServerNewest", "Read Network") })
+        {
+            AppRun.Run("tap BelmelorNativeManager." + tap + " TimeResult");
+            panel.TimeResult.text = "";
+            AppRun.Run("tap BelmelorNativeManager.NetworkReadNewestObject TimeResult");
+            Assert.True(AppRun.Until(() => panel.TimeResult.text != ""));
+            Assert.Equal(read, panel.TimeResult.text);
+        }
+
+        // The saveable round trip script, and the load time screen.
+        AppRun.Run("tap SpareParts.Hold SaveableTestScript");
+        Assert.True(AppRun.Until(() => Kept.Of("error").Contains("Date Test Passed!")));
+        Assert.Equal(6, Kept.Of("error").Count(e => e.Contains("assed")));
+        Assert.DoesNotContain(Kept.Of("error"), e => e.Contains("Test Failed"));
+        AppRun.Run("tap SpareParts.Hold DebugStartupTime");
+        Assert.StartsWith("Done Loading\r\nTime = ", Commands.Texts(Commands.CurrentScreen).Single());
+    }
 }
