@@ -8,6 +8,14 @@ public static class SpareScene
     /// <summary>A prefab was made for a serialized field: set what that prefab holds.</summary>
     public static void Prefab(Component template)
     {
+        // The workout list's grid starts with its instructions row.
+        if (template is WorkoutSelector selector)
+        {
+            GameObject grid = new GameObject("Grid");
+            grid.transform.SetParent(selector.transform);
+            new GameObject("Instructions").transform.SetParent(grid.transform);
+            selector.Grid = (RectTransform)grid.transform;
+        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>

@@ -340,6 +340,8 @@ public class FitnessUser : MonoBehaviour
 	
 	private IEnumerator DoCreateFriendRole()
 	{
+		while(FitnessLibrary.Instance == null)//A login clears the library until it reloads
+			yield return null;
 		if(FriendRole == null && string.IsNullOrEmpty( FitnessLibrary.Instance.GetKey("FriendRole") ) )
 		{
 			ParseRole shareRole = new ParseRole(ParseUser.CurrentUser.ObjectId + "-friends", 

@@ -55,7 +55,7 @@ public class SpareTests
         string a = "a-" + Guid.NewGuid().ToString("N") + "@example.com";
         string b = "b-" + Guid.NewGuid().ToString("N") + "@example.com";
 
-        // A asks B to be friends, as a friend-request screen would, and turns sharing on.
+        // The friends role comes with the device account; A asks B to be friends, as a request screen would.
         AppRun.StartToMainScreen("Keto");
         Assert.True(AppRun.Until(() => FitnessLibrary.Instance != null && FitnessUser.Instance.FriendRole != null));
         CreateAccount(a);
@@ -165,5 +165,39 @@ public class SpareTests
         Assert.DoesNotContain(Kept.Of("error"), e => e.Contains("Test Failed"));
         AppRun.Run("tap SpareParts.Hold DebugStartupTime");
         Assert.StartsWith("Done Loading\r\nTime = ", Commands.Texts(Commands.CurrentScreen).Single());
+    }
+
+    [Fact]
+    public void S4_SpareScreens()
+    {
+        // The workout list shows the user's workouts below its instructions row.
+        AppRun.StartToMainScreen("Workout");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is WorkoutSelectEditor));
+        AppRun.Run("tap WorkoutSelectEditor.CreateWorkout Legs");
+        AppRun.Run("tap WorkoutChangeEditor.PopFromStack");
+        AppRun.Run("tap SpareParts.Hold WorkoutSelector");
+        WorkoutSelector selector = Assert.IsType<WorkoutSelector>(Commands.CurrentScreen);
+        Assert.Equal(new[] { "Legs" }, Commands.Texts(selector));
+        Assert.Equal("Instructions", selector.Grid.GetChild(0).name);
+        AppRun.Run("tap WorkoutSelector.PopFromStack");
+
+        // The placeholders open and show what they hold: nothing.
+        foreach (string screen in new[] { "SharingWindow", "CustomFoodPickerWindow" })
+        {
+            AppRun.Run("tap SpareParts.Hold " + screen);
+            Assert.Equal(screen, Commands.CurrentScreen.GetType().Name);
+            Assert.Empty(Commands.Texts(Commands.CurrentScreen));
+            AppRun.Run("tap " + screen + ".PopFromStack");
+        }
+        AppRun.Run("tap SpareParts.Hold UserProfileWindow");
+        Assert.NotNull(AppRun.Find<UserProfileWindow>());
+
+        // The fasting splash screen goes on to the fast selection when no fast runs.
+        AppRun.StartToMainScreen("Fasting");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is SelectScreen));
+        AppRun.Run("tap SpareParts.Hold SplashScreen");
+        Assert.IsType<SplashScreen>(Commands.CurrentScreen);
+        AppRun.Run("tap SplashScreen.ActivateSelection");
+        Assert.IsType<SelectScreen>(Commands.CurrentScreen);
     }
 }
