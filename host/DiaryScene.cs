@@ -1,16 +1,125 @@
 // What the scenes and the screen prefabs hold for the food diary (issue 5): only the values the
 // code reads from a scene.
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class DiaryScene
 {
     /// <summary>A prefab was made for a serialized field: set what that prefab holds.</summary>
     public static void Prefab(Component template)
     {
+        if (template is CalculatorWindow calculator)
+        {
+            Calculator(calculator);
+        }
+        else if (template is FoodButton button)
+        {
+            Preview(button);
+        }
+        else if (template is FoodLogWindow log)
+        {
+            // The summary line is a format string; the grid's first child is the create-meal
+            // button, followed by the four meal sections, which start expanded.
+            log.SummaryText = Text(log, "SummaryText", "{0} Calories  •  {1} Net Carbs  •  {2} Fat  •  {3} Protein");
+            log.FoodGrid = Add<RectTransform>(log, "FoodGrid");
+            Add<Button>(log.FoodGrid, "CreateMealButton");
+            log.BreakfastHeader = Header(log.FoodGrid, "Breakfast");
+            log.LunchHeader = Header(log.FoodGrid, "Lunch");
+            log.SnackHeader = Header(log.FoodGrid, "Snack");
+            log.DinnerHeader = Header(log.FoodGrid, "Dinner");
+            log.FastedMessage = Text(log, "FastedMessage", string.Empty).gameObject;
+        }
+        else if (template is Popup popup && popup.OptionButton1 == null)
+        {
+            // Each option's label sits on its own button, which Setup shows or hides.
+            popup.OptionButton1 = Text(Add<Button>(popup, "Option1"), "Label", string.Empty);
+            popup.OptionButton2 = Text(Add<Button>(popup, "Option2"), "Label", string.Empty);
+            popup.OptionButton3 = Text(Add<Button>(popup, "Option3"), "Label", string.Empty);
+        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>
     public static void Scene(int buildIndex)
     {
+        if (buildIndex == 0)
+        {
+            // The built-in foods bundled under Resources/Foods, read while the disk holds none.
+            FoodDatabase.Instance.DefaultResourcesFolder = "Foods";
+        }
+    }
+
+    /// <summary>
+    /// The calculator's food grid in its scroll view, with the quick-add cells first; the portion
+    /// picker under the grid; and the category filter buttons.
+    /// </summary>
+    static void Calculator(CalculatorWindow calculator)
+    {
+        calculator.GridScrollRect = Add<ScrollRect>(calculator, "GridScrollRect");
+        calculator.GridScrollRect.gameObject.AddComponent<ScrollRectEnsureVisible>();
+        calculator.FoodGrid = Add<GridLayoutGroup>(calculator.GridScrollRect, "FoodGrid");
+        calculator.GridScrollRect.content = (RectTransform)calculator.FoodGrid.transform;
+        QuickCell(calculator, "quickwater", "Water", "cup", 0f, 0f, 0f);
+        QuickCell(calculator, "quickcarbs", "Quick Add Carbs", "g", 1f, 0f, 0f);
+        QuickCell(calculator, "quickfat", "Quick Add Fat", "g", 0f, 1f, 0f);
+        QuickCell(calculator, "quickprotein", "Quick Add Protein", "g", 0f, 0f, 1f);
+
+        calculator.PortionPanel = Add<PortionPanel>(calculator, "PortionPanel");
+        calculator.PortionPanel.PortionTracker = Add<InlineNumericUpDown>(calculator.PortionPanel, "PortionTracker");
+
+        calculator.CategoryPanel = Add<RectTransform>(calculator, "CategoryPanel");
+        foreach (string category in new[] { "Protein", "Dairy", "Vegetables", "Fruit", "Nuts", "Drinks", "Grains", "custom", "favorites" })
+        {
+            FilterButton filter = Add<FilterButton>(calculator.CategoryPanel, "Filter" + category);
+            filter.m_filter = category;
+            Text(filter, "Label", category == "custom" ? "My Foods" : category);
+        }
+    }
+
+    static void QuickCell(CalculatorWindow calculator, string id, string name, string unit, float carbs, float fat, float protein)
+    {
+        FoodButton cell = Add<FoodButton>(calculator.FoodGrid, name);
+        cell.ID = id;
+        cell.DisplayName = Text(cell, "DisplayName", name);
+        cell.PortionSize = 1f;
+        cell.PortionInfo = unit;
+        cell.Carbs = carbs;
+        cell.Fat = fat;
+        cell.Protein = protein;
+        Preview(cell);
+    }
+
+    /// <summary>A grid cell's preview, closed until the cell is tapped: texts, meal button and star.</summary>
+    static void Preview(FoodButton button)
+    {
+        button.PreviewPanel = Add<RectTransform>(button, "PreviewPanel");
+        button.PreviewPanel.gameObject.SetActive(false);
+        button.PreviewTitle = Text(button.PreviewPanel, "PreviewTitle", string.Empty);
+        button.NutritionText = Text(button.PreviewPanel, "NutritionText", string.Empty);
+        button.AmountText = Text(button.PreviewPanel, "AmountText", string.Empty);
+        button.MealButtonText = Text(Add<Button>(button.PreviewPanel, "MealButton"), "Label", string.Empty);
+        button.FavoriteStar = Add<Image>(button.PreviewPanel, "FavoriteStar");
+    }
+
+    static GameObject Header(Component grid, string meal)
+    {
+        Expandable header = Add<Expandable>(grid, meal + "Header");
+        header.StartExpanded = true;
+        return header.gameObject;
+    }
+
+    /// <summary>A child of a screen or prefab with one component.</summary>
+    static T Add<T>(Component owner, string name) where T : Component
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(owner.transform);
+        return child.AddComponent<T>();
+    }
+
+    /// <summary>A Text child of a screen or prefab that holds what the scene holds.</summary>
+    static Text Text(Component owner, string name, string text)
+    {
+        Text label = Add<Text>(owner, name);
+        label.text = text;
+        return label;
     }
 }
