@@ -1,5 +1,6 @@
 // What the scenes and the screen prefabs hold for the food diary (issue 5): only the values the
 // code reads from a scene.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,7 +15,17 @@ public static class DiaryScene
         }
         else if (template is FoodButton button)
         {
+            // A grid cell can be held as well as tapped.
+            button.gameObject.AddComponent<HoldButton>();
             Preview(button);
+        }
+        else if (template is SettingsMenu settings && !settings.GetComponentsInChildren<SetVariableButton>(true).Any(row => row.VariableName == "onetouch"))
+        {
+            SetVariableButton oneTouch = Add<SetVariableButton>(settings, "OneTouchRow");
+            oneTouch.VariableName = "onetouch";
+            oneTouch.TitleField = Text(oneTouch, "Title", "One-Touch Eating");
+            oneTouch.PopupType = SetVariableButton.FieldType.Options;
+            oneTouch.OptionLables = new[] { "Yes", "No" };
         }
         else if (template is FoodLogWindow log)
         {

@@ -1,0 +1,215 @@
+using System.Collections.Generic;
+using System.Linq;
+using Parse;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The calorie counter's food diary (issue 5): logging foods and keeping the days.</summary>
+public class DiaryTests
+{
+    static DayLog Log => LocalUser.Instance.CurrentLog;
+
+    /// <summary>A fresh device on the calculator, past the first start's settings menu, its grid loaded.</summary>
+    static void Start(string product = "Keto")
+    {
+        AppRun.StartToMainScreen(product);
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is SettingsMenu));
+        Tap("SettingsMenu.PopFromStack");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is CalculatorWindow && LocalUser.Instance.LogSet && Cell("bacon") != null && Commands.Find("SettingsMenu").Count == 0));
+    }
+
+    static void Tap(string handler)
+    {
+        Assert.Equal(string.Empty, AppRun.Run("tap " + handler));
+    }
+
+    /// <summary>The grid cell that shows the food, as the host names it: FoodButton#N.</summary>
+    static string Cell(string foodId)
+    {
+        int index = Commands.Find("FoodButton").FindIndex(c => ((FoodButton)c).ID == foodId);
+        return index < 0 ? null : "FoodButton#" + (index + 1);
+    }
+
+    /// <summary>Opens the cell's preview, picks the portion and taps its eat button.</summary>
+    static void Eat(string foodId, float portion = 1f)
+    {
+        string cell = Cell(foodId);
+        Tap(cell + ".Tapped");
+        Tap("PortionPanel.SetPortion " + portion.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        Tap(cell + ".ClosePreviewWindow");
+        Tap(cell + ".EatFood");
+    }
+
+    /// <summary>Types the number on the popup's keyboard and taps its button.</summary>
+    static void Enter(string number, int button = 1)
+    {
+        Tap("NumericPopup.AcceptKeyboardInput");
+        AppRun.Run("give " + number);
+        AppRun.Run("wait 0.1");
+        Tap("NumericPopup.ButtonPressed " + button);
+    }
+
+    /// <summary>The current day's row on the server, once what the device holds has been sent.</summary>
+    static ParseObject SavedLog()
+    {
+        Assert.True(AppRun.Until(() => Log.Registered && !Log.Dirty && !Log.Syncing));
+        return ParseObject.GetQuery("DayLog").GetAsync(Log.ServerID).Result;
+    }
+
+    static List<EatenFood> SavedFoods()
+    {
+        return SavedLog().Get<IList<object>>("SerializedFood").Select(s => EatenFood.DeSerialize((string)s)).ToList();
+    }
+
+    /// <summary>The day's log as the local file holds it.</summary>
+    static DayLog LocalFile(int day)
+    {
+        return SaveableSyncObject.CreateFromFile<DayLog>(System.IO.Path.Combine(AppRun.DataFolder, "data", "DayLog", day + ".json"));
+    }
+
+    [Fact]
+    public void C1_LogAFoodWithAPortion()
+    {
+        Start();
+        string bacon = Cell("bacon");
+        Tap(bacon + ".Tapped");
+        Tap("PortionPanel.SetPortion 2");
+        Assert.Contains("86 Calories", AppRun.Run("show"));
+        Tap(bacon + ".ClosePreviewWindow");
+        Tap(bacon + ".EatFood");
+
+        Assert.True(AppRun.Until(() => CalculatorWindow.Instance.CalorieText.text == "1914"));
+        EatenFood eaten = Assert.Single(SavedFoods());
+        Assert.Equal(("bacon", 2f, CalculatorWindow.Instance.CurrentMeal), (eaten.FoodID, eaten.Portion, eaten.MealLabel));
+        Assert.Equal(2f, Assert.Single(LocalFile(1).FoodToday).Portion);
+    }
+
+    [Fact]
+    public void C2_OneTouchLogging()
+    {
+        Start();
+        Tap("Toolbar.PushSettingsMenu");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is SettingsMenu));
+        Tap(Row("onetouch") + ".Tapped");
+        Tap("Popup.ButtonPressed 1");
+        Tap("SettingsMenu.PopFromStack");
+        Assert.True(LocalUser.Instance.UsesOneTouchEat);
+
+        // A tap logs one serving at once, with no meal; a hold opens the preview instead.
+        Tap(Cell("eggs") + ".Tapped");
+        Assert.Equal(("eggs", 1f, ""), SavedFoods().Select(f => (f.FoodID, f.Portion, f.MealLabel)).Single());
+        FoodButton almonds = (FoodButton)Commands.Find("FoodButton").First(c => ((FoodButton)c).ID == "almonds");
+        almonds.GetComponent<HoldButton>().OnPointerDown(null);
+        Assert.True(AppRun.Until(() => almonds.PreviewPanel.gameObject.activeSelf));
+        Assert.Single(Log.FoodToday);
+    }
+
+    /// <summary>The settings row for the variable, as the host names it: SetVariableButton#N.</summary>
+    static string Row(string variable)
+    {
+        return "SetVariableButton#" + (Commands.Find("SetVariableButton").FindIndex(c => ((SetVariableButton)c).VariableName == variable) + 1);
+    }
+
+    [Fact]
+    public void C3_ChooseTheMeal()
+    {
+        Start();
+        string cheddar = Cell("cheddar");
+        Tap(cheddar + ".Tapped");
+        FoodButton cell = (FoodButton)Commands.Find("FoodButton").First(c => ((FoodButton)c).ID == "cheddar");
+        for (int i = 0; i < 5 && cell.MealButtonText.text != "Snack"; i++)
+        {
+            Tap(cheddar + ".SetMeal");
+        }
+        Assert.Equal("Snack", CalculatorWindow.Instance.CurrentMeal);
+        Tap(cheddar + ".ClosePreviewWindow");
+        Tap(cheddar + ".EatFood");
+        Assert.Equal("Snack", Assert.Single(SavedFoods()).MealLabel);
+    }
+
+    [Fact]
+    public void C4_QuickAddGrams()
+    {
+        Start();
+        Tap(Cell("quickfat") + ".Tapped");
+        Assert.Contains("Grams of fat to add...", AppRun.Run("show"));
+        Enter("12");
+        Assert.True(AppRun.Until(() => Log.FoodToday.Count == 1));
+        Assert.True(AppRun.Until(() => CalculatorWindow.Instance.FatText.text == (LocalUser.Instance.FatGoal - 12).ToString()));
+        EatenFood fat = Assert.Single(SavedFoods());
+        Assert.Equal(("quickfat", 12f, ""), (fat.FoodID, fat.Portion, fat.MealLabel));
+    }
+
+    [Fact]
+    public void C5_LogWater()
+    {
+        Start();
+        Eat("quickwater", 3);
+        Assert.Equal(3f, Log.WaterDrankCups);
+        Assert.Equal(3f, System.Convert.ToSingle(SavedLog()["WaterDrankOz"]));
+        Tap("Toolbar.PushFoodReview");
+        Assert.Contains("3 Cups  (.7 Liters)", AppRun.Run("show"));
+    }
+
+    [Fact]
+    public void C6_EatASavedMeal()
+    {
+        Start();
+        // A saved meal of two eggs and a slice of bacon, as the meal creator (C18) leaves one.
+        Meal meal = new Meal { DisplayName = "Egg Plate" };
+        meal.SetFoods(new List<EatenFood> { new EatenFood("eggs", 2f), new EatenFood("bacon", 1f) });
+        FoodDatabase.Instance.AddObject(meal);
+        Assert.True(AppRun.Until(() => Cell(meal.ID) != null));
+
+        Eat(meal.ID);
+        List<EatenFood> saved = SavedFoods();
+        Assert.Equal(new[] { ("eggs", 2f), ("bacon", 1f) }, saved.Select(f => (f.FoodID, f.Portion)));
+        Assert.All(saved, f => Assert.Equal("1:" + meal.ID, f.Group));
+        Assert.Equal(2000 - 187, LocalUser.Instance.CaloriesLeft);
+    }
+
+    [Fact]
+    public void C7_FilterTheGrid()
+    {
+        Start();
+        Tap(Filter("Dairy") + ".Clicked");
+        List<string> shown = Shown();
+        Assert.Equal(new[] { "Butter", "Cheddar Cheese", "Heavy Cream" }, shown.Where(n => !n.StartsWith("Quick")));
+        Tap(Filter("Dairy") + ".Clicked");
+        Assert.Contains("Bacon", Shown());
+        // Foods off the diet stay hidden whatever the filter: Keto hides the grains.
+        Tap(Filter("Grains") + ".Clicked");
+        Assert.DoesNotContain(Shown(), n => !n.StartsWith("Quick"));
+    }
+
+    /// <summary>The category's filter button, as the host names it: FilterButton#N.</summary>
+    static string Filter(string category)
+    {
+        return "FilterButton#" + (Commands.Find("FilterButton").FindIndex(c => ((FilterButton)c).Filter == category) + 1);
+    }
+
+    /// <summary>The names of the food cells the grid shows.</summary>
+    static List<string> Shown()
+    {
+        return Commands.Find("FoodButton").Select(c => ((FoodButton)c).DisplayName.text).ToList();
+    }
+
+    [Fact]
+    public void C8_MarkAFavourite()
+    {
+        Start();
+        string almonds = Cell("almonds");
+        Tap(almonds + ".Tapped");
+        Tap(almonds + ".ToggleFavorite");
+        Tap(almonds + ".ClosePreviewWindow");
+        Assert.True(LocalUser.Instance.IsFavorite("almonds"));
+        Tap(Filter("favorites") + ".Clicked");
+        Assert.Equal(new[] { "Almonds" }, Shown().Where(n => !n.StartsWith("Quick")));
+
+        Library library = FitnessLibrary.Instance;
+        Assert.True(AppRun.Until(() => library.Registered && !library.Dirty && !library.Syncing));
+        ParseObject row = ParseObject.GetQuery("FitnessLibrary").GetAsync(library.ServerID).Result;
+        Assert.Equal(new object[] { "almonds" }, row.Get<IList<object>>("Favorites"));
+    }
+}
