@@ -34,10 +34,14 @@ public static class DiaryScene
             log.SummaryText = Text(log, "SummaryText", "{0} Calories  •  {1} Net Carbs  •  {2} Fat  •  {3} Protein");
             log.FoodGrid = Add<RectTransform>(log, "FoodGrid");
             Add<Button>(log.FoodGrid, "CreateMealButton");
-            log.BreakfastHeader = Header(log.FoodGrid, "Breakfast");
-            log.LunchHeader = Header(log.FoodGrid, "Lunch");
-            log.SnackHeader = Header(log.FoodGrid, "Snack");
-            log.DinnerHeader = Header(log.FoodGrid, "Dinner");
+            log.BreakfastInfoText = Header(log.FoodGrid, "Breakfast");
+            log.LunchInfoText = Header(log.FoodGrid, "Lunch");
+            log.SnackInfoText = Header(log.FoodGrid, "Snack");
+            log.DinnerInfoText = Header(log.FoodGrid, "Dinner");
+            log.BreakfastHeader = log.BreakfastInfoText.transform.parent.gameObject;
+            log.LunchHeader = log.LunchInfoText.transform.parent.gameObject;
+            log.SnackHeader = log.SnackInfoText.transform.parent.gameObject;
+            log.DinnerHeader = log.DinnerInfoText.transform.parent.gameObject;
             log.FastedMessage = Text(log, "FastedMessage", string.Empty).gameObject;
         }
         else if (template is Popup popup && popup.OptionButton1 == null)
@@ -111,11 +115,13 @@ public static class DiaryScene
         button.FavoriteStar = Add<Image>(button.PreviewPanel, "FavoriteStar");
     }
 
-    static GameObject Header(Component grid, string meal)
+    /// <summary>A meal section's header: its title, totals and expand sign. Returns the totals text.</summary>
+    static Text Header(Component grid, string meal)
     {
         Expandable header = Add<Expandable>(grid, meal + "Header");
         header.StartExpanded = true;
-        return header.gameObject;
+        Text(header, "Title", meal);
+        return Text(header, "InfoText", string.Empty);
     }
 
     /// <summary>A child of a screen or prefab with one component.</summary>

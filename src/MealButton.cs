@@ -192,19 +192,15 @@ public class MealButton : MonoBehaviour
 
 	void NameSetCallback(string val)
 	{
-		// An empty name discards the row instead of creating a meal.
+		// An empty name discards the row instead of renaming the meal.
 		if(val == string.Empty)
 		{
 			Destroy(gameObject);
 			return;
 		}
 
-		Meal newMeal = new Meal();
-		newMeal.ID = System.Guid.NewGuid().ToString();
-		newMeal.DisplayName = val;
-		GetComponentInParent<FoodLogWindow>().Meals.Add(newMeal.ID);
-		FoodDatabase.Instance.AddObject(newMeal);
-		newMeal.Register();
+		Meal.DisplayName = val;
+		Meal.Dirty = true;
 		Refresh();
 	}
 
@@ -246,7 +242,7 @@ public class MealButton : MonoBehaviour
 
 	public void ChangeMealLabel()
 	{
-		List<EatenFood> foods = Meal.GetFoods();
+		List<EatenFood> foods = LocalUser.Instance.CurrentLog.GetFoodsInGroup(MealID);
 		if(foods.Count > 0)
 		{		
 			EatenFood first = foods[0];
@@ -267,7 +263,7 @@ public class MealButton : MonoBehaviour
 
 	void MealLabelSelected(object value)
 	{
-		List<EatenFood> foods = Meal.GetFoods();
+		List<EatenFood> foods = LocalUser.Instance.CurrentLog.GetFoodsInGroup(MealID);
 		if(foods.Count > 0)
 		{	
 			if(value != null)

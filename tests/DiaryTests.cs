@@ -212,4 +212,99 @@ public class DiaryTests
         ParseObject row = ParseObject.GetQuery("FitnessLibrary").GetAsync(library.ServerID).Result;
         Assert.Equal(new object[] { "almonds" }, row.Get<IList<object>>("Favorites"));
     }
+
+    /// <summary>Picks the meal for the next foods with the cell's meal button.</summary>
+    static void ChooseMeal(string meal)
+    {
+        string cell = Cell("eggs");
+        Tap(cell + ".Tapped");
+        for (int i = 0; i < 5 && CalculatorWindow.Instance.CurrentMeal != meal; i++)
+        {
+            Tap(cell + ".SetMeal");
+        }
+        Tap(cell + ".ClosePreviewWindow");
+    }
+
+    [Fact]
+    public void C19_ReviewTheDiaryByMeal()
+    {
+        Start();
+        ChooseMeal("Breakfast");
+        Eat("eggs", 2);
+        ChooseMeal("Dinner");
+        Eat("salmon");
+        Tap("Toolbar.PushFoodReview");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is FoodLogWindow));
+        FoodLogWindow diary = (FoodLogWindow)Commands.CurrentScreen;
+
+        Assert.Equal("Day 1 Log", diary.CurrentDayText.text);
+        Assert.Equal(System.DateTime.Today.ToShortDateString() + " (Latest)", diary.CurrentDateText.text);
+        Assert.Equal("144 Calories  •  0.8 Carbs  •  9.6 Fat  •  12.6 Protein", diary.BreakfastInfoText.text);
+        Assert.Equal("234 Calories  •  0 Carbs  •  14 Fat  •  25 Protein", diary.DinnerInfoText.text);
+        Assert.False(diary.LunchHeader.activeSelf);
+        Assert.Equal("378 Calories  •  0.8 Net Carbs  •  23.6 Fat  •  37.6 Protein", diary.SummaryText.text);
+        Assert.Equal(new[] { "2.0 largeEggs", "4.0 oz (113g)Salmon" }, Commands.Find("EatenFoodButton").Select(b => ((EatenFoodButton)b).DisplayName.text));
+        Assert.False(diary.NoFoodMessage.activeSelf);
+    }
+
+    [Fact]
+    public void C20_ChangeOrRemoveALoggedEntry()
+    {
+        Start();
+        ChooseMeal("Breakfast");
+        Eat("eggs");
+        Eat("bacon");
+        Tap("Toolbar.PushFoodReview");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is FoodLogWindow));
+
+        // The portion steps a tenth of a serving a tap; below nothing it stays at nothing.
+        Tap("EatenFoodButton#1.EditPortion");
+        for (int i = 0; i < 5; i++)
+        {
+            Tap("NumericPopup.TapUp");
+            AppRun.Run("wait 0.2");
+        }
+        Assert.Contains("1.5 large", AppRun.Run("show"));
+        Tap("NumericPopup.ButtonPressed 1");
+        Tap("EatenFoodButton#2.ChangeMealLabel");
+        AppRun.Run("give Lunch");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is FoodLogWindow));
+        Assert.Equal(new[] { ("eggs", 1.5f, "Breakfast"), ("bacon", 1f, "Lunch") }, SavedFoods().Select(f => (f.FoodID, f.Portion, f.MealLabel)));
+
+        Tap("EatenFoodButton#1.PromptDeletion");
+        Tap("Popup.ButtonPressed 2");
+        Assert.Equal("bacon", Assert.Single(SavedFoods()).FoodID);
+        Assert.Equal("43 Calories  •  0.1 Net Carbs  •  3.3 Fat  •  3 Protein", ((FoodLogWindow)Commands.CurrentScreen).SummaryText.text);
+    }
+
+    [Fact]
+    public void C20_ChangeOrRemoveALoggedMeal()
+    {
+        Start();
+        Meal meal = new Meal { DisplayName = "Egg Plate" };
+        meal.SetFoods(new List<EatenFood> { new EatenFood("eggs", 2f), new EatenFood("bacon", 1f) });
+        FoodDatabase.Instance.AddObject(meal);
+        Assert.True(AppRun.Until(() => Cell(meal.ID) != null));
+        ChooseMeal("Breakfast");
+        Eat(meal.ID);
+        Tap("Toolbar.PushFoodReview");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is FoodLogWindow));
+        Assert.StartsWith("Egg Plate\r\n187 Calories", AppRun.Find<MealButton>().TitleField.text);
+
+        Tap("MealButton.ChangeMealLabel");
+        AppRun.Run("give Dinner");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is FoodLogWindow));
+        Assert.All(SavedFoods(), f => Assert.Equal("Dinner", f.MealLabel));
+
+        Tap("MealButton.SetName");
+        AppRun.Run("type StringPopup.TextField Big Breakfast");
+        Tap("StringPopup.ButtonPressed 1");
+        Assert.StartsWith("Big Breakfast\r\n", AppRun.Find<MealButton>().TitleField.text);
+        Assert.True(AppRun.Until(() => meal.Registered && !meal.Dirty && !meal.Syncing));
+        Assert.Equal("Big Breakfast", ParseObject.GetQuery("Meal").GetAsync(meal.ServerID).Result.Get<string>("DisplayName"));
+        Assert.Single(FoodDatabase.Instance.Meals);
+
+        Tap("MealButton.Delete");
+        Assert.Empty(SavedFoods());
+    }
 }
