@@ -307,4 +307,48 @@ public class DiaryTests
         Tap("MealButton.Delete");
         Assert.Empty(SavedFoods());
     }
+
+    [Fact]
+    public void C21_MoveBetweenDaysAndStartANewDay()
+    {
+        Start();
+        Eat("salmon", 5);
+        Assert.True(AppRun.Until(() => CalculatorWindow.Instance.CalorieText.text == "830"));
+        DayLog day1 = Log;
+        Tap("CalculatorWindow.ForceNewDay");
+        Assert.Equal("Are you ready to start day 2?\r\n\r\nYou'll bank 830 calories.", ((Popup)Commands.CurrentScreen).Message);
+        Tap("Popup.ButtonPressed 2");
+
+        Assert.Equal(2, Log.Day);
+        Assert.True(AppRun.Until(() => CalculatorWindow.Instance.CalorieText.text == "2000"));
+        Assert.Equal(("Day 2", "830"), (CalculatorWindow.Instance.DayText.text, CalculatorWindow.Instance.BankText.text));
+        Assert.Equal(day1.LogDate.AddDays(1), Log.LogDate);
+        Assert.Equal(830, ParseUser.Query.GetAsync(ParseUser.CurrentUser.ObjectId).Result.Get<int>("CaloriesInBank"));
+        Assert.Equal(2, SavedLog().Get<int>("Day"));
+
+        Tap("Toolbar.PushFoodReview");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is FoodLogWindow));
+        FoodLogWindow diary = (FoodLogWindow)Commands.CurrentScreen;
+        Tap("FoodLogWindow.DateBackward");
+        Assert.Equal(("Day 1 Log", day1.LogDate.ToShortDateString()), (diary.CurrentDayText.text, diary.CurrentDateText.text));
+        Assert.Equal("1170 Calories  •  0 Net Carbs  •  70 Fat  •  125 Protein", diary.SummaryText.text);
+        Tap("FoodLogWindow.DateForward");
+        Assert.Equal("Day 2 Log", diary.CurrentDayText.text);
+        Tap("FoodLogWindow.DateForward");
+        Assert.Equal("Complete today and move to day 3?", ((Popup)Commands.CurrentScreen).Message);
+    }
+
+    [Fact]
+    public void C22_ChangeADaysDate()
+    {
+        Start();
+        Tap("Toolbar.PushFoodReview");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is FoodLogWindow));
+        System.DateTime date = System.DateTime.Today.AddDays(-3);
+        Tap("FoodLogWindow.ChangeDate");
+        AppRun.Run("give " + date.ToString("yyyy-MM-dd"));
+        Assert.Equal(date.ToShortDateString() + " (Latest)", ((FoodLogWindow)Commands.CurrentScreen).CurrentDateText.text);
+        Assert.Equal(date, SavedLog().Get<System.DateTime>("LogDate").ToLocalTime());
+        Assert.Equal(date, LocalFile(1).LogDate);
+    }
 }
