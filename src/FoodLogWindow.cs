@@ -700,6 +700,7 @@ public class FoodLogWindow : UIState
         Debug.LogError("Deleting day " + oldDay + " current log is now " + LocalUser.Instance.CurrentLog.Day);
 
         FoodLogManager.Instance.DeleteObject(dayToDelete);
+        FoodLogManager.Instance.m_dayCache.Remove(oldDay);
 
         Refresh(); 
     }

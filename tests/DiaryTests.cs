@@ -351,4 +351,101 @@ public class DiaryTests
         Assert.Equal(date, SavedLog().Get<System.DateTime>("LogDate").ToLocalTime());
         Assert.Equal(date, LocalFile(1).LogDate);
     }
+
+    [Fact]
+    public void C23_DeleteTheLatestDay()
+    {
+        Start();
+        Eat("bacon");
+        Tap("CalculatorWindow.ForceNewDay");
+        Tap("Popup.ButtonPressed 2");
+        DayLog day2 = Log;
+        Eat("eggs");
+        Assert.Single(SavedFoods());
+        string deletedId = day2.ServerID;
+
+        Tap("Toolbar.PushFoodReview");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is FoodLogWindow));
+        FoodLogWindow diary = (FoodLogWindow)Commands.CurrentScreen;
+        Assert.True(diary.DeleteButton.gameObject.activeSelf);
+        Tap("FoodLogWindow.DeleteDay");
+        Assert.Equal(("Day 1 Log", 1, 1), (diary.CurrentDayText.text, Log.Day, LocalUser.DayCount));
+        Assert.Null(FoodLogManager.Instance.GetLog(2));
+        Assert.False(System.IO.File.Exists(System.IO.Path.Combine(AppRun.DataFolder, "data", "DayLog", "2.json")));
+        Assert.True(AppRun.Until(() => ParseObject.GetQuery("DayLog").GetAsync(deletedId).IsFaulted));
+
+        // The next day starts empty, as a new row.
+        Tap("FoodLogWindow.DateForward");
+        Tap("Popup.ButtonPressed 2");
+        Assert.Equal((2, 0), (Log.Day, Log.FoodCount));
+        Assert.NotSame(day2, Log);
+        Assert.Empty(SavedFoods());
+        Assert.NotEqual(deletedId, Log.ServerID);
+    }
+
+    static FoodLogWindow OpenDiary()
+    {
+        Tap("Toolbar.PushFoodReview");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is FoodLogWindow));
+        return (FoodLogWindow)Commands.CurrentScreen;
+    }
+
+    [Fact]
+    public void C24_RecordBodyWeight()
+    {
+        Start();
+        OpenDiary();
+        Tap("FoodLogWindow.EditWeight");
+        Assert.Contains("Approximate current weight...", AppRun.Run("show"));
+        Enter("182.5");
+        Assert.Equal((182.5f, 182.5f, 182.5f), (Log.WeightRecord, LocalUser.Instance.CurrentWeightInLbs, LocalUser.Instance.StartWeightInLbs));
+        Assert.Equal(182.5f, System.Convert.ToSingle(SavedLog()["WeightRecord"]));
+        Assert.Equal(182.5, ParseUser.Query.GetAsync(ParseUser.CurrentUser.ObjectId).Result.Get<double>("CurrentWeightInLbs"));
+    }
+
+    [Fact]
+    public void C25_AddANoteToADay()
+    {
+        Start();
+        OpenDiary();
+        Tap("FoodLogWindow.EditNote");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is NotesPopup));
+        AppRun.Run("type NotesPopup.NotesField Skipped lunch, long walk");
+        Tap("NotesPopup.Save");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is FoodLogWindow));
+        Assert.Equal("Skipped lunch, long walk", SavedLog().Get<string>("Notes"));
+        Assert.Equal("Skipped lunch, long walk", LocalFile(1).Notes);
+
+        Tap("FoodLogWindow.EditNote");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is NotesPopup));
+        Assert.Equal("Skipped lunch, long walk", AppRun.Find<NotesPopup>().NotesField.text);
+    }
+
+    [Fact]
+    public void C26_TheDashboardOfWhatIsLeft()
+    {
+        Start();
+        CalculatorWindow calculator = CalculatorWindow.Instance;
+        Assert.Equal(("2000", "20", "Day 1", System.DateTime.Today.ToShortDateString()), (calculator.CalorieText.text, calculator.CarbText.text, calculator.DayText.text, calculator.DateField.text));
+        Eat("strawberries", 2);
+        Assert.True(AppRun.Until(() => calculator.CalorieText.text == "1902" && calculator.CarbText.text == "3"));
+        Assert.Equal((LocalUser.Instance.FatGoal - 1).ToString(), calculator.FatText.text);
+        Assert.Equal((LocalUser.Instance.ProteinGoal - 2).ToString(), calculator.ProteinText.text);
+
+        // A cell whose serving would pass what is left of a macro turns its colour.
+        FoodButton Button(string id) => (FoodButton)Commands.Find("FoodButton").First(c => ((FoodButton)c).ID == id);
+        Assert.Equal(Button("broccoli").TooMuchCarbsColor, Button("broccoli").Background.color);
+        Assert.NotEqual(Button("spinach").TooMuchCarbsColor, Button("spinach").Background.color);
+    }
+
+    [Fact]
+    public void C27_AdjustBankedCalories()
+    {
+        Start();
+        Tap("CalculatorWindow.ModifyBank");
+        Assert.Contains("Modify Banked Calories", AppRun.Run("show"));
+        Enter("350");
+        Assert.Equal(("350", 350), (CalculatorWindow.Instance.BankText.text, LocalUser.Instance.CaloriesInBank));
+        Assert.Equal(350, ParseUser.Query.GetAsync(ParseUser.CurrentUser.ObjectId).Result.Get<int>("CaloriesInBank"));
+    }
 }
