@@ -19,13 +19,17 @@ public static class DiaryScene
             button.gameObject.AddComponent<HoldButton>();
             Preview(button);
         }
-        else if (template is SettingsMenu settings && !settings.GetComponentsInChildren<SetVariableButton>(true).Any(row => row.VariableName == "onetouch"))
+        else if (template is SettingsMenu settings)
         {
-            SetVariableButton oneTouch = Add<SetVariableButton>(settings, "OneTouchRow");
-            oneTouch.VariableName = "onetouch";
-            oneTouch.TitleField = Text(oneTouch, "Title", "One-Touch Eating");
-            oneTouch.PopupType = SetVariableButton.FieldType.Options;
-            oneTouch.OptionLables = new[] { "Yes", "No" };
+            YesNoRow(settings, "onetouch", "One-Touch Eating");
+            YesNoRow(settings, "healthkit", "Use iOS Health");
+            YesNoRow(settings, "importworkout", "Import Workout Calories");
+        }
+        else if (template is MainMenu menu && menu.SwitchToFastButton == null)
+        {
+            // The labels of the buttons that switch to the fasting and workout parts.
+            menu.SwitchToFastButton = Text(Add<Button>(menu, "SwitchToFastButton"), "Label", "Fasting").transform.parent as RectTransform;
+            menu.SwitchToWorkoutButton = Text(Add<Button>(menu, "SwitchToWorkoutButton"), "Label", "Workout").transform.parent as RectTransform;
         }
         else if (template is FoodLogWindow log)
         {
@@ -60,6 +64,8 @@ public static class DiaryScene
         {
             // The built-in foods bundled under Resources/Foods, read while the disk holds none.
             FoodDatabase.Instance.DefaultResourcesFolder = "Foods";
+            // The Health app plug-in, read for the day's active energy.
+            FoodDatabase.Instance.gameObject.AddComponent<BeliefEngine.HealthKit.HealthStore>();
         }
     }
 
@@ -122,6 +128,20 @@ public static class DiaryScene
         header.StartExpanded = true;
         Text(header, "Title", meal);
         return Text(header, "InfoText", string.Empty);
+    }
+
+    /// <summary>A settings row that toggles Yes and No, unless the menu holds one for the variable.</summary>
+    static void YesNoRow(SettingsMenu settings, string variable, string title)
+    {
+        if (settings.GetComponentsInChildren<SetVariableButton>(true).Any(row => row.VariableName == variable))
+        {
+            return;
+        }
+        SetVariableButton row = Add<SetVariableButton>(settings, variable + "Row");
+        row.VariableName = variable;
+        row.TitleField = Text(row, "Title", title);
+        row.PopupType = SetVariableButton.FieldType.Options;
+        row.OptionLables = new[] { "Yes", "No" };
     }
 
     /// <summary>A child of a screen or prefab with one component.</summary>

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using BeliefEngine.HealthKit;
 using UnityEngine;
 using UnityEngine.Analytics;
 
@@ -57,6 +59,13 @@ public class LocalUser : MonoBehaviour
             {
                 CalculatorWindow.Instance.RefreshValues(false);
 
+            }
+
+            // With HealthKit on, the day's active energy from Health is handed to the log.
+            if (UseHealthKit && HealthStore.Instance != null)
+            {
+                DateTimeOffset dayStart = m_log.LogDate.Date;
+                HealthStore.Instance.ReadQuantitySamples(HKDataType.HKQuantityTypeIdentifierActiveEnergyBurned, dayStart, dayStart.AddHours(24), samples => CalorieDataCallback(samples.Sum(sample => sample.quantity.doubleValue)));
             }
 
             // An empty NutritionProfileName skips the lookup. If more than one profile has the
@@ -146,7 +155,7 @@ public class LocalUser : MonoBehaviour
     {
         get
         {
-            return false;
+            return SaveSystem.GetBool("UsesWorkoutImport", false);
         }
         set
         {

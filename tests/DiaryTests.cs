@@ -448,4 +448,59 @@ public class DiaryTests
         Assert.Equal(("350", 350), (CalculatorWindow.Instance.BankText.text, LocalUser.Instance.CaloriesInBank));
         Assert.Equal(350, ParseUser.Query.GetAsync(ParseUser.CurrentUser.ObjectId).Result.Get<int>("CaloriesInBank"));
     }
+
+    [Fact]
+    public void C40_AQuickFastFromTheDietApp()
+    {
+        Start();
+        LocalUser.Instance.HasFastingPro = true; // as a Fasting Pro purchase leaves it
+        Tap("Toolbar.PushMainMenu");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is MainMenu));
+        Tap("MainMenu.QuickFast");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup));
+        Assert.StartsWith("Your Quick Fast has been set!", ((Popup)Commands.CurrentScreen).Message);
+        FastLog fast = LocalUser.Instance.CurrentFast;
+        ParseObject row = ParseObject.GetQuery("FastLog").GetAsync(fast.ServerID).Result;
+        Assert.True(row.Get<bool>("FastActive"));
+        Assert.Equal(16, (row.Get<System.DateTime>("EndDate") - row.Get<System.DateTime>("StartDate")).TotalHours, 3);
+        Tap("Popup.ButtonPressed 1");
+        Assert.True(CalculatorWindow.Instance.FastInProgressParent.gameObject.activeSelf);
+
+        // Tapping a food while fasting offers to end the fast, then goes on to the food.
+        string eggs = Cell("eggs");
+        Tap(eggs + ".Tapped");
+        Assert.Equal("It looks like you have a fast currently going!\n\nDo you want to end your Fast now?", ((Popup)Commands.CurrentScreen).Message);
+        Tap("Popup.ButtonPressed 2");
+        Assert.False(fast.FastActive);
+        Assert.False(CalculatorWindow.Instance.FastInProgressParent.gameObject.activeSelf);
+        Assert.True(AppRun.Until(() => !fast.Dirty && !fast.Syncing));
+        Assert.False(ParseObject.GetQuery("FastLog").GetAsync(fast.ServerID).Result.Get<bool>("FastActive"));
+        Assert.Contains("72 Calories", AppRun.Run("show"));
+    }
+
+    [Fact]
+    public void C41_ExerciseCaloriesRaiseTheBudget()
+    {
+        Start();
+        // Pro and Workout Pro, as their purchases leave them, and a workout logged today.
+        LocalUser.Instance.HasPro = true;
+        LocalUser.Instance.HasWorkoutPro = true;
+        ExerciseLogManager.Instance.AddObject(new ExerciseLog { StartExerciseDate = System.DateTime.Now, SavedCaloriesBurned = 300 });
+
+        Tap("Toolbar.PushSettingsMenu");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is SettingsMenu));
+        Tap(Row("importworkout") + ".Tapped");
+        Tap(Row("healthkit") + ".Tapped");
+        Tap("SettingsMenu.Save");
+        Assert.True(LocalUser.Instance.UsesWorkoutImport && LocalUser.Instance.UseHealthKit);
+        Tap("SettingsMenu.PopFromStack");
+        Assert.True(AppRun.Until(() => CalculatorWindow.Instance.CalorieText.text == "2300"));
+        Assert.True(CalculatorWindow.Instance.ExerciseIcon.gameObject.activeSelf);
+
+        // On the next start the day reads its active energy from Health, which wins over the workout.
+        AppRun.Restart("Keto", () => Device.Waiting.Any(w => w.StartsWith("health samples")));
+        AppRun.Run("give 250 120.5");
+        Assert.Equal(370, Log.CaloriesBurned);
+        Assert.Equal(2370, LocalUser.Instance.CaloriesLeft);
+    }
 }
