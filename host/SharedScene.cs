@@ -24,6 +24,22 @@ public static class SharedScene
         {
             Child(template, "Account").AddComponent<WorkoutAccountHandler>();
         }
+        // The store screens' buttons, each with its product (A12, A13).
+        if (template is IAPMenu menu)
+        {
+            menu.ProDietParent = Parent(menu, "ProDietParent", "pro", "Pro {0}");
+            menu.ProDietFastParent = Parent(menu, "ProDietFastParent", "fastpro", "Pro + Fasting {0}");
+            menu.FastUpgradeParent = Parent(menu, "FastUpgradeParent", "fastupgrade", "Fasting upgrade {0}");
+            Buy(menu.gameObject, "Restore", string.Empty, "Restore Purchases").RestoreButton = true;
+        }
+        if (template is UpgradeScreen upgrade)
+        {
+            upgrade.TopButton = Buy(upgrade.gameObject, "TopButton", "fasting_pro", "Fasting Pro {0}").GetComponent<Button>();
+        }
+        if (template is WorkoutUpgrade workoutUpgrade)
+        {
+            workoutUpgrade.TopButton = Buy(workoutUpgrade.gameObject, "TopButton", "pro", "Pro {0}").GetComponent<Button>();
+        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>
@@ -36,6 +52,23 @@ public static class SharedScene
         GameObject child = new GameObject(name);
         child.transform.SetParent(owner.transform);
         return child;
+    }
+
+    static RectTransform Parent(Component owner, string name, string sku, string label)
+    {
+        GameObject parent = Child(owner, name);
+        Buy(parent, "Buy", sku, label);
+        return (RectTransform)parent.transform;
+    }
+
+    /// <summary>A store button: its product and its label, where "{0}" takes the price.</summary>
+    static IAPButton Buy(GameObject owner, string name, string sku, string label)
+    {
+        GameObject button = Child(owner.transform, name);
+        Text(button, "Label", label);
+        IAPButton buy = button.AddComponent<IAPButton>();
+        buy.SKU = sku;
+        return buy;
     }
 
     static Text Text(GameObject owner, string name, string text)

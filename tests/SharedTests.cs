@@ -37,4 +37,44 @@ public class SharedTests
         AppRun.Run("tap WorkoutAccountHandler.PrivacyClicked");
         Assert.Equal("http://www.fitnessapp.example/privacy", LastUrl());
     }
+
+    [Fact]
+    public void A12_BuyPro()
+    {
+        Start("Keto");
+        AppRun.Run("tap Toolbar.PushIAPMenu");
+        Assert.Contains("Pro $2.99", Commands.Texts(Commands.CurrentScreen));
+
+        // The store declines: the user is told, and Pro stays locked.
+        AppRun.Run("tap IAPButton.Purchase");
+        Assert.Equal("Something went wrong, please try again.", ((Popup)Commands.CurrentScreen).Message);
+        Assert.False(LocalUser.Instance.HasPro);
+        AppRun.Run("tap Popup.ButtonPressed 1");
+
+        // The test's own approval: Pro is granted, kept on the account, and the receipt is filed.
+        AppRun.Run("tap IAPButton.Purchase");
+        Store.Approve("com.example.keto.pro");
+        Assert.True(LocalUser.Instance.HasPro);
+        Assert.True(AppRun.Until(() => Parse.ParseObject.GetQuery("IAPReceipt").FindAsync().Result.Any()));
+        Parse.ParseObject receipt = Parse.ParseObject.GetQuery("IAPReceipt").FindAsync().Result.Single();
+        Assert.Equal("com.example.keto.pro", receipt.Get<string>("SKU"));
+        Assert.True(AppRun.Until(() => Parse.ParseUser.Query.GetAsync(Parse.ParseUser.CurrentUser.ObjectId).Result.Get<bool>("HasPro")));
+
+        // The fasting and workout upgrade screens.
+        Start("Fasting");
+        AppRun.Run("tap SplashManager.PushUpgrade");
+        AppRun.Run("tap UpgradeScreen.MakePurchase");
+        AppRun.Run("tap IAPButton.Purchase");
+        Store.Approve("com.example.fasting.fasting_pro");
+        Assert.Equal("Purchase Completed! Welcome to Pro Fasting!", ((Popup)Commands.CurrentScreen).Message);
+        Assert.True(LocalUser.Instance.HasFastingPro);
+
+        Start("Workout");
+        AppRun.Run("tap WorkoutToolbar.PushUpgradeScreen");
+        AppRun.Run("tap WorkoutUpgrade.MakePurchase");
+        AppRun.Run("tap IAPButton.Purchase");
+        Store.Approve("com.example.workout.pro");
+        Assert.Equal("Welcome to Pro Workouts!", ((Popup)Commands.CurrentScreen).Message);
+        Assert.True(LocalUser.Instance.HasPro);
+    }
 }
