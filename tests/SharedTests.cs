@@ -89,4 +89,34 @@ public class SharedTests
         Assert.Equal("We couldn't find any purchases made under this Apple ID.", ((Popup)Commands.CurrentScreen).Message);
         Assert.False(LocalUser.Instance.HasPro);
     }
+
+    [Fact]
+    public void A14_EmailSupport()
+    {
+        Start("Keto");
+        AppRun.Run("tap Toolbar.PushTutorial");
+        AppRun.Run("tap HelpMenu.ContactSupport");
+        Assert.StartsWith("To: support@helpdesk.example\nSubject: Keto Support Request\n\nKeto 1.0    Support ID: " + FitnessUser.Instance.ServerID, Kept.Of("mail").Single());
+
+        Start("Fasting");
+        AppRun.Run("tap SplashManager.PushCustomerSupport");
+        AppRun.Run("tap SupportScreen.TappedEmailCustomerSupport");
+        Assert.StartsWith("To: support@company.example\nSubject: Fasting Support Request", Kept.Of("mail").Last());
+
+        // Offline, the workout part composes nothing.
+        string server = Settings.ServerUrl;
+        try
+        {
+            Settings.ServerUrl = "http://127.0.0.1:9/parse";
+            Start("Workout");
+            AppRun.Run("tap WorkoutToolbar.PushCustomerSupport");
+            Assert.Equal(string.Empty, AppRun.Run("tap WorkoutCustomerSupport.TappedEmailCustomerSupport"));
+            Assert.False(ConnectionMonitor.IsOnline);
+            Assert.Empty(Kept.Of("mail"));
+        }
+        finally
+        {
+            Settings.ServerUrl = server;
+        }
+    }
 }
