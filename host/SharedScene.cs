@@ -32,6 +32,12 @@ public static class SharedScene
             menu.FastUpgradeParent = Parent(menu, "FastUpgradeParent", "fastupgrade", "Fasting upgrade {0}");
             Buy(menu.gameObject, "Restore", string.Empty, "Restore Purchases").RestoreButton = true;
         }
+        // The help screen's FAQ entry, with its answer (A15).
+        if (template is HelpMenu help)
+        {
+            help.FAQButton = Child(help, "FAQButton");
+            help.FAQButton.AddComponent<FaqButton>().Answer = "Tap a food when you eat it. The numbers show what is left of today's goals.";
+        }
         if (template is UpgradeScreen upgrade)
         {
             upgrade.TopButton = Buy(upgrade.gameObject, "TopButton", "fasting_pro", "Fasting Pro {0}").GetComponent<Button>();

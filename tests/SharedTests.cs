@@ -119,4 +119,32 @@ public class SharedTests
             Settings.ServerUrl = server;
         }
     }
+
+    [Fact]
+    public void A15_HelpSiteFaqAndTutorial()
+    {
+        Start("Keto");
+        AppRun.Run("tap Toolbar.PushMainMenu");
+        AppRun.Run("tap MainMenu.FAQClicked");
+        HelpMenu help = Assert.IsType<HelpMenu>(Commands.CurrentScreen);
+        AppRun.Run("tap HelpMenu.VisitSupportSite");
+        Assert.Equal("https://help.example", LastUrl());
+        AppRun.Run("tap HelpMenu.ShowDietInfo");
+        Assert.True(help.KetoInfo.activeSelf);
+        AppRun.Run("tap FaqButton.Clicked");
+        Assert.StartsWith("Tap a food when you eat it.", ((Popup)Commands.CurrentScreen).Message);
+        AppRun.Run("tap Popup.ButtonPressed 1");
+        AppRun.Run("tap HelpMenu.PushAppTutorial");
+        Assert.IsType<IntroTutorial>(Commands.CurrentScreen);
+        AppRun.Run("tap IntroTutorial.Close");
+        AppRun.Run("tap HelpMenu.TutorialOver");
+        Assert.StartsWith("That's all for now!", ((Popup)Commands.CurrentScreen).Message);
+
+        Start("Workout");
+        AppRun.Run("tap WorkoutToolbar.PushCustomerSupport");
+        AppRun.Run("tap WorkoutCustomerSupport.TappedVisitWebsite");
+        Assert.Equal("https://help.example", LastUrl());
+        AppRun.Run("tap WorkoutCustomerSupport.TappedTutorial");
+        Assert.IsType<IntroTutorial>(Commands.CurrentScreen);
+    }
 }
