@@ -38,6 +38,16 @@ public static class SharedScene
             help.FAQButton = Child(help, "FAQButton");
             help.FAQButton.AddComponent<FaqButton>().Answer = "Tap a food when you eat it. The numbers show what is left of today's goals.";
         }
+        // The rating prompt's five stars and this product's store page (A16).
+        if (template is RatingPopup rating)
+        {
+            rating.Stars = new Image[5];
+            for (int i = 0; i < 5; i++)
+            {
+                rating.Stars[i] = Child(rating, "Star" + (i + 1)).AddComponent<Image>();
+            }
+            rating.Links = new[] { new RatingLinks { AppName = Application.productName, AndroidPackage = "com.example.ss" + Application.productName.ToLowerInvariant() } };
+        }
         if (template is UpgradeScreen upgrade)
         {
             upgrade.TopButton = Buy(upgrade.gameObject, "TopButton", "fasting_pro", "Fasting Pro {0}").GetComponent<Button>();

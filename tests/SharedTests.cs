@@ -147,4 +147,50 @@ public class SharedTests
         AppRun.Run("tap WorkoutCustomerSupport.TappedTutorial");
         Assert.IsType<IntroTutorial>(Commands.CurrentScreen);
     }
+
+    /// <summary>Days have passed since the prompt was put off: coming back to the app asks for a rating.</summary>
+    static RatingPopup RatingDue()
+    {
+        LocalUser.Instance.RateMeDate = System.DateTime.Now.AddDays(-1);
+        AppRun.Run("pause");
+        AppRun.Run("resume");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is RatingPopup));
+        return (RatingPopup)Commands.CurrentScreen;
+    }
+
+    [Fact]
+    public void A16_RateTheApp()
+    {
+        Start("Keto");
+        AppRun.Run("tap SettingsMenu.PopFromStack");
+
+        // Submitted with no star chosen: asked again in 30 days.
+        RatingDue();
+        AppRun.Run("tap RatingPopup.Submit");
+        Assert.IsType<CalculatorWindow>(Commands.CurrentScreen);
+        Assert.Equal(System.DateTime.Today.AddDays(30), LocalUser.Instance.RateMeDate);
+
+        // Three stars and a suggestion.
+        RatingPopup popup = RatingDue();
+        AppRun.Run("tap RatingPopup.StarSelected 2");
+        Assert.Equal(Color.yellow, popup.Stars[2].color);
+        Assert.Equal(Color.white, popup.Stars[3].color);
+        AppRun.Run("tap RatingPopup.Submit");
+        Assert.Equal("What can we do to give you a 5 star experience?", ((Popup)Commands.CurrentScreen).Message);
+        AppRun.Run("type StringPopup.TextField More recipes please");
+        AppRun.Run("tap StringPopup.ButtonPressed 1");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup p && p.Message.StartsWith("Thank you for your feedback.")));
+        Parse.ParseObject result = Parse.ParseObject.GetQuery("RatingResult").FindAsync().Result.Single();
+        Assert.Equal(3, result.Get<int>("Stars"));
+        Assert.Equal("More recipes please", result.Get<string>("Suggestion"));
+        AppRun.Run("tap Popup.ButtonPressed 1");
+
+        // Five stars: the store page.
+        RatingDue();
+        AppRun.Run("tap RatingPopup.StarSelected 4");
+        AppRun.Run("tap RatingPopup.Submit");
+        AppRun.Run("tap Popup.ButtonPressed 2");
+        Assert.Equal("market://details?id=com.example.ssketo", LastUrl());
+        Assert.True(AppRun.Until(() => Parse.ParseObject.GetQuery("RatingResult").WhereEqualTo("Stars", 5).FindAsync().Result.Any()));
+    }
 }
