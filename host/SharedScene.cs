@@ -48,6 +48,21 @@ public static class SharedScene
             }
             rating.Links = new[] { new RatingLinks { AppName = Application.productName, AndroidPackage = "com.example.ss" + Application.productName.ToLowerInvariant() } };
         }
+        // The menus' switch buttons carry a label (A19); the diet menu plays the maker's video ad (A17).
+        if (template is MainMenu mainMenu)
+        {
+            mainMenu.SwitchToFastButton = Label(mainMenu, "SwitchToFastButton", "Fasting");
+            mainMenu.SwitchToWorkoutButton = Label(mainMenu, "SwitchToWorkoutButton", "Workout");
+            Child(mainMenu, "KetoKrashAd").AddComponent<BelmelorCustomAd>().GoogleSKU = "com.example.ketokrash";
+        }
+        if (template is FastingMainMenu fastingMenu)
+        {
+            fastingMenu.SwitchAppsButton = Label(fastingMenu, "SwitchAppsButton", string.Empty);
+        }
+        if (template is WorkoutMainMenu workoutMenu)
+        {
+            workoutMenu.SwitchAppsButton = Label(workoutMenu, "SwitchAppsButton", string.Empty);
+        }
         if (template is UpgradeScreen upgrade)
         {
             upgrade.TopButton = Buy(upgrade.gameObject, "TopButton", "fasting_pro", "Fasting Pro {0}").GetComponent<Button>();
@@ -68,6 +83,13 @@ public static class SharedScene
         GameObject child = new GameObject(name);
         child.transform.SetParent(owner.transform);
         return child;
+    }
+
+    static RectTransform Label(Component owner, string name, string text)
+    {
+        GameObject button = Child(owner, name);
+        Text(button, "Label", text);
+        return (RectTransform)button.transform;
     }
 
     static RectTransform Parent(Component owner, string name, string sku, string label)

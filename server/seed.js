@@ -18,10 +18,19 @@ async function call(method, path, body) {
     return res.ok ? json : null;
 }
 
+// A File field given as { name, base64 } is uploaded first; the row then names the stored file.
+async function upload(file) {
+    const res = await fetch(url + '/files/' + file.name, { method: 'POST', headers: Object.assign({}, headers, { 'Content-Type': 'image/png' }), body: Buffer.from(file.base64, 'base64') });
+    return { __type: 'File', name: (await res.json()).name };
+}
+
 async function main() {
     await call('PUT', '/config', { params: seed.config });
     for (const row of seed.rows) {
         const body = Object.assign({}, row.fields, { ACL: row.acl || {} });
+        for (const key in body) {
+            if (body[key] && body[key].base64) body[key] = await upload(body[key]);
+        }
         const path = '/classes/' + row.className;
         if (await call('GET', path + '/' + row.objectId)) {
             await call('PUT', path + '/' + row.objectId, body);

@@ -193,4 +193,30 @@ public class SharedTests
         Assert.Equal("market://details?id=com.example.ssketo", LastUrl());
         Assert.True(AppRun.Until(() => Parse.ParseObject.GetQuery("RatingResult").WhereEqualTo("Stars", 5).FindAsync().Result.Any()));
     }
+
+    [Fact]
+    public void A17_OtherApps()
+    {
+        Start("Keto");
+        AppRun.Run("tap Toolbar.PushMainMenu");
+        // The maker's video ad plays as the menu opens; a tap opens its store page.
+        AppRun.Run("tap BelmelorCustomAd.Tapped");
+        Assert.Equal("https://play.google.com/store/apps/details?id=com.example.ketokrash", LastUrl());
+        Assert.Contains("ShowKKAd_Clicked", Kept.Of("analytics").Last());
+
+        // A button per other app, each with its downloaded icon; a tap opens its App Store page.
+        Assert.True(AppRun.Until(() => Object.FindObjectsOfType<LinkButton>().Length == 4));
+        LinkButton[] links = Object.FindObjectsOfType<LinkButton>();
+        Assert.Equal(new[] { "Fasting", "Macros", "Paleo", "Workout" }, links.Select(l => l.Link.ID).OrderBy(id => id));
+        Assert.All(links, l => Assert.Equal(16, l.IconImage.sprite.texture.width));
+        LinkButton workout = links.Single(l => l.Link.ID == "Workout");
+        Assert.Equal("Stupid Simple Workout", workout.TitleText.text);
+        workout.Tapped();
+        Assert.Equal("https://apps.example/ios/com.example.ssworkout", LastUrl());
+
+        Start("Workout");
+        AppRun.Run("tap WorkoutToolbar.PushMainMenu");
+        Assert.True(AppRun.Until(() => Object.FindObjectsOfType<LinkButton>().Length == 4));
+        Assert.DoesNotContain(Object.FindObjectsOfType<LinkButton>(), l => l.Link.ID == "Workout");
+    }
 }
