@@ -63,6 +63,12 @@ public static class SharedScene
         {
             workoutMenu.SwitchAppsButton = Label(workoutMenu, "SwitchAppsButton", string.Empty);
         }
+        // The ad window's countdown text, and its button to buy the ads away (A18).
+        if (template is AdLoadingWindow adWindow)
+        {
+            adWindow.StatusMessage = Text(adWindow.gameObject, "StatusMessage", "Your ad starts in {0}");
+            Buy(adWindow.gameObject, "RemoveAds", "pro", "Remove ads {0}");
+        }
         if (template is UpgradeScreen upgrade)
         {
             upgrade.TopButton = Buy(upgrade.gameObject, "TopButton", "fasting_pro", "Fasting Pro {0}").GetComponent<Button>();

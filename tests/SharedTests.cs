@@ -219,4 +219,28 @@ public class SharedTests
         Assert.True(AppRun.Until(() => Object.FindObjectsOfType<LinkButton>().Length == 4));
         Assert.DoesNotContain(Object.FindObjectsOfType<LinkButton>(), l => l.Link.ID == "Workout");
     }
+
+    [Fact]
+    public void A18_AdsForFreeUsers()
+    {
+        Start("Keto");
+        AppRun.Run("tap SettingsMenu.PopFromStack");
+        Assert.Equal(new[] { "banner : no fill", "banner : show" }, Kept.Of("ad").Where(a => a.StartsWith("banner")));
+
+        // The ad window counts down; buying the ads away is declined and the countdown goes on.
+        AppRun.Run("tap Toolbar.PushAdWindow");
+        AdLoadingWindow window = (AdLoadingWindow)Commands.CurrentScreen;
+        Assert.Equal("Your ad starts in 7", window.StatusMessage.text);
+        AppRun.Run("tap IAPButton.Purchase");
+        AppRun.Run("tap Popup.ButtonPressed 1");
+        AppRun.Run("tap AdLoadingWindow.ShowAd");
+        Assert.Equal("interstitial : no fill", Kept.Of("ad").Last());
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is CalculatorWindow));
+
+        // Pro: the banner is not shown again.
+        Store.Approve("com.example.keto.pro");
+        AppRun.Run("tap Toolbar.PushMainMenu");
+        AppRun.Run("tap MainMenu.PopFromStack");
+        Assert.Equal("banner : hide", Kept.Of("ad").Last());
+    }
 }
