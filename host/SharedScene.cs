@@ -24,6 +24,13 @@ public static class SharedScene
         {
             Child(template, "Account").AddComponent<WorkoutAccountHandler>();
         }
+        // A settings row, so that the workout part's rows can be tried inside a diet app (A19).
+        if (template is WorkoutSettings && template.GetComponentsInChildren<ChangeVariableButton>(true).Length == 0)
+        {
+            ChangeVariableButton row = Child(template, "FullName").AddComponent<ChangeVariableButton>();
+            row.VariableName = "fullname";
+            row.PopupMessage = "Your Name";
+        }
         // The store screens' buttons, each with its product (A12, A13).
         if (template is IAPMenu menu)
         {

@@ -243,4 +243,43 @@ public class SharedTests
         AppRun.Run("tap MainMenu.PopFromStack");
         Assert.Equal("banner : hide", Kept.Of("ad").Last());
     }
+
+    [Fact]
+    public void A19_SwitchParts()
+    {
+        Start("Keto");
+        AppRun.Run("tap SettingsMenu.PopFromStack");
+
+        // Without Fasting Pro the fasting part is offered, not opened.
+        AppRun.Run("tap Toolbar.PushMainMenu");
+        AppRun.Run("tap MainMenu.SelectedSwitchFasting");
+        Assert.Equal("Check out our Fasting app! Fully integrated with all of our diets!", ((Popup)Commands.CurrentScreen).Message);
+        AppRun.Run("tap Popup.ButtonPressed 2");
+        Assert.Equal("https://play.google.com/store/apps/details?id=com.example.ssfasting", LastUrl());
+
+        // Bought: the fasting part opens, and its menu leads back.
+        AppRun.Run("tap Toolbar.PushMainMenu");
+        Store.Approve("com.example.keto.fasting_pro");
+        AppRun.Run("tap MainMenu.SelectedSwitchFasting");
+        Assert.True(AppRun.Until(() => UIManager.ManagerInstance is SplashManager && Commands.CurrentScreen != null));
+        AppRun.Run("tap SplashManager.PushMainMenu");
+        Assert.Contains("Back to Stupid Simple Keto", Commands.Texts(Commands.CurrentScreen));
+        AppRun.Run("tap FastingMainMenu.ChangeScenes");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is CalculatorWindow));
+
+        // Workout Pro comes from the account: the workout part opens, its settings rows work, and it leads back.
+        LocalUser.Instance.HasWorkoutPro = true;
+        AppRun.Run("tap Toolbar.PushMainMenu");
+        AppRun.Run("tap MainMenu.SelectedSwitchWorkout");
+        Assert.True(AppRun.Until(() => UIManager.ManagerInstance is WorkoutToolbar && Commands.CurrentScreen != null));
+        AppRun.Run("tap WorkoutToolbar.PushSettings");
+        AppRun.Run("tap ChangeVariableButton.Tapped");
+        AppRun.Run("type StringPopup.TextField Sam");
+        AppRun.Run("tap StringPopup.ButtonPressed 1");
+        Assert.Equal("Sam", LocalUser.Instance.FullName);
+        AppRun.Run("tap WorkoutToolbar.PushMainMenu");
+        Assert.Contains("Back to Stupid Simple Keto", Commands.Texts(Commands.CurrentScreen));
+        AppRun.Run("tap WorkoutMainMenu.ChangeScenes");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is CalculatorWindow));
+    }
 }
