@@ -76,6 +76,20 @@ public static class SharedScene
             adWindow.StatusMessage = Text(adWindow.gameObject, "StatusMessage", "Your ad starts in {0}");
             Buy(adWindow.gameObject, "RemoveAds", "pro", "Remove ads {0}");
         }
+        // The progress photos' previews keep the picture's proportions (A20).
+        if (template is SelfieWindow selfie)
+        {
+            selfie.PreviewImage = Picture(selfie, "PreviewImage");
+        }
+        if (template is WorkoutSelfieWindow workoutSelfie)
+        {
+            workoutSelfie.PreviewImage = Picture(workoutSelfie, "PreviewImage");
+        }
+        if (template is ComparisonScreen comparison)
+        {
+            comparison.LeftImage = Picture(comparison, "LeftImage");
+            comparison.RightImage = Picture(comparison, "RightImage");
+        }
         if (template is UpgradeScreen upgrade)
         {
             upgrade.TopButton = Buy(upgrade.gameObject, "TopButton", "fasting_pro", "Fasting Pro {0}").GetComponent<Button>();
@@ -96,6 +110,13 @@ public static class SharedScene
         GameObject child = new GameObject(name);
         child.transform.SetParent(owner.transform);
         return child;
+    }
+
+    static RawImage Picture(Component owner, string name)
+    {
+        GameObject picture = Child(owner, name);
+        picture.AddComponent<AspectRatioFitter>();
+        return picture.AddComponent<RawImage>();
     }
 
     static RectTransform Label(Component owner, string name, string text)

@@ -282,4 +282,76 @@ public class SharedTests
         AppRun.Run("tap WorkoutMainMenu.ChangeScenes");
         Assert.True(AppRun.Until(() => Commands.CurrentScreen is CalculatorWindow));
     }
+
+    /// <summary>A picture in the stand-in gallery, 120 x 90.</summary>
+    static string GalleryPicture()
+    {
+        string path = System.IO.Path.Combine(AppRun.DataFolder, "picture.png");
+        System.IO.Directory.CreateDirectory(AppRun.DataFolder);
+        System.IO.File.WriteAllBytes(path, new Texture2D(120, 90).EncodeToPNG());
+        return path;
+    }
+
+    /// <summary>The server's copy of a photo does not open as a picture, and opens with its key: 750 wide.</summary>
+    static void AssertEncrypted(Parse.ParseFile file, string key)
+    {
+        byte[] stored = new System.Net.Http.HttpClient().GetByteArrayAsync(file.Url).Result;
+        Assert.False(new Texture2D(2, 2).LoadImage(stored));
+        Texture2D picture = new Texture2D(2, 2);
+        Assert.True(picture.LoadImage(Belmelor.Crypto.decrypt(stored, key)));
+        Assert.Equal(750, picture.width);
+    }
+
+    [Fact]
+    public void A20_EncryptedProgressPhotos()
+    {
+        // The day's selfie in a diet app. Saving to the device before taking one is refused.
+        Start("Keto");
+        string picture = GalleryPicture();
+        AppRun.Run("tap Toolbar.PushFoodReview");
+        AppRun.Run("tap FoodLogWindow.SelfieTapped");
+        AppRun.Run("wait 0.1");
+        AppRun.Run("tap Popup.ButtonPressed 1");
+        AppRun.Run("tap SelfieWindow.SaveToDevice");
+        Assert.Equal("Please take a picture in order to save your selfie.", ((Popup)Commands.CurrentScreen).Message);
+        AppRun.Run("tap Popup.ButtonPressed 1");
+        AppRun.Run("tap Popup.ButtonPressed 2");
+        AppRun.Run("give " + picture);
+        AppRun.Run("tap SelfieWindow.ApproveImage");
+        Assert.True(AppRun.Until(() => !(Commands.CurrentScreen is SelfieWindow)));
+        DayLog day = LocalUser.Instance.CurrentLog;
+        Parse.ParseObject row = Parse.ParseObject.GetQuery("DayLog").GetAsync(day.ServerID).Result;
+        AssertEncrypted(row.Get<Parse.ParseFile>("Selfie"), day.SelfieKey);
+        // Opened again, the photo is decrypted for the preview.
+        AppRun.Run("tap FoodLogWindow.SelfieTapped");
+        Assert.True(AppRun.Until(() => AppRun.Find<SelfieWindow>()?.PreviewImage.texture?.width == 750));
+
+        // A workout log's selfie, once a workout is done.
+        Start("Workout");
+        picture = GalleryPicture();
+        ExerciseLog log = new ExerciseLog(new WorkoutBlueprint()) { OriginalExerciseInstancesSaved = 1 };
+        ExerciseLogManager.Instance.AddObject(log);
+        AppRun.Run("tap WorkoutToolbar.PushDayLogReview");
+        AppRun.Run("tap ExerciseLogsWindow.EditSelfie");
+        AppRun.Run("wait 0.1");
+        AppRun.Run("tap Popup.ButtonPressed 1");
+        AppRun.Run("tap Popup.ButtonPressed 2");
+        AppRun.Run("give " + picture);
+        AppRun.Run("tap WorkoutSelfieWindow.ApproveImage");
+        Assert.True(AppRun.Until(() => !log.Dirty && Parse.ParseObject.GetQuery("ExerciseLog").GetAsync(log.ServerID).Result.ContainsKey("Selfie")));
+        AssertEncrypted(Parse.ParseObject.GetQuery("ExerciseLog").GetAsync(log.ServerID).Result.Get<Parse.ParseFile>("Selfie"), log.SelfieKey);
+
+        // The fasting part's before photo, for the current fast.
+        Start("Fasting");
+        picture = GalleryPicture();
+        AppRun.Run("tap SelectScreen.EnterFast 16");
+        AppRun.Run("tap FastScreen.BeginEndFast true");
+        AppRun.Run("tap SplashManager.PushComparison");
+        AppRun.Run("tap ComparisonScreen.PickLeftImage");
+        AppRun.Run("tap Popup.ButtonPressed 2");
+        AppRun.Run("give " + picture);
+        FastLog fast = FastLogManager.Instance.LatestLog;
+        Assert.True(AppRun.Until(() => !fast.Dirty && Parse.ParseObject.GetQuery("FastLog").GetAsync(fast.ServerID).Result.ContainsKey("BeforeSelfie")));
+        AssertEncrypted(Parse.ParseObject.GetQuery("FastLog").GetAsync(fast.ServerID).Result.Get<Parse.ParseFile>("BeforeSelfie"), fast.SelfieKey);
+    }
 }
