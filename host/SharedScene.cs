@@ -103,6 +103,11 @@ public static class SharedScene
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>
     public static void Scene(int buildIndex)
     {
+        // The diet toolbar's store button has a label, "Upgraded" once all is bought (A12).
+        if (buildIndex == 1 && Toolbar.Instance != null)
+        {
+            Text(Toolbar.Instance.StoreButton.gameObject, "Label", "Store");
+        }
     }
 
     static GameObject Child(Component owner, string name)

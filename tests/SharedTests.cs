@@ -51,13 +51,14 @@ public class SharedTests
         Assert.False(LocalUser.Instance.HasPro);
         AppRun.Run("tap Popup.ButtonPressed 1");
 
-        // The test's own approval: Pro is granted, kept on the account, and the receipt is filed.
-        AppRun.Run("tap IAPButton.Purchase");
-        Store.Approve("com.example.keto.pro");
-        Assert.True(LocalUser.Instance.HasPro);
+        // The test's own approval of Pro + Fasting: both are granted, kept on the account, and the receipt is filed.
+        AppRun.Run("tap IAPButton#2.Purchase");
+        Store.Approve("com.example.keto.fastpro");
+        Assert.True(LocalUser.Instance.HasPro && LocalUser.Instance.HasFastingPro);
+        Assert.Equal("Upgraded", Toolbar.Instance.StoreButton.GetComponentInChildren<UnityEngine.UI.Text>().text);
         Assert.True(AppRun.Until(() => Parse.ParseObject.GetQuery("IAPReceipt").FindAsync().Result.Any()));
         Parse.ParseObject receipt = Parse.ParseObject.GetQuery("IAPReceipt").FindAsync().Result.Single();
-        Assert.Equal("com.example.keto.pro", receipt.Get<string>("SKU"));
+        Assert.Equal("com.example.keto.fastpro", receipt.Get<string>("SKU"));
         Assert.True(AppRun.Until(() => Parse.ParseUser.Query.GetAsync(Parse.ParseUser.CurrentUser.ObjectId).Result.Get<bool>("HasPro")));
 
         // The fasting and workout upgrade screens.
