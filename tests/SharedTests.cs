@@ -86,7 +86,6 @@ public class SharedTests
         AppRun.Run("tap Toolbar.PushIAPMenu");
         // The restore button's own listener, as its tap runs it.
         Object.FindObjectsOfType<IAPButton>().Single(b => b.RestoreButton).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
-        AppRun.Run("wait 1.5");
         Assert.Equal("We couldn't find any purchases made under this Apple ID.", ((Popup)Commands.CurrentScreen).Message);
         Assert.False(LocalUser.Instance.HasPro);
     }
