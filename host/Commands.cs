@@ -41,7 +41,16 @@ public static class Commands
                 Engine.Pause(false);
                 return string.Empty;
             case "give":
-                Device.Give(rest);
+                try
+                {
+                    Device.Give(rest);
+                }
+                catch (Exception e)
+                {
+                    // An answer whose callback throws is logged and the app goes on, as in Unity.
+                    Debug.LogException(e);
+                    return "exception: " + e.Message;
+                }
                 return string.Empty;
             case "quit":
                 return null;
