@@ -58,6 +58,7 @@ public class ChangeFastPopup : UIState
         }
 
         OldTime = time;
+        NewTime = time;
         time = time.ToLocalTime();
         
         DateText.text = DisplayDateTime.DateToCalendarFormat(time, false, false);
@@ -81,7 +82,7 @@ public class ChangeFastPopup : UIState
     }
 
     /// <summary>
-    /// NewTime is never assigned here, so it holds its default unless set elsewhere.
+    /// NewTime starts as the time shown.
     /// </summary>
     void SetNewFastTime()
     {

@@ -652,9 +652,6 @@ public class FastScreen : UIState {
             }
         }
 
-        // An extra hour is taken off every picked time, beyond the daylight-saving correction.
-        newStart_ = newStart_.AddHours(-1.0f);
-
         // A new start must lie before the end and in the past; otherwise the pick is silently
         // dropped.
         if (newStart_ < ActiveFastLog.EndDate.ToLocalTime()) {
@@ -682,8 +679,6 @@ public class FastScreen : UIState {
                 newEnd_ = newEnd_.AddHours(1.0);
             }
         }
-
-        newEnd_ = newEnd_.AddHours(-1.0f);
 
         // A new end must lie after the start and in the future; otherwise the pick is silently
         // dropped.

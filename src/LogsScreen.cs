@@ -408,10 +408,6 @@ public class LogsScreen : UIState
 		if(LocalUser.Instance.DaylightSavings == "+1 Hour") { newStart_ = newStart_.AddHours(-1); }
 		else if(LocalUser.Instance.DaylightSavings == "-1 Hour") { newStart_ = newStart_.AddHours(1); }
 
-		// After undoing the daylight setting a further hour is taken off, so the saved time is one
-		// hour before the picked one.
-		newStart_ = newStart_.AddHours(-1);
-
 		// Start must stay before End and before now, both compared in local time.
 		if(newStart_ < AllFasts[CurrentLog].EndDate.ToLocalTime())
 		{
@@ -433,8 +429,6 @@ public class LogsScreen : UIState
 	{
 		if(LocalUser.Instance.DaylightSavings == "+1 Hour") { newEnd_ = newEnd_.AddHours(-1); }
 		else if(LocalUser.Instance.DaylightSavings == "-1 Hour") { newEnd_ = newEnd_.AddHours(1); }
-
-		newEnd_ = newEnd_.AddHours(-1);
 
 		// End must stay after Start and before now.
 		if(newEnd_ > AllFasts[CurrentLog].StartDate.ToLocalTime())

@@ -1,0 +1,292 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using Parse;
+using StandIn;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+/// <summary>The fasting tracker (issue 8): starting, watching, ending, reviewing and editing fasts.</summary>
+public class FastingTests
+{
+    static FastLog Fast => LocalUser.Instance.CurrentFast;
+
+    /// <summary>A fresh device on the fast picker.</summary>
+    static void Start()
+    {
+        AppRun.StartToMainScreen("Fasting");
+        On<SelectScreen>();
+    }
+
+    static void Tap(string handler)
+    {
+        Assert.Equal(string.Empty, AppRun.Run("tap " + handler));
+    }
+
+    /// <summary>
+    /// Runs frames until that screen is on top (an exact type, as popups derive from each other),
+    /// then one more, so that it has started.
+    /// </summary>
+    static T On<T>() where T : UIState
+    {
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen != null && Commands.CurrentScreen.GetType() == typeof(T) && !Commands.CurrentScreen.IsLoading), "no " + typeof(T).Name + " on top but " + Commands.CurrentScreen?.GetType().Name);
+        T screen = (T)Commands.CurrentScreen;
+        Engine.Frame();
+        return screen;
+    }
+
+    /// <summary>The message of the dialog on top; its first button closes it.</summary>
+    static string Dialog()
+    {
+        string message = On<Popup>().Message;
+        Tap("Popup.ButtonPressed 1");
+        return message;
+    }
+
+    /// <summary>Types the number on the number popup's keyboard and taps its button.</summary>
+    static void Enter(string number)
+    {
+        On<NumericPopup>();
+        Tap("NumericPopup.AcceptKeyboardInput");
+        AppRun.Run("give " + number);
+        AppRun.Run("wait 0.1");
+        Tap("NumericPopup.ButtonPressed 1");
+    }
+
+    /// <summary>Types the text into the string popup and taps its button.</summary>
+    static void Type(string text)
+    {
+        On<StringPopup>();
+        AppRun.Run("type StringPopup.TextField " + text);
+        Tap("StringPopup.ButtonPressed 1");
+    }
+
+    /// <summary>A preset fast with no weight, on its fast screen.</summary>
+    static FastScreen StartFast(int hours = 16)
+    {
+        Tap("SelectScreen.EnterFast " + hours);
+        return On<FastScreen>();
+    }
+
+    /// <summary>Ends the fast, skips the summary's count and goes back to the picker.</summary>
+    static void EndFast()
+    {
+        Tap("FastScreen.ActivateEndGoal");
+        On<GoalScreen>();
+        Tap("GoalScreen.EndElapsedGrow");
+        if (Commands.CurrentScreen is RatingPopup)
+        {
+            Tap("RatingPopup.AskMeLater");
+        }
+        Tap("GoalScreen.ActivateNewSelect");
+        On<SelectScreen>();
+    }
+
+    /// <summary>The fast's row on the server, once what the device holds has been sent.</summary>
+    static ParseObject Saved(FastLog log)
+    {
+        Assert.True(AppRun.Until(() => log.Registered && !log.Dirty && !log.Syncing));
+        return ParseObject.GetQuery("FastLog").GetAsync(log.ServerID).Result;
+    }
+
+    /// <summary>A time as the fast screens show it on a 12-hour clock: "06:05 pm".</summary>
+    static string Clock(DateTime local)
+    {
+        return local.ToString("hh:mm ", CultureInfo.InvariantCulture) + (local.Hour < 12 ? "am" : "pm");
+    }
+
+    /// <summary>A local time as the date-time picker is answered, to the minute.</summary>
+    static DateTime Pick(DateTime local)
+    {
+        DateTime minute = new DateTime(local.Year, local.Month, local.Day, local.Hour, local.Minute, 0);
+        AppRun.Run("give " + minute.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture));
+        return minute;
+    }
+
+    static string Row(string variable)
+    {
+        return "ChangeVariableButton#" + (Commands.Find("ChangeVariableButton").FindIndex(c => ((ChangeVariableButton)c).VariableName == variable) + 1);
+    }
+
+    static void GrantFastingPro()
+    {
+        // As a Fasting Pro purchase sets it.
+        LocalUser.Instance.HasFastingPro = true;
+    }
+
+    [Fact]
+    public void F1_StartPresetFast()
+    {
+        Start();
+        Tap("SelectScreen.EnterFast 36");
+        Assert.Equal("Would you like to record your weight at the start and end of this fast?", On<Popup>().Message);
+        Tap("Popup.ButtonPressed 2");
+        // A weight past the popup's range is held at 999; cancelling starts no fast.
+        NumericPopup weight = On<NumericPopup>();
+        Tap("NumericPopup.AcceptKeyboardInput");
+        AppRun.Run("give 2000");
+        AppRun.Run("wait 0.1");
+        Assert.Equal("999.0", weight.NumberValue.text);
+        Tap("NumericPopup.Cancel");
+        On<SelectScreen>();
+        Assert.Empty(FastLogManager.Instance.GetAll());
+
+        Tap("SelectScreen.EnterFast 36");
+        Tap("Popup.ButtonPressed 2");
+        Enter("170");
+        FastScreen screen = On<FastScreen>();
+        Assert.Equal("1 Day", screen.DayTimeText.text);
+        ParseObject row = Saved(Fast);
+        Assert.Equal(170f, Convert.ToSingle(row["StartWeight"]));
+        Assert.True(row.Get<bool>("FastActive"));
+        Assert.Equal(TimeSpan.FromHours(36), row.Get<DateTime>("GoalTime") - row.Get<DateTime>("StartDate"));
+        Assert.Equal(170f, LocalUser.Instance.StartWeightInLbs);
+
+        // Inside a diet app, a Fasting Pro user's fasting part is scene 2.
+        AppRun.StartToMainScreen("Keto");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is SettingsMenu || Commands.CurrentScreen is CalculatorWindow));
+        GrantFastingPro();
+        SceneManager.LoadScene(2);
+        On<SelectScreen>();
+        Assert.IsType<FastScreen>(StartFast());
+        Assert.True(Saved(Fast).Get<bool>("FastActive"));
+    }
+
+    [Fact]
+    public void F2_StartCustomFast()
+    {
+        Start();
+        Tap("SelectScreen.ActivateCustom");
+        CustomTimeScreen custom = On<CustomTimeScreen>();
+        Assert.Equal("01", custom.HourText.text);
+        // No time at all starts nothing.
+        Tap("CustomTimeScreen.SetHours -1");
+        Tap("CustomTimeScreen.EnterFastTime");
+        AppRun.Run("wait 0.2");
+        Assert.Same(custom, Commands.CurrentScreen);
+
+        Tap("CustomTimeScreen.SetDays 1");
+        Tap("CustomTimeScreen.SetHours 2");
+        Assert.Equal("01", custom.DayText.text);
+        Assert.Equal("02", custom.HourText.text);
+        Tap("CustomTimeScreen.EnterFastTime");
+        Assert.Equal("1 Day", On<FastScreen>().DayTimeText.text);
+        ParseObject row = Saved(Fast);
+        Assert.Equal(TimeSpan.FromHours(26), row.Get<DateTime>("EndDate") - row.Get<DateTime>("StartDate"));
+    }
+
+    [Fact]
+    public void F3_FavouriteFasts()
+    {
+        Start();
+        Tap("SelectScreen.ActivateCustom");
+        Tap("CustomTimeScreen.EnterFastTime");
+        On<FastScreen>();
+        EndFast();
+        Tap("SelectScreen.ActivateSaved 0");
+        Assert.StartsWith("Sorry, Favorite Fasts are only available to Pro users.", Dialog());
+
+        GrantFastingPro();
+        Tap("SelectScreen.ActivateLogsWindow");
+        On<LogsScreen>();
+        Tap("LogsScreen.SetFastAsFavorite");
+        Assert.Equal("We've set this Fast as a new Favorite!", Dialog());
+        Assert.True(AppRun.Until(() => !Commands.CurrentScreen.IsLoading));
+        Assert.True(Saved(FastLogManager.Instance.LatestLog).Get<bool>("FastFavorite"));
+        Tap("LogsScreen.ActivateSelect");
+        SelectScreen select = On<SelectScreen>();
+        Transform slot = select.SavedFastButtons.GetChild(1);
+        Assert.Equal("01", slot.GetChild(2).GetComponent<UnityEngine.UI.Text>().text);
+        Assert.StartsWith("Last Attempted ", slot.GetChild(1).GetComponent<UnityEngine.UI.Text>().text);
+
+        // The favourite opens the custom screen with its length, and runs again.
+        Tap("SelectScreen.ActivateSaved 0");
+        CustomTimeScreen custom = On<CustomTimeScreen>();
+        Assert.Equal("01", custom.HourText.text);
+        Assert.Equal(custom.FavoriteGold, custom.FaveStar.color);
+        Tap("CustomTimeScreen.ActivateFast");
+        On<FastScreen>();
+        Assert.Equal(2, FastLogManager.Instance.GetAll().Count);
+    }
+
+    [Fact]
+    public void F4_FastTimer()
+    {
+        Start();
+        FastScreen screen = StartFast();
+        Assert.Equal("15  59", screen.TimerText.text);
+        Assert.Equal("Fast Time", screen.DayTimeText.text);
+        Assert.Equal(Clock(Fast.StartDate.ToLocalTime()), screen.StartTimeText.text);
+        Assert.Equal(Clock(Fast.StartDate.ToLocalTime().AddHours(16)), screen.EndTimeText.text);
+        Assert.Single(Kept.Of("android"), t => t.Contains("You've reached the end of your 16 hour fast!"));
+
+        Tap("FastScreen.ChangeCountdownType");
+        AppRun.Run("wait 0.1");
+        Assert.Equal("00  00", screen.TimerText.text);
+        Assert.False(LocalUser.Instance.TimerCountingDown);
+
+        // Back after a restart: the fast and the count-up stay, and no second end notice is set.
+        AppRun.Restart("Fasting");
+        screen = On<FastScreen>();
+        AppRun.Run("wait 0.1");
+        Assert.Equal("00  00", screen.TimerText.text);
+        Assert.DoesNotContain(Kept.Of("android"), t => t.Contains("You've reached the end"));
+    }
+
+    [Fact]
+    public void F5_WaterAndSalt()
+    {
+        Start();
+        FastScreen screen = StartFast();
+        Tap("FastScreen.TapWaterOrSalt true");
+        Tap("FastScreen.TapWaterOrSalt true");
+        Tap("FastScreen.TapWaterOrSalt false");
+        Assert.Equal("1.0", screen.WaterLevelText.text);
+        Assert.Equal("1", screen.SaltLevelText.text);
+
+        // With the +/- buttons open, water cannot go below none.
+        Tap("FastScreen.RevealOrHideWaterAndSalt");
+        Assert.True(screen.WaterButtons.gameObject.activeSelf);
+        for (int i = 0; i < 3; i++)
+        {
+            Tap("FastScreen.AdjustWaterLevel false");
+        }
+        Assert.Equal("0.0", screen.WaterLevelText.text);
+        Tap("FastScreen.AdjustWaterLevel true");
+        Tap("FastScreen.RevealOrHideWaterAndSalt");
+        Assert.Equal("0.5", screen.WaterLevelText.text);
+        AppRun.Run("wait 0.6");
+        ParseObject row = Saved(Fast);
+        Assert.Equal(0.5f, Convert.ToSingle(row["WaterGlasses"]));
+        Assert.Equal(1f, Convert.ToSingle(row["SaltGrams"]));
+    }
+
+    [Fact]
+    public void F6_CorrectRunningFastTimes()
+    {
+        Start();
+        FastScreen screen = StartFast();
+        Tap("FastScreen.ActivateDateTimeChange true");
+        DateTime start = Pick(DateTime.Now.AddHours(-2));
+        Assert.Equal(Clock(start), screen.StartTimeText.text);
+        Assert.Equal(start.ToUniversalTime(), Saved(Fast).Get<DateTime>("StartDate"));
+        Assert.Contains(Kept.Of("android"), t => t.Contains("You've reached the end of your 18 hour fast!"));
+
+        // An end in the past is not taken.
+        DateTime end = Fast.EndDate;
+        string shown = screen.EndTimeText.text;
+        Tap("FastScreen.ActivateDateTimeChange false");
+        Pick(DateTime.Now.AddHours(-1));
+        Assert.Equal(shown, screen.EndTimeText.text);
+        Assert.Equal(end, Fast.EndDate);
+
+        // The time popup keeps the time it shows when confirmed.
+        ChangeFastPopup popup = (ChangeFastPopup)Engine.Template(typeof(ChangeFastPopup));
+        popup.ChangeStart = true;
+        SplashManager.Instance.Push(popup);
+        AppRun.Run("wait 0.1");
+        Tap("ChangeFastPopup.ActivateNewTime");
+        Assert.True(DateTime.UtcNow - SaveSystem.GetDate("StartTime_UTC", DateTime.MinValue) < TimeSpan.FromMinutes(1));
+    }
+}
