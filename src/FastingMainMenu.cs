@@ -138,9 +138,9 @@ public class FastingMainMenu : UIState
 			List<FastLog> logs = FastLogManager.Instance.GetAll();
 			IsLoading = true;
 			LoadingMessage = "Deleting fasting records, please wait...";
-			// DeleteAllData is called once per log, so with N logs it runs N times and each
-			// callback clears IsLoading. With zero logs the loader is never cleared.
-			for(int index = logs.Count - 1; index >= 0; index--)
+			// DeleteAllData is called once per log, and at least once, so with N logs it runs N
+			// times and each callback clears IsLoading.
+			for(int index = Mathf.Max(logs.Count - 1, 0); index >= 0; index--)
 			{
 				FastLogManager.Instance.DeleteAllData((bool success) =>
 				{

@@ -30,7 +30,7 @@ public class FastingTests
     /// </summary>
     static T On<T>() where T : UIState
     {
-        Assert.True(AppRun.Until(() => Commands.CurrentScreen != null && Commands.CurrentScreen.GetType() == typeof(T) && !Commands.CurrentScreen.IsLoading), "no " + typeof(T).Name + " on top but " + Commands.CurrentScreen?.GetType().Name);
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen != null && Commands.CurrentScreen.GetType() == typeof(T) && !Commands.CurrentScreen.IsLoading), "no " + typeof(T).Name + " on top");
         T screen = (T)Commands.CurrentScreen;
         Engine.Frame();
         return screen;
@@ -288,5 +288,285 @@ public class FastingTests
         AppRun.Run("wait 0.1");
         Tap("ChangeFastPopup.ActivateNewTime");
         Assert.True(DateTime.UtcNow - SaveSystem.GetDate("StartTime_UTC", DateTime.MinValue) < TimeSpan.FromMinutes(1));
+    }
+
+    [Fact]
+    public void F7_HungryEncouragement()
+    {
+        Start();
+        // With the goal under an hour away there is only a word of support.
+        Tap("SelectScreen.ActivateCustom");
+        Tap("CustomTimeScreen.EnterFastTime");
+        On<FastScreen>();
+        Tap("FastScreen.DisplayEncouragement");
+        Assert.Equal("You can do this!\n\nYour goal is within reach, just a little longer!!!", Dialog());
+        Assert.DoesNotContain(Kept.Of("android"), t => t.Contains("Keep Going!"));
+        EndFast();
+
+        StartFast();
+        Tap("FastScreen.DisplayEncouragement");
+        Assert.StartsWith("That's ok! We'll send you some encouragement over the next hour", Dialog());
+        string[] messages = ParseConfig.CurrentConfig.Get<string>("FastEncouragement").Split(';');
+        Assert.Equal(4, Kept.Of("android").Count(t => t.Contains("Keep Going!") && messages.Any(t.Contains)));
+        Assert.Single(Kept.Of("android"), t => t.Contains("Congratulations!"));
+        Assert.True(LocalUser.Instance.LastHungryTapTime > DateTime.UtcNow.AddMinutes(59));
+    }
+
+    [Fact]
+    public void F8_EndFastAndSummary()
+    {
+        Start();
+        Tap("SelectScreen.EnterFast 36");
+        Tap("Popup.ButtonPressed 2");
+        Enter("170");
+        On<FastScreen>();
+        // Closing the end-weight popup without its button leaves the fast running.
+        Tap("FastScreen.ActivateEndGoal");
+        Assert.Equal("End Weight", On<NumericPopup>().Message);
+        Tap("NumericPopup.Cancel");
+        On<FastScreen>();
+        Assert.True(Fast.FastActive);
+
+        Tap("FastScreen.ActivateEndGoal");
+        Enter("168");
+        GoalScreen goal = On<GoalScreen>();
+        Tap("GoalScreen.EndElapsedGrow");
+        Assert.Equal("00 Hours", goal.ElapsedText_01.text);
+        Assert.Equal("00 Minutes", goal.ElapsedText_02.text);
+        Assert.Equal("0", goal.RecordsParent.TotalText.text);
+        Assert.Contains(DisplayDateTime.DateToCalendarFormat(Fast.StartDate, false, false), Commands.Texts(goal.BarDatesParent));
+        Assert.Contains(Kept.Of("android"), t => t.Contains("Ready to Fast?"));
+        ParseObject row = Saved(Fast);
+        Assert.False(row.Get<bool>("FastActive"));
+        Assert.Equal(168f, Convert.ToSingle(row["EndWeight"]));
+    }
+
+    [Fact]
+    public void F9_BrowseHistory()
+    {
+        Start();
+        // Eight finished 16-hour fasts, one a day.
+        for (int i = 8; i >= 1; i--)
+        {
+            FastLog log = new FastLog(DateTime.UtcNow.AddDays(-i), 16, -1f);
+            log.FastActive = false;
+            FastLogManager.Instance.AddObject(log);
+        }
+        Tap("SelectScreen.ActivateLogsWindow");
+        LogsScreen logs = On<LogsScreen>();
+        Assert.Equal("Fast #8 of 8", logs.FastNumberText.text);
+        Assert.Equal("00  16  00", logs.FastTimeText.text);
+        Assert.Equal("--- lbs.", logs.StartWeightText.text);
+        Tap("LogsScreen.MoveThroughLogs false");
+        Assert.Equal("Fast #8 of 8", logs.FastNumberText.text);
+        for (int i = 0; i < 6; i++)
+        {
+            Tap("LogsScreen.MoveThroughLogs true");
+        }
+        Assert.Equal("Fast #2 of 8", logs.FastNumberText.text);
+        Assert.Equal(DisplayDateTime.DateToCalendarFormat(FastLogManager.Instance.GetAll()[1].StartDate.ToLocalTime(), false, false), logs.LogDateText.text);
+        // Free users see only the newest seven.
+        Tap("LogsScreen.MoveThroughLogs true");
+        Assert.StartsWith("Sorry, only Pro users can see Fasts past this point.", Dialog());
+        Assert.Equal("Fast #2 of 8", logs.FastNumberText.text);
+    }
+
+    [Fact]
+    public void F10_EditPastFast()
+    {
+        Start();
+        StartFast();
+        EndFast();
+        FastLog log = FastLogManager.Instance.LatestLog;
+        Tap("SelectScreen.ActivateLogsWindow");
+        LogsScreen logs = On<LogsScreen>();
+        // A start after now is refused.
+        Tap("LogsScreen.ChangeFastDateTime true");
+        Pick(DateTime.Now.AddHours(1));
+        Assert.StartsWith("Sorry, the new Start Time you selected was invalid.", Dialog());
+
+        Tap("LogsScreen.ChangeFastDateTime true");
+        DateTime start = Pick(DateTime.Now.AddHours(-3));
+        Assert.Equal(Clock(start), logs.StartTimeText.text);
+        Assert.True(AppRun.Until(() => !logs.IsLoading));
+        Tap("LogsScreen.ChangeFastWeight true");
+        Enter("175");
+        Assert.Equal("175 Lbs", logs.StartWeightText.text);
+        Assert.True(AppRun.Until(() => !logs.IsLoading));
+        Tap("LogsScreen.ChangeFastWater");
+        Enter("2.5");
+        Assert.True(AppRun.Until(() => !logs.IsLoading));
+        ParseObject row = Saved(log);
+        Assert.Equal(start.ToUniversalTime(), row.Get<DateTime>("StartDate"));
+        Assert.Equal(175f, Convert.ToSingle(row["StartWeight"]));
+        Assert.Equal(2.5f, Convert.ToSingle(row["WaterGlasses"]));
+    }
+
+    [Fact]
+    public void F11_DeleteFasts()
+    {
+        Start();
+        StartFast();
+        EndFast();
+        StartFast();
+        EndFast();
+        Tap("SelectScreen.ActivateLogsWindow");
+        LogsScreen logs = On<LogsScreen>();
+        Tap("LogsScreen.ActivateFastLogDeleteDialogue");
+        Assert.StartsWith("Sorry, only Pro users can individually delete Fasts.", Dialog());
+
+        GrantFastingPro();
+        FastLog second = FastLogManager.Instance.LatestLog;
+        string id = Saved(second).ObjectId;
+        Tap("LogsScreen.ActivateFastLogDeleteDialogue");
+        Assert.Equal("Are you sure you want to delete Fast #2?", On<Popup>().Message);
+        Tap("Popup.ButtonPressed 2");
+        Assert.Equal("Fast #1 of 1", logs.FastNumberText.text);
+        Assert.DoesNotContain(ParseObject.GetQuery("FastLog").FindAsync().Result, r => r.ObjectId == id);
+
+        Tap("SplashManager.PushMainMenu");
+        FastingMainMenu menu = On<FastingMainMenu>();
+        for (int i = 0; i < 2; i++)
+        {
+            // The second time there is nothing left to delete.
+            Tap("FastingMainMenu.TappedDeleteAllFasts");
+            Assert.Equal("Delete all fasts?", On<Popup>().Title);
+            Tap("Popup.ButtonPressed 2");
+            Assert.True(AppRun.Until(() => !menu.IsLoading));
+            Assert.Empty(FastLogManager.Instance.GetAll());
+            Assert.Empty(ParseObject.GetQuery("FastLog").FindAsync().Result);
+        }
+    }
+
+    [Fact]
+    public void F12_CompareBeforeAndAfter()
+    {
+        string picture = System.IO.Path.Combine(Settings.ResourcesFolder, "Icons", "default.png");
+        Start();
+        StartFast();
+        Tap("SplashManager.PushComparison");
+        ComparisonScreen comparison = On<ComparisonScreen>();
+        Tap("ComparisonScreen.SaveImage");
+        Assert.StartsWith("You need to set both images before you can save.", Dialog());
+
+        string today = DisplayDateTime.DateToCalendarFormat(DateTime.Now, false, false);
+        foreach (string side in new[] { "Left", "Right" })
+        {
+            Tap("ComparisonScreen.Pick" + side + "Image");
+            Tap("Popup.ButtonPressed 2");
+            Assert.True(AppRun.Until(() => Device.Waiting.Contains("picture file")));
+            AppRun.Run("give " + picture);
+        }
+        Assert.NotNull(comparison.LeftImage.texture);
+        Assert.NotNull(comparison.RightImage.texture);
+        Assert.Equal("Before, " + today, comparison.LeftText.text);
+        Assert.Equal("After, " + today, comparison.RightText.text);
+        Tap("ComparisonScreen.SaveImage");
+        Assert.StartsWith("Image Created!", On<Popup>().Message);
+        Tap("Popup.ButtonPressed 1");
+        Assert.Single(Kept.Of("gallery"));
+        ParseObject row = Saved(Fast);
+        Assert.NotNull(row.Get<ParseFile>("BeforeSelfie"));
+
+        // The photos are found again on the next start, with their captions.
+        AppRun.Restart("Fasting");
+        On<FastScreen>();
+        Tap("SplashManager.PushComparison");
+        comparison = On<ComparisonScreen>();
+        Assert.True(AppRun.Until(() => comparison.LeftImage.texture != null && comparison.RightImage.texture != null));
+        Assert.Equal("Before, " + today, comparison.LeftText.text);
+
+        // A removed photo stays removed when the screen opens again.
+        Tap("ComparisonScreen.RemoveImageActivate true");
+        Tap("Popup.ButtonPressed 2");
+        Assert.Equal("Before", comparison.LeftText.text);
+        Tap("SplashManager.PushFastOrSelect");
+        On<FastScreen>();
+        Tap("SplashManager.PushComparison");
+        comparison = On<ComparisonScreen>();
+        Assert.True(AppRun.Until(() => comparison.RightImage.texture != null));
+        AppRun.Run("wait 0.2");
+        Assert.Null(comparison.LeftImage.texture);
+    }
+
+    [Fact]
+    public void F13_Settings()
+    {
+        Start();
+        Tap("SplashManager.PushMainMenu");
+        Tap("FastingMainMenu.TappedSettings");
+        On<FastingSettings>();
+        ChangeVariableButton weight = ChangeVariableButton.FindVariable("weight");
+        Assert.Equal("150 Lbs", weight.ValueField.text);
+        // Metric on and off again: the weight comes back as it was.
+        Tap(Row("metric") + ".Tapped");
+        Assert.Equal("68.04 KG", weight.ValueField.text);
+        Tap(Row("metric") + ".Tapped");
+        Assert.Equal("150 Lbs", weight.ValueField.text);
+        Assert.False(LocalUser.Instance.UsesMetric);
+
+        Tap(Row("timerformat") + ".Tapped");
+        Assert.Equal("Counting Up", ChangeVariableButton.FindVariable("timerformat").ValueField.text);
+        Tap(Row("age") + ".Tapped");
+        Enter("41");
+        Assert.Equal("41", ChangeVariableButton.FindVariable("age").ValueField.text);
+        ParseUser user = ParseUser.Query.GetAsync(ParseUser.CurrentUser.ObjectId).Result;
+        Assert.False(user.Get<bool>("TimerCountingDown"));
+        Assert.Equal(41, user.Get<int>("Age"));
+    }
+
+    [Fact]
+    public void F14_OptionsMenuAndSupport()
+    {
+        Start();
+        Tap("SplashManager.PushMainMenu");
+        FastingMainMenu menu = On<FastingMainMenu>();
+        Assert.Equal(UIManager.Version, menu.VersionText.text);
+        Assert.False(menu.SwitchAppsButton.gameObject.activeSelf);
+        Tap("FastingMainMenu.TappedCustomerSupport");
+        SupportScreen support = On<SupportScreen>();
+        Tap("SupportScreen.TappedLearnDiet");
+        Assert.True(support.dietDescription.gameObject.activeSelf);
+        // Back first closes the description, then leaves for the menu.
+        Tap("SupportScreen.TappedBack");
+        Assert.False(support.dietDescription.gameObject.activeSelf);
+        Assert.Same(support, Commands.CurrentScreen);
+        Tap("SupportScreen.TappedBack");
+        On<FastingMainMenu>();
+    }
+
+    [Fact]
+    public void F15_UpgradeAndAccount()
+    {
+        Start();
+        Tap("SplashManager.PushUpgrade");
+        On<UpgradeScreen>();
+        Tap("IAPButton.Purchase");
+        Assert.StartsWith("It looks like something went wrong", Dialog());
+        Assert.False(LocalUser.Instance.HasFastingPro);
+        // The store approves the next try.
+        Tap("IAPButton.Purchase");
+        On<Popup>();
+        Store.Approve("com.example.fasting.fasting_pro");
+        Assert.Equal("Purchase Completed! Welcome to Pro Fasting!", Dialog());
+        Assert.True(LocalUser.Instance.HasFastingPro);
+        On<SelectScreen>();
+
+        Tap("SplashManager.PushSettingsMenu");
+        On<FastingSettings>();
+        Tap(Row("username") + ".Tapped");
+        Type("not-an-email");
+        Tap("FastingAccountHandler.CreateAccount");
+        Assert.Equal("Please enter a valid email address first.", Dialog());
+        string email = "f15-" + Guid.NewGuid().ToString("N").Substring(0, 12) + "@example.com";
+        Tap(Row("username") + ".Tapped");
+        Type(email);
+        Tap(Row("password") + ".Tapped");
+        Type("secret15");
+        Tap("FastingAccountHandler.CreateAccount");
+        Type("secret15");
+        Assert.Equal("Your account was created successfully!", Dialog());
+        Assert.Equal(email, ParseUser.CurrentUser.Username);
+        Assert.Equal(email, ChangeVariableButton.FindVariable("username").ValueField.text);
     }
 }
