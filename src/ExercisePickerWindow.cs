@@ -373,7 +373,7 @@ public class ExercisePickerWindow : UIState {
 		if (addThese.Count > 0)
 		{
 			//check if working inside the exerciselog editor
-			if (m_exerciseLog != null)
+			if (ChangeEditor == null)
 			{
 				StartCoroutine(AddExercisesToExerciseLog(addThese));
 			}

@@ -108,11 +108,8 @@ public class WorkoutToolbar : UIManager
     public void PushExerciseSelector(WorkoutChangeEditor m_Editor_ = null)
     {
         ScreenNameText.text = "Pick Exercises";
-        var PickerWindow = PickerWindowPrefab;
-        // This sets a field on the prefab asset, not on an instance, so it stays set for later
-        // pushes.
+        var PickerWindow = Push(PickerWindowPrefab) as ExercisePickerWindow;
         PickerWindow.ChangeEditor = m_Editor_;
-        Push(PickerWindow);
     }
 
     public void PushWorkoutSelect()

@@ -1,0 +1,160 @@
+using System.Collections.Generic;
+using System.Linq;
+using Parse;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The workout jobs W1-W20, each from the Workout product's start as a user's taps run it.</summary>
+public class WorkoutTests
+{
+    static void Start()
+    {
+        AppRun.StartToMainScreen("Workout");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is WorkoutSelectEditor));
+    }
+
+    static void On<T>() where T : UIState
+    {
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is T), "expected " + typeof(T).Name + ", on " + Commands.CurrentScreen?.GetType().Name);
+    }
+
+    /// <summary>The texts of the screen on top, joined.</summary>
+    static string Shown()
+    {
+        return string.Join("\n", Commands.Texts(Commands.CurrentScreen));
+    }
+
+    /// <summary>Runs frames until the screen on top shows the text.</summary>
+    static bool Shows(string text)
+    {
+        return AppRun.Until(() => Shown().Contains(text), 5f);
+    }
+
+    /// <summary>Answers the dialog on top with its button (1 = OK or No, 2 = Yes).</summary>
+    static string Answer(int button)
+    {
+        On<Popup>();
+        string text = Shown();
+        AppRun.Run("tap Popup.ButtonPressed " + button);
+        return text;
+    }
+
+    static void Name(string name)
+    {
+        On<StringPopup>();
+        AppRun.Run("type StringPopup.TextField " + name);
+        AppRun.Run("tap StringPopup.ButtonPressed 1");
+    }
+
+    /// <summary>On the plan editor: picks each exercise from the catalogue by its name.</summary>
+    static void Pick(params string[] exercises)
+    {
+        AppRun.Run("tap WorkoutChangeEditor.AddExercise");
+        if (Commands.CurrentScreen is Popup)
+        {
+            Assert.Contains("Selecting exercises here", Answer(1));
+        }
+        On<ExercisePickerWindow>();
+        foreach (string name in exercises)
+        {
+            AppRun.Run("type ExercisePickerWindow.FilterInput " + name);
+            AppRun.Run("tap ExercisePickerWindow.ChangeFilter");
+            AppRun.Run("tap ExerciseSelector.TapExercise");
+        }
+        AppRun.Run("tap ExercisePickerWindow.SaveAndClose");
+        On<WorkoutChangeEditor>();
+    }
+
+    /// <summary>Creates and saves a plan with these exercises, back on the plan list.</summary>
+    static WorkoutBlueprint Plan(string name, params string[] exercises)
+    {
+        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
+        Name(name);
+        On<WorkoutChangeEditor>();
+        Pick(exercises);
+        AppRun.Run("tap WorkoutChangeEditor.SaveChanges");
+        Assert.Contains("Your workout has been saved!", Answer(1));
+        On<WorkoutSelectEditor>();
+        return ExerciseDatabase.Instance.Workouts.Single(w => w.Name == name);
+    }
+
+    static ParseObject Row(string className, string objectId)
+    {
+        return ParseObject.GetQuery(className).GetAsync(objectId).Result;
+    }
+
+    [Fact]
+    public void W1_CreateAPlan()
+    {
+        Start();
+        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
+        Name("Push Day");
+        On<WorkoutChangeEditor>();
+        Assert.Contains("Push Day", Shown());
+        WorkoutBlueprint plan = LocalUser.Instance.CurrentWorkout;
+        Assert.True(AppRun.Until(() => plan.StoredServerID != ""));
+        Assert.Equal("Push Day", Row("WorkoutBlueprint", plan.StoredServerID).Get<string>("Name"));
+
+        // A free user keeps to one plan.
+        AppRun.Run("tap WorkoutChangeEditor.BackToSelection");
+        Assert.Contains("at least one Exercise", Answer(1));
+        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
+        On<WorkoutSelectEditor>();
+        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
+        Assert.Contains("only available with Workout Pro", Answer(1));
+        Assert.Single(ExerciseDatabase.Instance.Workouts);
+    }
+
+    [Fact]
+    public void W2_AddExercisesFromTheCatalogue()
+    {
+        Start();
+        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
+        Name("Push Day");
+        On<WorkoutChangeEditor>();
+        AppRun.Run("tap WorkoutChangeEditor.AddExercise");
+        Answer(1);
+        On<ExercisePickerWindow>();
+        // The picker opens on the basics; a filter finds the rest.
+        Assert.Contains("The Basics", Shown());
+        Assert.Contains("Bench Press", Shown());
+        Assert.DoesNotContain("Overhead Press", Shown());
+        AppRun.Run("type ExercisePickerWindow.FilterInput press");
+        AppRun.Run("tap ExercisePickerWindow.ChangeFilter");
+        Assert.Equal(2, Commands.Find("ExerciseSelector").Count);
+        // Saving with nothing picked keeps the picker open.
+        AppRun.Run("tap ExercisePickerWindow.SaveAndClose");
+        AppRun.Run("wait 1");
+        Assert.IsType<ExercisePickerWindow>(Commands.CurrentScreen);
+        AppRun.Run("tap ExerciseSelector#1.TapExercise");
+        AppRun.Run("tap ExerciseSelector#2.TapExercise");
+        AppRun.Run("tap ExercisePickerWindow.SaveAndClose");
+        On<WorkoutChangeEditor>();
+        Assert.True(Shows("Bench Press"));
+        Assert.Contains("Overhead Press", Shown());
+        Assert.Null(LocalUser.Instance.CurrentExerciseLog);
+    }
+
+    [Fact]
+    public void W3_RenameAndSaveAPlan()
+    {
+        Start();
+        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
+        Name("Push Day");
+        On<WorkoutChangeEditor>();
+        // A plan with no exercise is not saved.
+        AppRun.Run("tap WorkoutChangeEditor.SaveChanges");
+        Assert.Contains("add at least one Exercise", Answer(1));
+        Pick("Squat", "Deadlift");
+        AppRun.Run("tap WorkoutChangeEditor.ChangeName");
+        Name("Leg Day");
+        AppRun.Run("tap WorkoutChangeEditor.SaveChanges");
+        Assert.Contains("Your workout has been saved!", Answer(1));
+        On<WorkoutSelectEditor>();
+        Assert.True(Shows("Leg Day"));
+        WorkoutBlueprint plan = ExerciseDatabase.Instance.Workouts.Single();
+        Assert.True(AppRun.Until(() => Row("WorkoutBlueprint", plan.StoredServerID).Get<IList<object>>("ExerciseIDs").Count == 2));
+        Assert.Equal("Leg Day", Row("WorkoutBlueprint", plan.StoredServerID).Get<string>("Name"));
+    }
+}
