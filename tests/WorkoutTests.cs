@@ -157,4 +157,59 @@ public class WorkoutTests
         Assert.True(AppRun.Until(() => Row("WorkoutBlueprint", plan.StoredServerID).Get<IList<object>>("ExerciseIDs").Count == 2));
         Assert.Equal("Leg Day", Row("WorkoutBlueprint", plan.StoredServerID).Get<string>("Name"));
     }
+
+    [Fact]
+    public void W4_GoalsAndAutoProgression()
+    {
+        Start();
+        WorkoutBlueprint plan = Plan("Push Day", "Bench Press");
+        AppRun.Run("tap WorkoutSelectionButton.EditWorkout");
+        On<WorkoutChangeEditor>();
+        Assert.True(Shows("Bench Press"));
+        AppRun.Run("tap WorkoutExerciseButton.EditGoals");
+        On<ExerciseGoalWindow>();
+        Assert.Contains("Standard Barbell\r\n45 Lbs", Shown());
+        // Plates on the bar: a pair of 45s, then a pair of 10s taken off again.
+        AppRun.Run("tap ExerciseGoalWindow.OpenCalcWindow");
+        AppRun.Run("tap ExerciseGoalWindow.AddWeight 90");
+        AppRun.Run("tap ExerciseGoalWindow.AddWeight 20");
+        Assert.Equal("155", AppRun.Find<ExerciseGoalWindow>().CalculatorWeightText.text);
+        AppRun.Run("tap ExerciseGoalWindow.UndoWeight");
+        Assert.Equal("135", AppRun.Find<ExerciseGoalWindow>().CalculatorWeightText.text);
+        AppRun.Run("tap ExerciseGoalWindow.CloseCalcWindow");
+        // Progress by reps instead of weight.
+        AppRun.Run("tap ExerciseGoalWindow.ChangeIncrementType");
+        Assert.Contains("more Reps per Set", Shown());
+        AppRun.Run("tap ExerciseGoalWindow.RecordExercise");
+        On<WorkoutChangeEditor>();
+        ExerciseBlueprint bench = plan.Exercises.Single();
+        Assert.True(AppRun.Until(() => Row("ExerciseBlueprint", bench.StoredServerID).Get<float>("GoalWeight") == 135f));
+        ParseObject row = Row("ExerciseBlueprint", bench.StoredServerID);
+        Assert.Equal("Reps", row.Get<string>("IncrementType"));
+        Assert.Equal(5f, row.Get<float>("IncrementAmount"));
+    }
+
+    [Fact]
+    public void W5_AddARoutine()
+    {
+        Start();
+        AppRun.Run("tap WorkoutSelectEditor.AddRoutine");
+        // Routines are for Pro members.
+        Assert.Contains("only available to Pro members", Answer(1));
+        On<RoutinePicker>();
+        AppRun.Run("tap RoutineButton.TappedRoutine");
+        Assert.Contains("only available to our pro members", Answer(1));
+        Store.Approve("com.example.workout.pro");
+        Assert.True(LocalUser.Instance.HasPro);
+        AppRun.Run("tap RoutineButton.TappedRoutine");
+        Assert.Contains("Would you like to set up this routine?", Answer(2));
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup && Shown().Contains("Alternate Workout A and Workout B")));
+        Answer(1);
+        On<WorkoutSelectEditor>();
+        Assert.True(Shows("Workout B"));
+        WorkoutBlueprint b = ExerciseDatabase.Instance.Workouts.Single(w => w.Name == "Workout B");
+        Assert.Equal(new[] { "Squat", "Overhead Press", "Deadlift" }, b.Exercises.Select(e => e.DisplayName));
+        Assert.Equal(95f, b.Exercises[2].GoalWeight);
+        Assert.True(AppRun.Until(() => b.StoredServerID != "" && Row("WorkoutBlueprint", b.StoredServerID).Get<IList<object>>("ExerciseIDs").Count == 3));
+    }
 }
