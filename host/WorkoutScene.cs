@@ -30,6 +30,20 @@ public static class WorkoutScene
             change.GridParent = Child(change, "GridParent").transform;
             Child(change.GridParent, "Header");
         }
+        // The session's "workout complete" panel shows only once every exercise is done.
+        if (template is WorkoutGrid grid && grid.WorkoutCompletePanel == null)
+        {
+            grid.WorkoutCompletePanel = Child(grid, "WorkoutCompletePanel");
+            grid.WorkoutCompletePanel.SetActive(false);
+        }
+        // A logged exercise's button takes one of four colours in turn.
+        if (template is PerformedExerciseButton performed && performed.colorButtons.Count == 0)
+        {
+            foreach (string colour in new[] { "Blue", "Green", "Orange", "Purple" })
+            {
+                performed.colorButtons.Add(new Sprite { name = colour });
+            }
+        }
         // The routine list holds its routines, each with the plans it sets up.
         if (template is RoutinePicker routines && routines.GetComponentsInChildren<RoutineButton>(true).Length == 0)
         {
@@ -66,6 +80,8 @@ public static class WorkoutScene
         if (template is ExerciseButton row && row.CardioPanel == null)
         {
             row.gameObject.AddComponent<CanvasGroup>();
+            row.DisplayName = Text(row.gameObject, "DisplayName", "");
+            row.GoalText = Text(row.gameObject, "GoalText", "");
             row.CardioPanel = Child(row, "CardioPanel").AddComponent<RectTransform>();
             row.CardioPanel.gameObject.SetActive(false);
             Recorder(Child(row.CardioPanel, "Distance").AddComponent<SetRecorder>()).Distance = true;

@@ -229,7 +229,7 @@ public class WorkoutToolbar : UIManager
         ExerciseDescriptionPopup temp = Push(DescriptionPopupPrefab) as ExerciseDescriptionPopup;
         temp.SetUpDescription(myBase_.DisplayName, myBase_.Description, myBase_.Sprite);
     }
-    public void SendWorkoutNotification(float hoursUntilNextMessage_, string message_, string title_)
+    public void SendWorkoutNotification(float hoursUntilNextMessage_, string title_, string message_)
     {
         // Adds then subtracts UtcNow, so the span is about the given hours: 1.5 gives 90 minutes.
         var tempTimeSpan = DateTime.UtcNow.AddHours(hoursUntilNextMessage_) - DateTime.UtcNow;

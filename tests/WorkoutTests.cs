@@ -79,6 +79,27 @@ public class WorkoutTests
         return ExerciseDatabase.Instance.Workouts.Single(w => w.Name == name);
     }
 
+    /// <summary>Starts a session of a bench press and running plan, on the workout grid.</summary>
+    static ExerciseLog Session()
+    {
+        Start();
+        Plan("Push Day", "Bench Press", "Running");
+        AppRun.Run("tap WorkoutSelectionButton.TapWorkout");
+        Assert.Contains("Do you want to begin exercising with Push Day?", Answer(2));
+        On<WorkoutGrid>();
+        Assert.True(AppRun.Until(() => LocalUser.Instance.CurrentExerciseLog != null && Commands.Find("SetRecorder").Count == 6));
+        return LocalUser.Instance.CurrentExerciseLog;
+    }
+
+    /// <summary>Taps each set cell once: the bench press's three sets, then running's three values.</summary>
+    static void RecordAll()
+    {
+        for (int i = 1; i <= 6; i++)
+        {
+            AppRun.Run("tap SetRecorder#" + i + ".Tap");
+        }
+    }
+
     static ParseObject Row(string className, string objectId)
     {
         return ParseObject.GetQuery(className).GetAsync(objectId).Result;
@@ -211,5 +232,95 @@ public class WorkoutTests
         Assert.Equal(new[] { "Squat", "Overhead Press", "Deadlift" }, b.Exercises.Select(e => e.DisplayName));
         Assert.Equal(95f, b.Exercises[2].GoalWeight);
         Assert.True(AppRun.Until(() => b.StoredServerID != "" && Row("WorkoutBlueprint", b.StoredServerID).Get<IList<object>>("ExerciseIDs").Count == 3));
+    }
+
+    [Fact]
+    public void W6_StartASession()
+    {
+        Start();
+        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
+        Name("Push Day");
+        On<WorkoutChangeEditor>();
+        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
+        On<WorkoutSelectEditor>();
+        // A plan with no exercise cannot start.
+        AppRun.Run("tap WorkoutSelectionButton.TapWorkout");
+        Assert.Contains("at least 1 Exercise before you can start", Answer(1));
+        AppRun.Run("tap WorkoutSelectionButton.EditWorkout");
+        On<WorkoutChangeEditor>();
+        Pick("Bench Press", "Running");
+        AppRun.Run("tap WorkoutChangeEditor.SaveChanges");
+        Answer(1);
+        On<WorkoutSelectEditor>();
+        AppRun.Run("tap WorkoutSelectionButton.TapWorkout");
+        Assert.Contains("Do you want to begin exercising with Push Day?", Answer(2));
+        On<WorkoutGrid>();
+        Assert.True(Shows("Goal: 3 Sets of 5 Reps at 45 lbs"));
+        Assert.True(Shows("Goal: 1 Miles in 10 Minutes at 1 Intensity"));
+        Assert.Equal(6, Shown().Split('\n').Count(t => t == "?"));
+        ExerciseLog log = null;
+        Assert.True(AppRun.Until(() => (log = LocalUser.Instance.CurrentExerciseLog) != null && log.StoredServerID != ""));
+        Assert.True(AppRun.Until(() => Row("ExerciseLog", log.StoredServerID).Get<bool>("ExerciseLogActive")));
+        Assert.Equal(2, Row("ExerciseLog", log.StoredServerID).Get<IList<object>>("InstanceIDs").Count);
+    }
+
+    [Fact]
+    public void W7_RecordSetsAndCardio()
+    {
+        ExerciseLog log = Session();
+        RecordAll();
+        // One rep short on the last set: it counts down from the goal.
+        AppRun.Run("tap SetRecorder#3.Tap");
+        Assert.True(Shows("Running"));
+        Assert.Equal(new[] { "5", "5", "4", "1", "10", "1" }, Commands.Find("SetRecorder").Select(c => ((SetRecorder)c).CountLabel.text));
+        Assert.True(AppRun.Until(() => AppRun.Find<WorkoutGrid>().WorkoutCompletePanel.activeSelf));
+        ExerciseButton bench = AppRun.Find<ExerciseButton>();
+        Assert.Equal(bench.GoalsNotMetCheckmarkColor, bench.CheckMarkImage.color);
+        ExerciseInstance benchSets = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[0]);
+        Assert.True(AppRun.Until(() => Row("ExerciseInstance", benchSets.StoredServerID).Get<IList<object>>("Reps").Count == 3));
+        Assert.Equal(new object[] { "5", "5", "4" }, Row("ExerciseInstance", benchSets.StoredServerID).Get<IList<object>>("Reps"));
+        ExerciseInstance running = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[1]);
+        Assert.True(AppRun.Until(() => Row("ExerciseInstance", running.StoredServerID).Get<float>("Time") == 10f));
+    }
+
+    [Fact]
+    public void W8_SkipAnExercise()
+    {
+        ExerciseLog log = Session();
+        // Skipping the wrong row, then taking it back.
+        AppRun.Run("tap ExerciseButton#1.ToggleSkip");
+        AppRun.Run("tap ExerciseButton#1.ToggleSkip");
+        AppRun.Run("tap ExerciseButton#2.ToggleSkip");
+        ExerciseButton running = (ExerciseButton)Commands.Find("ExerciseButton")[1];
+        Assert.Equal(0.5f, running.GetComponent<CanvasGroup>().alpha);
+        Assert.Equal(1f, AppRun.Find<ExerciseButton>().GetComponent<CanvasGroup>().alpha);
+        ExerciseInstance skipped = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[1]);
+        Assert.True(AppRun.Until(() => Row("ExerciseInstance", skipped.StoredServerID).Get<bool>("Skipped")));
+        Assert.False(Row("ExerciseInstance", log.ExerciseInstanceIDs.Select(ExerciseDatabase.Instance.GetInstance).First().StoredServerID).Get<bool>("Skipped"));
+    }
+
+    [Fact]
+    public void W11_FinishTheWorkout()
+    {
+        ExerciseLog log = Session();
+        // Ending early asks first.
+        AppRun.Run("tap WorkoutGrid.EndWorkout");
+        Assert.Contains("Are you ready to end your current workout?", Answer(1));
+        On<WorkoutGrid>();
+        RecordAll();
+        AppRun.Run("tap WorkoutGrid.EndWorkout");
+        On<ExerciseLogsWindow>();
+        Assert.True(Shows("EST. CALORIES BURNED"));
+        Assert.Contains("5 Reps each", Shown());
+        Assert.False(log.ExerciseLogActive);
+        Assert.True(AppRun.Until(() => !Row("ExerciseLog", log.StoredServerID).Get<bool>("ExerciseLogActive")));
+        Assert.Equal(log.SavedCaloriesBurned, Row("ExerciseLog", log.StoredServerID).Get<int>("SavedCaloriesBurned"));
+        Assert.Contains(log.SavedCaloriesBurned.ToString(), Shown());
+        // Both goals were met, so both move up by their step.
+        List<ExerciseBlueprint> goals = ExerciseDatabase.Instance.Workouts.Single().Exercises;
+        Assert.Equal(50f, goals[0].GoalWeight);
+        Assert.Equal(1.5f, goals[1].GoalDistance);
+        Assert.True(AppRun.Until(() => Row("ExerciseBlueprint", goals[0].StoredServerID).Get<float>("GoalWeight") == 50f));
+        Assert.Contains(Kept.Of("android"), c => c.Contains("SetNotification(") && c.Contains(", Workout Time!, Are you ready to get pumped up?,"));
     }
 }
