@@ -323,4 +323,64 @@ public class WorkoutTests
         Assert.True(AppRun.Until(() => Row("ExerciseBlueprint", goals[0].StoredServerID).Get<float>("GoalWeight") == 50f));
         Assert.Contains(Kept.Of("android"), c => c.Contains("SetNotification(") && c.Contains(", Workout Time!, Are you ready to get pumped up?,"));
     }
+
+    [Fact]
+    public void W9_AddAnExerciseMidWorkout()
+    {
+        ExerciseLog log = Session();
+        // Nothing new to keep in the plan yet.
+        AppRun.Run("tap WorkoutGrid.SaveWorkoutBlueprint");
+        Assert.Contains("If you add new Exercises to this Exercise Log", Answer(1));
+        AppRun.Run("tap WorkoutGrid.AddExercise");
+        On<ExercisePickerWindow>();
+        AppRun.Run("type ExercisePickerWindow.FilterInput squat");
+        AppRun.Run("tap ExercisePickerWindow.ChangeFilter");
+        AppRun.Run("tap ExerciseSelector.TapExercise");
+        AppRun.Run("tap ExercisePickerWindow.SaveAndClose");
+        On<WorkoutGrid>();
+        Assert.True(Shows("Squat"));
+        Assert.Equal(3, log.ExerciseInstanceIDs.Length);
+        Assert.True(AppRun.Until(() => Row("ExerciseLog", log.StoredServerID).Get<IList<object>>("InstanceIDs").Count == 3));
+        AppRun.Run("tap WorkoutGrid.SaveWorkoutBlueprint");
+        Assert.Contains("Would you like to save your new Exercises to this Workout Plan?", Answer(2));
+        WorkoutBlueprint plan = ExerciseDatabase.Instance.Workouts.Single();
+        Assert.Contains("Squat", plan.Exercises.Select(e => e.DisplayName));
+        Assert.True(AppRun.Until(() => Row("WorkoutBlueprint", plan.StoredServerID).Get<IList<object>>("ExerciseIDs").Count == 3));
+    }
+
+    [Fact]
+    public void W10_ReadAnExercisesDescription()
+    {
+        Start();
+        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
+        Name("Push Day");
+        AppRun.Run("tap WorkoutChangeEditor.AddExercise");
+        Answer(1);
+        On<ExercisePickerWindow>();
+        // A short press picks the exercise rather than showing how to do it.
+        AppRun.Run("tap ExerciseSelector.DisplayDescription");
+        AppRun.Run("tap ExerciseSelector.VoidDescription");
+        Assert.True(AppRun.Find<ExerciseSelector>().Selected);
+        Assert.IsType<ExercisePickerWindow>(Commands.CurrentScreen);
+        AppRun.Run("tap ExerciseSelector.DisplayDescription");
+        On<ExerciseDescriptionPopup>();
+        Assert.Contains("Lie on a flat bench, lower the bar to your mid chest", Shown());
+        AppRun.Run("tap ExerciseSelector.VoidDescription");
+        AppRun.Run("tap ExerciseDescriptionPopup.PopFromStack");
+        On<ExercisePickerWindow>();
+        Assert.True(AppRun.Find<ExerciseSelector>().Selected);
+        // And from a session's row.
+        AppRun.Run("tap ExercisePickerWindow.SaveAndClose");
+        On<WorkoutChangeEditor>();
+        AppRun.Run("tap WorkoutChangeEditor.SaveChanges");
+        Answer(1);
+        On<WorkoutSelectEditor>();
+        AppRun.Run("tap WorkoutSelectionButton.TapWorkout");
+        Answer(2);
+        On<WorkoutGrid>();
+        Assert.True(Shows("Bench Press"));
+        AppRun.Run("tap ExerciseButton.ShowDescription");
+        On<ExerciseDescriptionPopup>();
+        Assert.Equal(new[] { "Bench Press", "Lie on a flat bench, lower the bar to your mid chest, then press it straight back up." }, Commands.Texts(Commands.CurrentScreen).Take(2));
+    }
 }
