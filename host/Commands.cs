@@ -173,7 +173,7 @@ public static class Commands
         object result;
         try
         {
-            result = method.Invoke(target, values);
+            result = Device.Touch(() => method.Invoke(target, values));
         }
         catch (TargetInvocationException e)
         {

@@ -53,6 +53,23 @@ namespace StandIn
             s_waiting.RemoveAll(q => q.What == what);
         }
 
+        /// <summary>The user's finger is on the screen: while a tap's handler runs.</summary>
+        public static bool Touching { get; private set; }
+
+        /// <summary>A tap: the handler runs with the finger down, which lifts after it.</summary>
+        public static object Touch(Func<object> handler)
+        {
+            Touching = true;
+            try
+            {
+                return handler();
+            }
+            finally
+            {
+                Touching = false;
+            }
+        }
+
         /// <summary>Drops every open question and given value (a new start).</summary>
         public static void Reset()
         {

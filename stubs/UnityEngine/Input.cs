@@ -1,5 +1,6 @@
-// Stands in for UnityEngine.Input and UnityEngine.KeyCode: nobody touches this screen or presses a
-// key (the host calls the handlers instead), so no button is ever down.
+// Stands in for UnityEngine.Input and UnityEngine.KeyCode: the host calls the handlers instead of
+// touching the screen, so the first button is down only while a tap's handler runs
+// (StandIn.Device.Touching), and no key is ever pressed.
 namespace UnityEngine
 {
     public class Input
@@ -8,7 +9,7 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button)
         {
-            return false;
+            return button == 0 && StandIn.Device.Touching;
         }
 
         public static bool GetMouseButtonDown(int button)
