@@ -2,6 +2,7 @@
 // code reads from a scene.
 using System.Collections.Generic;
 using System.Reflection;
+using BeliefEngine.HealthKit;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -43,6 +44,12 @@ public static class WorkoutScene
             {
                 performed.colorButtons.Add(new Sprite { name = colour });
             }
+        }
+        // The selfie preview keeps the picture's proportions.
+        if (template is WorkoutSelfieWindow selfie && selfie.PreviewImage == null)
+        {
+            selfie.PreviewImage = Child(selfie, "PreviewImage").AddComponent<RawImage>();
+            selfie.PreviewImage.gameObject.AddComponent<AspectRatioFitter>();
         }
         // The routine list holds its routines, each with the plans it sets up.
         if (template is RoutinePicker routines && routines.GetComponentsInChildren<RoutineButton>(true).Length == 0)
@@ -93,6 +100,13 @@ public static class WorkoutScene
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>
     public static void Scene(int buildIndex)
     {
+        // The workout scene holds the Health plug-in and the data types it asks for, on the toolbar.
+        WorkoutToolbar toolbar = Object.FindObjectOfType<WorkoutToolbar>();
+        if (toolbar != null && toolbar.GetComponent<HealthKitDataTypes>() == null)
+        {
+            toolbar.gameObject.AddComponent<HealthKitDataTypes>();
+            toolbar.gameObject.AddComponent<HealthStore>();
+        }
     }
 
     /// <summary>Each null field of type T holds a part of the prefab, not a prefab of its own.</summary>

@@ -162,8 +162,7 @@ public class WorkoutSelfieWindow : UIState
 		IsLoading = true;
 		LoadingMessage = "Saving...";
 		DateTime start = DateTime.Now;
-		// Waits until the log is no longer dirty; after 5 seconds it shows the error, but the loop
-		// keeps going while Dirty stays true.
+		// Waits until the log is no longer dirty; after 5 seconds it shows the error and stops.
 		while(CurrentExerciseLog.Dirty)
 		{
 			if(DateTime.Now.Subtract(start).TotalSeconds > 5.0)
@@ -171,6 +170,7 @@ public class WorkoutSelfieWindow : UIState
 				IsLoading = false;
 				PopFromStack();
 				WorkoutToolbar.Instance.ShowMessage("There was an error saving your Selfie. Please try again later or contact support.", "OK", String.Empty);
+				yield break;
 			}
 			yield return null;
 		}

@@ -84,6 +84,11 @@ public class WorkoutTests
     {
         Start();
         Plan("Push Day", "Bench Press", "Running");
+        return Begin();
+    }
+
+    static ExerciseLog Begin()
+    {
         AppRun.Run("tap WorkoutSelectionButton.TapWorkout");
         Assert.Contains("Do you want to begin exercising with Push Day?", Answer(2));
         On<WorkoutGrid>();
@@ -98,6 +103,21 @@ public class WorkoutTests
         {
             AppRun.Run("tap SetRecorder#" + i + ".Tap");
         }
+    }
+
+    /// <summary>Records every set as its goal and ends the session, on the history screen.</summary>
+    static ExerciseLogsWindow Finish()
+    {
+        RecordAll();
+        AppRun.Run("tap WorkoutGrid.EndWorkout");
+        On<ExerciseLogsWindow>();
+        Assert.True(Shows("EST. CALORIES BURNED"));
+        return AppRun.Find<ExerciseLogsWindow>();
+    }
+
+    static bool Gone(string className, string objectId)
+    {
+        return !ParseObject.GetQuery(className).WhereEqualTo("objectId", objectId).FindAsync().Result.Any();
     }
 
     static ParseObject Row(string className, string objectId)
@@ -382,5 +402,165 @@ public class WorkoutTests
         AppRun.Run("tap ExerciseButton.ShowDescription");
         On<ExerciseDescriptionPopup>();
         Assert.Equal(new[] { "Bench Press", "Lie on a flat bench, lower the bar to your mid chest, then press it straight back up." }, Commands.Texts(Commands.CurrentScreen).Take(2));
+    }
+
+    [Fact]
+    public void W12_ReviewTheHistory()
+    {
+        Start();
+        AppRun.Run("tap WorkoutToolbar.PushDayLogReview");
+        Assert.Contains("When you complete Workouts, you'll see them recorded here!", Answer(1));
+        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
+        On<WorkoutSelectEditor>();
+        Plan("Push Day", "Bench Press", "Running");
+        Begin();
+        Finish();
+        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
+        On<WorkoutSelectEditor>();
+        Begin();
+        ExerciseLogsWindow history = Finish();
+        Assert.Equal("Exercise Log 2", history.CurrentDayText.text);
+        Assert.Contains("3 Sets", Shown());
+        Assert.Contains("Weight: 50 Lbs", Shown());
+        Assert.Contains("1.5 Miles", Shown());
+        // Paging stops at the first log.
+        AppRun.Run("tap ExerciseLogsWindow.PreviousLog");
+        AppRun.Run("tap ExerciseLogsWindow.PreviousLog");
+        Assert.Equal("Exercise Log 1", history.CurrentDayText.text);
+        Assert.True(Shows("Weight: 45 Lbs"));
+        AppRun.Run("tap ExerciseLogsWindow.NextLog");
+        Assert.Equal("Exercise Log 2", history.CurrentDayText.text);
+    }
+
+    [Fact]
+    public void W13_FixALoggedResult()
+    {
+        ExerciseLog log = Session();
+        Finish();
+        AppRun.Run("tap PerformedExerciseButton.EditMyExerciseInstance");
+        On<EditExerciseInstancePopup>();
+        EditExerciseInstancePopup edit = AppRun.Find<EditExerciseInstancePopup>();
+        Assert.Equal("Bench Press", edit.DisplayName.text);
+        for (int i = 0; i < 5; i++)
+        {
+            AppRun.Run("tap EditExerciseInstancePopup.Increase Weight");
+        }
+        // Sets go down to one and no further.
+        for (int i = 0; i < 3; i++)
+        {
+            AppRun.Run("tap EditExerciseInstancePopup.Decrease TotalSets");
+        }
+        Assert.Equal("1", edit.Reps_SetsText.text);
+        AppRun.Run("tap EditExerciseInstancePopup.Increase TotalSets");
+        AppRun.Run("tap EditExerciseInstancePopup.Decrease BaseRep");
+        Assert.Equal(new[] { "4", "4" }, Commands.Find("RepButton").Select(c => ((RepButton)c).RepText.text));
+        Assert.Equal("50.0", edit.Reps_WeightText.text);
+        AppRun.Run("tap EditExerciseInstancePopup.Save");
+        On<ExerciseLogsWindow>();
+        Assert.True(Shows("Weight: 50 Lbs"));
+        Assert.Contains("4 Reps each", Shown());
+        ExerciseInstance bench = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[0]);
+        Assert.True(AppRun.Until(() => Row("ExerciseInstance", bench.StoredServerID).Get<float>("Weight") == 50f));
+        Assert.Equal(new object[] { "4", "4" }, Row("ExerciseInstance", bench.StoredServerID).Get<IList<object>>("Reps"));
+    }
+
+    [Fact]
+    public void W14_DeleteFromALogOrAWholeLog()
+    {
+        ExerciseLog log = Session();
+        Finish();
+        ExerciseInstance running = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[1]);
+        string runningRow = running.StoredServerID;
+        AppRun.Run("tap PerformedExerciseButton#2.Delete");
+        Assert.True(AppRun.Until(() => !Shown().Contains("Running")));
+        Assert.Single(log.ExerciseInstanceIDs);
+        Assert.True(AppRun.Until(() => Gone("ExerciseInstance", runningRow)));
+        Assert.True(AppRun.Until(() => Row("ExerciseLog", log.StoredServerID).Get<IList<object>>("InstanceIDs").Count == 1));
+        string benchRow = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[0]).StoredServerID;
+        string logRow = log.StoredServerID;
+        AppRun.Run("tap ExerciseLogsWindow.DeleteExerciseLog");
+        Assert.Contains("When you complete Workouts", Answer(1));
+        On<ExerciseLogsWindow>();
+        Assert.True(AppRun.Until(() => Gone("ExerciseLog", logRow) && Gone("ExerciseInstance", benchRow)));
+        Assert.Equal(0, ExerciseLogManager.Instance.GetLogCount());
+        // With nothing left, deleting again does nothing.
+        AppRun.Run("tap ExerciseLogsWindow.DeleteExerciseLog");
+        Assert.IsType<ExerciseLogsWindow>(Commands.CurrentScreen);
+        Assert.False(AppRun.Find<ExerciseLogsWindow>().EditLogButton.interactable);
+    }
+
+    [Fact]
+    public void W15_EditALogsDateWeightNoteAndSelfie()
+    {
+        ExerciseLog log = Session();
+        ExerciseLogsWindow history = Finish();
+        AppRun.Run("tap ExerciseLogsWindow.EditDate");
+        AppRun.Run("give 2026-12-10 08:30");
+        Assert.Equal(new System.DateTime(2026, 12, 10), log.StartExerciseDate.Date);
+        Assert.Equal(DisplayDateTime.DateToCalendarFormat(log.StartExerciseDate, true, true), history.CurrentDateText.text);
+        // A cancelled weight changes nothing; a typed one is kept for the log and the user.
+        AppRun.Run("tap ExerciseLogsWindow.EditWeight");
+        On<NumericPopup>();
+        AppRun.Run("tap NumericPopup.Cancel");
+        Assert.Equal(0f, log.CurrentWeight);
+        AppRun.Run("tap ExerciseLogsWindow.EditWeight");
+        On<NumericPopup>();
+        Assert.Contains("Record your weight", Shown());
+        AppRun.Run("tap NumericPopup.AcceptKeyboardInput");
+        AppRun.Run("give 182.5");
+        AppRun.Run("wait 0.1");
+        AppRun.Run("tap NumericPopup.ButtonPressed 1");
+        Assert.Equal(182.5f, log.CurrentWeight);
+        Assert.Equal(182.5f, LocalUser.Instance.CurrentWeightInLbs);
+        AppRun.Run("tap ExerciseLogsWindow.EditNote");
+        On<NotesPopup>();
+        AppRun.Run("type NotesPopup.NotesField Felt strong today");
+        AppRun.Run("tap NotesPopup.Save");
+        On<ExerciseLogsWindow>();
+        Assert.True(AppRun.Until(() => Row("ExerciseLog", log.StoredServerID).Get<string>("Notes") == "Felt strong today"));
+        ParseObject row = Row("ExerciseLog", log.StoredServerID);
+        Assert.Equal(182.5f, row.Get<float>("CurrentWeight"));
+        Assert.Equal(new System.DateTime(2026, 12, 10), row.Get<System.DateTime>("StartExerciseDate").ToLocalTime().Date);
+
+        // The selfie: nothing to save before a picture is taken; then one from the gallery.
+        string picture = System.IO.Path.Combine(AppRun.DataFolder, "me.png");
+        System.IO.File.WriteAllBytes(picture, new Texture2D(1500, 2000).EncodeToPNG());
+        AppRun.Run("tap ExerciseLogsWindow.EditSelfie");
+        On<Popup>();
+        Assert.Contains("Welcome to the selfie window!", Answer(1));
+        Assert.Contains("How would you like to take your selfie?", Answer(1));
+        AppRun.Run("tap WorkoutSelfieWindow.SaveToDevice");
+        Assert.Contains("Please take a picture in order to save your selfie.", Answer(1));
+        AppRun.Run("tap WorkoutSelfieWindow.RetakeImage");
+        Assert.Contains("Load from Gallery", Answer(2));
+        Assert.True(AppRun.Until(() => Kept.Of("ask").Contains("picture file")));
+        AppRun.Run("give " + picture);
+        Assert.True(AppRun.Until(() => log.HasSelfie && !log.Dirty));
+        AppRun.Run("tap WorkoutSelfieWindow.ApproveImage");
+        On<ExerciseLogsWindow>();
+        Assert.Equal(750, log.SelfieImage.width);
+        Assert.True(AppRun.Until(() => Row("ExerciseLog", log.StoredServerID).Get<ParseFile>("Selfie") != null));
+    }
+
+    [Fact]
+    public void W16_UseHealthCalories()
+    {
+        Session();
+        ExerciseLogsWindow history = Finish();
+        string estimate = history.CalorieTotalText.text;
+        // The first read asks for access only.
+        AppRun.Run("tap ExerciseLogsWindow.ReadHealthKitCalorieData");
+        Assert.Empty(Kept.Of("ask").Where(a => a.StartsWith("health samples")));
+        // A day with no Health samples keeps the estimate.
+        AppRun.Run("tap ExerciseLogsWindow.ReadHealthKitCalorieData");
+        Assert.Contains(Kept.Of("ask"), a => a.StartsWith("health samples HKQuantityTypeIdentifierActiveEnergyBurned " + System.DateTime.Today.ToString("yyyy-MM-dd") + " 00:00"));
+        AppRun.Run("give");
+        Assert.Equal("EST. CALORIES BURNED", history.CalorieSummaryText.text);
+        Assert.Equal(estimate, history.CalorieTotalText.text);
+        AppRun.Run("tap ExerciseLogsWindow.ReadHealthKitCalorieData");
+        AppRun.Run("give 250.7 310.5");
+        Assert.Equal("CALORIES BURNED TODAY", history.CalorieSummaryText.text);
+        Assert.Equal("(using iOS Health)", history.CalorieHealthKitText.text);
+        Assert.Equal("560", history.CalorieTotalText.text);
     }
 }
