@@ -1,6 +1,7 @@
 // What the scenes and the screen prefabs hold for the workout part (issue 9): only the values the
 // code reads from a scene.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using BeliefEngine.HealthKit;
 using UnityEngine;
@@ -45,11 +46,15 @@ public static class WorkoutScene
                 performed.colorButtons.Add(new Sprite { name = colour });
             }
         }
-        // The selfie preview keeps the picture's proportions.
-        if (template is WorkoutSelfieWindow selfie && selfie.PreviewImage == null)
+        // The settings rows, each bound to its setting by name.
+        if (template is WorkoutSettings settings && !settings.GetComponentsInChildren<ChangeVariableButton>(true).Any(r => r.VariableName == "currentweight"))
         {
-            selfie.PreviewImage = Child(selfie, "PreviewImage").AddComponent<RawImage>();
-            selfie.PreviewImage.gameObject.AddComponent<AspectRatioFitter>();
+            Row(settings, "fullname", "Your Name", ChangeVariableButton.FieldType.String);
+            Row(settings, "currentweight", "Current Weight", ChangeVariableButton.FieldType.Float);
+            Row(settings, "calendarformat", "Date Format", ChangeVariableButton.FieldType.Options, "mm/dd/yyyy", "dd/mm/yyyy");
+            Row(settings, "barbell", "Barbell", ChangeVariableButton.FieldType.Options, "Standard (45 lbs)", "Small (25 lbs)", "None (0 lbs)");
+            Row(settings, "metric", "Metric", ChangeVariableButton.FieldType.Options, "No", "Yes");
+            Row(settings, "usehealthkit", "Use iOS Health", ChangeVariableButton.FieldType.Options, "No", "Yes");
         }
         // The routine list holds its routines, each with the plans it sets up.
         if (template is RoutinePicker routines && routines.GetComponentsInChildren<RoutineButton>(true).Length == 0)
@@ -119,6 +124,17 @@ public static class WorkoutScene
                 field.SetValue(owner, Child(owner, field.Name).AddComponent<T>());
             }
         }
+    }
+
+    static void Row(Component owner, string variable, string title, ChangeVariableButton.FieldType type, params string[] options)
+    {
+        GameObject child = Child(owner, variable);
+        ChangeVariableButton row = child.AddComponent<ChangeVariableButton>();
+        row.VariableName = variable;
+        row.PopupMessage = title;
+        row.PopupType = type;
+        row.OptionLables = options;
+        row.TitleField = Text(child, "Title", title);
     }
 
     static WorkoutTemplate Plan(string name, params ExerciseTemplate[] exercises)

@@ -53,9 +53,9 @@ public class ChangeVariableButton : MonoBehaviour
 
     void Start()
     {
-        // Uses the workout app's manager when the product name is "Workout", otherwise the splash
-        // manager.
-        if(Application.productName == "Workout")
+        // Uses the workout part's manager when it is loaded (the Workout product, or scene 3 of a
+        // diet app), otherwise the splash manager.
+        if(WorkoutToolbar.Instance != null)
         {
             m_Manager = WorkoutToolbar.Instance;
         }

@@ -115,6 +115,19 @@ public class WorkoutTests
         return AppRun.Find<ExerciseLogsWindow>();
     }
 
+    /// <summary>Taps the settings row bound to that setting.</summary>
+    static void TapRow(string variable)
+    {
+        int n = Commands.Find("ChangeVariableButton").FindIndex(c => ((ChangeVariableButton)c).VariableName == variable) + 1;
+        Assert.True(n > 0, "no row " + variable);
+        AppRun.Run("tap ChangeVariableButton#" + n + ".Tapped");
+    }
+
+    static ParseObject Account()
+    {
+        return ParseUser.Query.GetAsync(ParseUser.CurrentUser.ObjectId).Result;
+    }
+
     static bool Gone(string className, string objectId)
     {
         return !ParseObject.GetQuery(className).WhereEqualTo("objectId", objectId).FindAsync().Result.Any();
@@ -562,5 +575,169 @@ public class WorkoutTests
         Assert.Equal("CALORIES BURNED TODAY", history.CalorieSummaryText.text);
         Assert.Equal("(using iOS Health)", history.CalorieHealthKitText.text);
         Assert.Equal("560", history.CalorieTotalText.text);
+    }
+
+    [Fact]
+    public void W17_ProgressReports()
+    {
+        Start();
+        Plan("Push Day", "Bench Press", "Running");
+        Begin();
+        Finish();
+        // One session is not yet progress.
+        AppRun.Run("tap WorkoutToolbar.PushProgressReport");
+        On<ExerciseStats>();
+        Assert.True(AppRun.Until(() => AppRun.Find<ExerciseStats>().NoDataPanel.activeSelf));
+        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
+        On<WorkoutSelectEditor>();
+        Begin();
+        Finish();
+        Kept.Reset();
+        AppRun.Run("tap WorkoutToolbar.PushProgressReport");
+        On<ExerciseStats>();
+        Assert.True(Shows("BEST WEIGHT"));
+        Assert.False(AppRun.Find<ExerciseStats>().NoDataPanel.activeSelf);
+        List<ExerciseReport> reports = Commands.Find("ExerciseReport").Cast<ExerciseReport>().ToList();
+        Assert.Equal(new[] { "Bench Press", "Running" }, reports.Select(r => r.TitleText.text));
+        Assert.Equal(new[] { "BEST WEIGHT", "50.0", "LATEST WEIGHT", "50.0", "3 Sets x 5 Reps" },
+            new[] { reports[0].StartPointTitle.text, reports[0].StartPointGraph.text, reports[0].EndPointTitle.text, reports[0].EndPointGraph.text, reports[0].EndPointSets.text });
+        Assert.Equal("BEST DISTANCE", reports[1].EndPointTitle.text);
+        Assert.Equal("1.5", reports[1].EndPointGraph.text);
+        Assert.True(AppRun.Until(() => Kept.Of("graph").Any(g => g.Contains("series 1: (1,45) (2,50);"))));
+        Assert.Contains(Kept.Of("graph"), g => g.Contains("series 1: (1,1) (2,1.5);") && g.Contains("y axis \"Distance\""));
+    }
+
+    [Fact]
+    public void W18_DeleteAPlanAllLogsOrAllPlans()
+    {
+        ExerciseLog log = Session();
+        Finish();
+        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
+        On<WorkoutSelectEditor>();
+        WorkoutBlueprint plan = ExerciseDatabase.Instance.Workouts.Single();
+        string planRow = plan.StoredServerID;
+        string benchRow = plan.Exercises[0].StoredServerID;
+        // "No" keeps the plan.
+        AppRun.Run("tap WorkoutSelectionButton.Delete");
+        Assert.Contains("Delete Push Day?", Answer(1));
+        Assert.Single(ExerciseDatabase.Instance.Workouts);
+        AppRun.Run("tap WorkoutSelectionButton.Delete");
+        Answer(2);
+        Assert.Empty(ExerciseDatabase.Instance.Workouts);
+        Assert.True(AppRun.Until(() => !Shown().Contains("Push Day")));
+        Assert.True(AppRun.Until(() => Gone("WorkoutBlueprint", planRow) && Gone("ExerciseBlueprint", benchRow)));
+
+        // All logs.
+        string logRow = log.StoredServerID;
+        AppRun.Run("tap WorkoutToolbar.PushMainMenu");
+        On<WorkoutMainMenu>();
+        AppRun.Run("tap WorkoutMainMenu.TappedDeleteAllLogs");
+        Assert.Contains("Once deleted, these exercise records cannot be recovered.", Answer(2));
+        Assert.Equal(0, ExerciseLogManager.Instance.GetLogCount());
+        Assert.Empty(ExerciseDatabase.Instance.ExerciseInstances);
+        Assert.True(AppRun.Until(() => Gone("ExerciseLog", logRow)));
+        Assert.False(System.IO.Directory.EnumerateFiles(System.IO.Path.Combine(Application.persistentDataPath, "ExerciseLog")).Any());
+
+        // All plans.
+        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
+        On<WorkoutSelectEditor>();
+        plan = Plan("Leg Day", "Squat");
+        planRow = plan.StoredServerID;
+        AppRun.Run("tap WorkoutToolbar.PushMainMenu");
+        On<WorkoutMainMenu>();
+        AppRun.Run("tap WorkoutMainMenu.TappedDeleteAllWorkoutsAndBlueprints");
+        Assert.Contains("Once deleted, these Workouts cannot be recovered.", Answer(2));
+        Assert.Empty(ExerciseDatabase.Instance.Workouts);
+        Assert.True(AppRun.Until(() => Gone("WorkoutBlueprint", planRow)));
+    }
+
+    [Fact]
+    public void W19_Settings()
+    {
+        Start();
+        AppRun.Run("tap WorkoutToolbar.PushMainMenu");
+        AppRun.Run("tap WorkoutMainMenu.TappedSettings");
+        On<WorkoutSettings>();
+        TapRow("fullname");
+        Name("Sam Lee");
+        TapRow("currentweight");
+        On<NumericPopup>();
+        AppRun.Run("tap NumericPopup.AcceptKeyboardInput");
+        AppRun.Run("give 180");
+        AppRun.Run("wait 0.1");
+        AppRun.Run("tap NumericPopup.ButtonPressed 1");
+        TapRow("barbell");
+        Assert.Contains("Small (25 lbs)", Answer(2));
+        TapRow("calendarformat");
+        On<WorkoutSettings>();
+        Assert.Equal("Sam Lee", LocalUser.Instance.FullName);
+        Assert.Equal(180f, LocalUser.Instance.CurrentWeightInLbs);
+        Assert.Equal("Small (25 lbs)", LocalUser.Instance.BarbellType);
+        Assert.Equal("dd/mm/yyyy", LocalUser.Instance.CalendarFormat);
+        // Metric shows the weight in kilograms.
+        TapRow("metric");
+        Assert.True(LocalUser.Instance.UsesMetric);
+        Assert.Contains("81.65 KG", Shown());
+        Assert.Equal("Small (10 KG)", LocalUser.Instance.BarbellType);
+        // iOS Health is for Pro users.
+        TapRow("usehealthkit");
+        Assert.Contains("only available to Pro users", Answer(1));
+        Assert.False(LocalUser.Instance.UseHealthKit);
+        Assert.True(AppRun.Until(() => Account().Get<string>("FullName") == "Sam Lee" && Account().Get<bool>("UsesMetric")));
+        Assert.Equal(180f, Account().Get<float>("CurrentWeightInLbs"));
+    }
+
+    [Fact]
+    public void W20_MenuSupportTutorialAndUpgrade()
+    {
+        Start();
+        AppRun.Run("tap WorkoutToolbar.PushMainMenu");
+        On<WorkoutMainMenu>();
+        Assert.Equal(UIManager.Version, AppRun.Find<WorkoutMainMenu>().VersionText.text);
+        Assert.False(AppRun.Find<WorkoutMainMenu>().SwitchAppsButton.gameObject.activeSelf);
+        AppRun.Run("tap WorkoutMainMenu.TappedCustomerSupport");
+        On<WorkoutCustomerSupport>();
+        // Back closes the description before it leaves the screen.
+        AppRun.Run("tap WorkoutCustomerSupport.TappedLearnWorkouts");
+        WorkoutCustomerSupport support = AppRun.Find<WorkoutCustomerSupport>();
+        Assert.True(support.WorkoutDescription.gameObject.activeSelf);
+        AppRun.Run("tap WorkoutCustomerSupport.TappedBack");
+        Assert.False(support.WorkoutDescription.gameObject.activeSelf);
+        Assert.IsType<WorkoutCustomerSupport>(Commands.CurrentScreen);
+        AppRun.Run("tap WorkoutCustomerSupport.TappedTutorial");
+        On<IntroTutorial>();
+        Assert.Equal(1100, Commands.CurrentScreen.GetComponent<Canvas>().sortingOrder);
+        AppRun.Run("tap IntroTutorial.Close");
+        On<WorkoutCustomerSupport>();
+        AppRun.Run("tap WorkoutCustomerSupport.TappedBack");
+        On<WorkoutMainMenu>();
+
+        AppRun.Run("tap WorkoutToolbar.PushUpgradeScreen");
+        On<WorkoutUpgrade>();
+        WorkoutToolbar toolbar = WorkoutToolbar.Instance;
+        Assert.True(toolbar.NoProToolbarParent.gameObject.activeSelf);
+        AppRun.Run("tap WorkoutUpgrade.MakePurchase");
+        Assert.Equal("Making purchase...", Commands.CurrentScreen.LoadingMessage);
+        Store.Approve("com.example.workout.pro");
+        Assert.Contains("Welcome to Pro Workouts!", Answer(1));
+        On<WorkoutSelectEditor>();
+        Assert.True(toolbar.ProToolbarParent.gameObject.activeSelf);
+        Assert.False(toolbar.NoProToolbarParent.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void W6_StartASessionInsideADietApp()
+    {
+        AppRun.StartToMainScreen("Keto");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is CalculatorWindow || Commands.CurrentScreen is SettingsMenu));
+        // Workout Pro comes with the account; the diet app's menu then opens scene 3 as MainMenu does.
+        LocalUser.Instance.HasWorkoutPro = true;
+        UnityEngine.SceneManagement.SceneManager.LoadScene(3);
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is WorkoutSelectEditor));
+        Plan("Push Day", "Bench Press", "Running");
+        Begin();
+        Assert.True(Shows("Goal: 3 Sets of 5 Reps at 45 lbs"));
+        ExerciseLogsWindow history = Finish();
+        Assert.Equal("Exercise Log 1", history.CurrentDayText.text);
     }
 }
