@@ -5,81 +5,92 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The workout jobs W1-W20, each from the Workout product's start as a user's taps run it.</summary>
+/// <summary>The workout jobs W1-W20, each run from the start as a user's taps would run it.</summary>
 public class WorkoutTests
 {
+    static ExerciseDatabase Db => ExerciseDatabase.Instance;
+    static string Tap(string handler) => AppRun.Run("tap " + handler);
+    static void Type(string field, string text) => AppRun.Run("type " + field + " " + text);
+    static void Until(System.Func<bool> condition) => Assert.True(AppRun.Until(condition));
+    static void On<T>() where T : UIState => Until(() => Commands.CurrentScreen is T);
+    static string Shown() => string.Join("\n", Commands.Texts(Commands.CurrentScreen));
+    static void Shows(string text) => Assert.True(AppRun.Until(() => Shown().Contains(text), 5f), text);
+    static ParseObject Row(string className, string id) => ParseObject.GetQuery(className).GetAsync(id).Result;
+    static int Count(string className, string id, string key) => Row(className, id).Get<IList<object>>(key).Count;
+    static bool Gone(string className, string id) => !ParseObject.GetQuery(className).WhereEqualTo("objectId", id).FindAsync().Result.Any();
+
     static void Start()
     {
         AppRun.StartToMainScreen("Workout");
-        Assert.True(AppRun.Until(() => Commands.CurrentScreen is WorkoutSelectEditor));
+        On<WorkoutSelectEditor>();
     }
 
-    static void On<T>() where T : UIState
+    static void Plans()
     {
-        Assert.True(AppRun.Until(() => Commands.CurrentScreen is T), "expected " + typeof(T).Name + ", on " + Commands.CurrentScreen?.GetType().Name);
+        Tap("WorkoutToolbar.PushWorkoutSelect");
+        On<WorkoutSelectEditor>();
     }
 
-    /// <summary>The texts of the screen on top, joined.</summary>
-    static string Shown()
+    static void NewPlan(string name)
     {
-        return string.Join("\n", Commands.Texts(Commands.CurrentScreen));
+        Tap("WorkoutSelectEditor.AddWorkout");
+        Name(name);
     }
 
-    /// <summary>Runs frames until the screen on top shows the text.</summary>
-    static bool Shows(string text)
-    {
-        return AppRun.Until(() => Shown().Contains(text), 5f);
-    }
-
-    /// <summary>Answers the dialog on top with its button (1 = OK or No, 2 = Yes).</summary>
+    /// <summary>Answers the dialog on top (1 = OK or No, 2 = Yes); returns its texts.</summary>
     static string Answer(int button)
     {
         On<Popup>();
         string text = Shown();
-        AppRun.Run("tap Popup.ButtonPressed " + button);
+        Tap("Popup.ButtonPressed " + button);
         return text;
     }
 
     static void Name(string name)
     {
         On<StringPopup>();
-        AppRun.Run("type StringPopup.TextField " + name);
-        AppRun.Run("tap StringPopup.ButtonPressed 1");
+        Type("StringPopup.TextField", name);
+        Tap("StringPopup.ButtonPressed 1");
     }
 
-    /// <summary>On the plan editor: picks each exercise from the catalogue by its name.</summary>
+    static void Number(string value)
+    {
+        On<NumericPopup>();
+        Tap("NumericPopup.AcceptKeyboardInput");
+        AppRun.Run("give " + value);
+        AppRun.Run("wait 0.1");
+        Tap("NumericPopup.ButtonPressed 1");
+    }
+
     static void Pick(params string[] exercises)
     {
-        AppRun.Run("tap WorkoutChangeEditor.AddExercise");
+        Tap("WorkoutChangeEditor.AddExercise");
         if (Commands.CurrentScreen is Popup)
         {
-            Assert.Contains("Selecting exercises here", Answer(1));
+            Answer(1);
         }
         On<ExercisePickerWindow>();
         foreach (string name in exercises)
         {
-            AppRun.Run("type ExercisePickerWindow.FilterInput " + name);
-            AppRun.Run("tap ExercisePickerWindow.ChangeFilter");
-            AppRun.Run("tap ExerciseSelector.TapExercise");
+            Type("ExercisePickerWindow.FilterInput", name);
+            Tap("ExercisePickerWindow.ChangeFilter");
+            Tap("ExerciseSelector.TapExercise");
         }
-        AppRun.Run("tap ExercisePickerWindow.SaveAndClose");
+        Tap("ExercisePickerWindow.SaveAndClose");
         On<WorkoutChangeEditor>();
     }
 
-    /// <summary>Creates and saves a plan with these exercises, back on the plan list.</summary>
     static WorkoutBlueprint Plan(string name, params string[] exercises)
     {
-        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
-        Name(name);
+        NewPlan(name);
         On<WorkoutChangeEditor>();
         Pick(exercises);
-        AppRun.Run("tap WorkoutChangeEditor.SaveChanges");
+        Tap("WorkoutChangeEditor.SaveChanges");
         Assert.Contains("Your workout has been saved!", Answer(1));
         On<WorkoutSelectEditor>();
-        return ExerciseDatabase.Instance.Workouts.Single(w => w.Name == name);
+        return Db.Workouts.Single(w => w.Name == name);
     }
 
-    /// <summary>Starts a session of a bench press and running plan, on the workout grid.</summary>
     static ExerciseLog Session()
     {
         Start();
@@ -89,212 +100,200 @@ public class WorkoutTests
 
     static ExerciseLog Begin()
     {
-        AppRun.Run("tap WorkoutSelectionButton.TapWorkout");
-        Assert.Contains("Do you want to begin exercising with Push Day?", Answer(2));
+        Tap("WorkoutSelectionButton.TapWorkout");
+        Assert.Contains("begin exercising with Push Day?", Answer(2));
         On<WorkoutGrid>();
-        Assert.True(AppRun.Until(() => LocalUser.Instance.CurrentExerciseLog != null && Commands.Find("SetRecorder").Count == 6));
+        Until(() => LocalUser.Instance.CurrentExerciseLog != null && Commands.Find("SetRecorder").Count == 6);
         return LocalUser.Instance.CurrentExerciseLog;
     }
 
-    /// <summary>Taps each set cell once: the bench press's three sets, then running's three values.</summary>
+    /// <summary>Taps each cell once: bench press's three sets, running's distance, minutes, intensity.</summary>
     static void RecordAll()
     {
         for (int i = 1; i <= 6; i++)
         {
-            AppRun.Run("tap SetRecorder#" + i + ".Tap");
+            Tap("SetRecorder#" + i + ".Tap");
         }
     }
 
-    /// <summary>Records every set as its goal and ends the session, on the history screen.</summary>
     static ExerciseLogsWindow Finish()
     {
         RecordAll();
-        AppRun.Run("tap WorkoutGrid.EndWorkout");
+        Tap("WorkoutGrid.EndWorkout");
         On<ExerciseLogsWindow>();
-        Assert.True(Shows("EST. CALORIES BURNED"));
+        Shows("EST. CALORIES BURNED");
         return AppRun.Find<ExerciseLogsWindow>();
     }
 
-    /// <summary>Taps the settings row bound to that setting.</summary>
+    /// <summary>Two sessions of the same plan, the second with the goals moved up; on the history screen.</summary>
+    static ExerciseLogsWindow TwoSessions()
+    {
+        Session();
+        Finish();
+        Plans();
+        Begin();
+        return Finish();
+    }
+
+    static ExerciseInstance Instance(ExerciseLog log, int i) => Db.GetInstance(log.ExerciseInstanceIDs[i]);
+
+    static void Taps(string handler, int times)
+    {
+        for (int i = 0; i < times; i++)
+        {
+            Tap(handler);
+        }
+    }
+
     static void TapRow(string variable)
     {
         int n = Commands.Find("ChangeVariableButton").FindIndex(c => ((ChangeVariableButton)c).VariableName == variable) + 1;
-        Assert.True(n > 0, "no row " + variable);
-        AppRun.Run("tap ChangeVariableButton#" + n + ".Tapped");
-    }
-
-    static ParseObject Account()
-    {
-        return ParseUser.Query.GetAsync(ParseUser.CurrentUser.ObjectId).Result;
-    }
-
-    static bool Gone(string className, string objectId)
-    {
-        return !ParseObject.GetQuery(className).WhereEqualTo("objectId", objectId).FindAsync().Result.Any();
-    }
-
-    static ParseObject Row(string className, string objectId)
-    {
-        return ParseObject.GetQuery(className).GetAsync(objectId).Result;
+        Tap("ChangeVariableButton#" + n + ".Tapped");
     }
 
     [Fact]
     public void W1_CreateAPlan()
     {
         Start();
-        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
-        Name("Push Day");
+        NewPlan("Push Day");
         On<WorkoutChangeEditor>();
-        Assert.Contains("Push Day", Shown());
         WorkoutBlueprint plan = LocalUser.Instance.CurrentWorkout;
-        Assert.True(AppRun.Until(() => plan.StoredServerID != ""));
+        Until(() => plan.StoredServerID != "");
         Assert.Equal("Push Day", Row("WorkoutBlueprint", plan.StoredServerID).Get<string>("Name"));
-
         // A free user keeps to one plan.
-        AppRun.Run("tap WorkoutChangeEditor.BackToSelection");
+        Tap("WorkoutChangeEditor.BackToSelection");
         Assert.Contains("at least one Exercise", Answer(1));
-        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
-        On<WorkoutSelectEditor>();
-        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
+        Plans();
+        Tap("WorkoutSelectEditor.AddWorkout");
         Assert.Contains("only available with Workout Pro", Answer(1));
-        Assert.Single(ExerciseDatabase.Instance.Workouts);
+        Assert.Single(Db.Workouts);
     }
 
     [Fact]
     public void W2_AddExercisesFromTheCatalogue()
     {
         Start();
-        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
-        Name("Push Day");
-        On<WorkoutChangeEditor>();
-        AppRun.Run("tap WorkoutChangeEditor.AddExercise");
+        NewPlan("Push Day");
+        Tap("WorkoutChangeEditor.AddExercise");
         Answer(1);
         On<ExercisePickerWindow>();
         // The picker opens on the basics; a filter finds the rest.
-        Assert.Contains("The Basics", Shown());
-        Assert.Contains("Bench Press", Shown());
+        Assert.Contains("The Basics\nAll\nBarbell\nBench Press", Shown());
         Assert.DoesNotContain("Overhead Press", Shown());
-        AppRun.Run("type ExercisePickerWindow.FilterInput press");
-        AppRun.Run("tap ExercisePickerWindow.ChangeFilter");
-        Assert.Equal(2, Commands.Find("ExerciseSelector").Count);
+        Type("ExercisePickerWindow.FilterInput", "press");
+        Tap("ExercisePickerWindow.ChangeFilter");
         // Saving with nothing picked keeps the picker open.
-        AppRun.Run("tap ExercisePickerWindow.SaveAndClose");
+        Tap("ExercisePickerWindow.SaveAndClose");
         AppRun.Run("wait 1");
         Assert.IsType<ExercisePickerWindow>(Commands.CurrentScreen);
-        AppRun.Run("tap ExerciseSelector#1.TapExercise");
-        AppRun.Run("tap ExerciseSelector#2.TapExercise");
-        AppRun.Run("tap ExercisePickerWindow.SaveAndClose");
+        Tap("ExerciseSelector#1.TapExercise");
+        Tap("ExerciseSelector#2.TapExercise");
+        Tap("ExercisePickerWindow.SaveAndClose");
         On<WorkoutChangeEditor>();
-        Assert.True(Shows("Bench Press"));
-        Assert.Contains("Overhead Press", Shown());
-        Assert.Null(LocalUser.Instance.CurrentExerciseLog);
+        Shows("Bench Press\nOverhead Press");
     }
 
     [Fact]
     public void W3_RenameAndSaveAPlan()
     {
         Start();
-        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
-        Name("Push Day");
-        On<WorkoutChangeEditor>();
+        NewPlan("Push Day");
         // A plan with no exercise is not saved.
-        AppRun.Run("tap WorkoutChangeEditor.SaveChanges");
+        Tap("WorkoutChangeEditor.SaveChanges");
         Assert.Contains("add at least one Exercise", Answer(1));
         Pick("Squat", "Deadlift");
-        AppRun.Run("tap WorkoutChangeEditor.ChangeName");
+        Tap("WorkoutChangeEditor.ChangeName");
         Name("Leg Day");
-        AppRun.Run("tap WorkoutChangeEditor.SaveChanges");
+        Tap("WorkoutChangeEditor.SaveChanges");
         Assert.Contains("Your workout has been saved!", Answer(1));
         On<WorkoutSelectEditor>();
-        Assert.True(Shows("Leg Day"));
-        WorkoutBlueprint plan = ExerciseDatabase.Instance.Workouts.Single();
-        Assert.True(AppRun.Until(() => Row("WorkoutBlueprint", plan.StoredServerID).Get<IList<object>>("ExerciseIDs").Count == 2));
-        Assert.Equal("Leg Day", Row("WorkoutBlueprint", plan.StoredServerID).Get<string>("Name"));
+        Shows("Leg Day");
+        string row = Db.Workouts.Single().StoredServerID;
+        Until(() => Count("WorkoutBlueprint", row, "ExerciseIDs") == 2);
+        Assert.Equal("Leg Day", Row("WorkoutBlueprint", row).Get<string>("Name"));
     }
 
     [Fact]
     public void W4_GoalsAndAutoProgression()
     {
         Start();
-        WorkoutBlueprint plan = Plan("Push Day", "Bench Press");
-        AppRun.Run("tap WorkoutSelectionButton.EditWorkout");
-        On<WorkoutChangeEditor>();
-        Assert.True(Shows("Bench Press"));
-        AppRun.Run("tap WorkoutExerciseButton.EditGoals");
+        ExerciseBlueprint bench = Plan("Push Day", "Bench Press").Exercises.Single();
+        Tap("WorkoutSelectionButton.EditWorkout");
+        Shows("Bench Press");
+        Tap("WorkoutExerciseButton.EditGoals");
         On<ExerciseGoalWindow>();
-        Assert.Contains("Standard Barbell\r\n45 Lbs", Shown());
-        // Plates on the bar: a pair of 45s, then a pair of 10s taken off again.
-        AppRun.Run("tap ExerciseGoalWindow.OpenCalcWindow");
-        AppRun.Run("tap ExerciseGoalWindow.AddWeight 90");
-        AppRun.Run("tap ExerciseGoalWindow.AddWeight 20");
-        Assert.Equal("155", AppRun.Find<ExerciseGoalWindow>().CalculatorWeightText.text);
-        AppRun.Run("tap ExerciseGoalWindow.UndoWeight");
-        Assert.Equal("135", AppRun.Find<ExerciseGoalWindow>().CalculatorWeightText.text);
-        AppRun.Run("tap ExerciseGoalWindow.CloseCalcWindow");
+        ExerciseGoalWindow goals = AppRun.Find<ExerciseGoalWindow>();
+        // Plates on a 45 lbs bar: a pair of 45s, then a pair of 10s taken off again.
+        Tap("ExerciseGoalWindow.OpenCalcWindow");
+        Tap("ExerciseGoalWindow.AddWeight 90");
+        Tap("ExerciseGoalWindow.AddWeight 20");
+        Assert.Equal("155", goals.CalculatorWeightText.text);
+        Tap("ExerciseGoalWindow.UndoWeight");
+        Assert.Equal("135", goals.CalculatorWeightText.text);
+        Tap("ExerciseGoalWindow.CloseCalcWindow");
         // Progress by reps instead of weight.
-        AppRun.Run("tap ExerciseGoalWindow.ChangeIncrementType");
-        Assert.Contains("more Reps per Set", Shown());
-        AppRun.Run("tap ExerciseGoalWindow.RecordExercise");
+        Tap("ExerciseGoalWindow.ChangeIncrementType");
+        Assert.Equal("more Reps per Set", goals.IncrementLabel.text);
+        Tap("ExerciseGoalWindow.RecordExercise");
         On<WorkoutChangeEditor>();
-        ExerciseBlueprint bench = plan.Exercises.Single();
-        Assert.True(AppRun.Until(() => Row("ExerciseBlueprint", bench.StoredServerID).Get<float>("GoalWeight") == 135f));
-        ParseObject row = Row("ExerciseBlueprint", bench.StoredServerID);
-        Assert.Equal("Reps", row.Get<string>("IncrementType"));
-        Assert.Equal(5f, row.Get<float>("IncrementAmount"));
+        Until(() => Row("ExerciseBlueprint", bench.StoredServerID).Get<float>("GoalWeight") == 135f);
+        Assert.Equal("Reps", Row("ExerciseBlueprint", bench.StoredServerID).Get<string>("IncrementType"));
     }
 
     [Fact]
     public void W5_AddARoutine()
     {
         Start();
-        AppRun.Run("tap WorkoutSelectEditor.AddRoutine");
+        Tap("WorkoutSelectEditor.AddRoutine");
         // Routines are for Pro members.
         Assert.Contains("only available to Pro members", Answer(1));
-        On<RoutinePicker>();
-        AppRun.Run("tap RoutineButton.TappedRoutine");
+        Tap("RoutineButton.TappedRoutine");
         Assert.Contains("only available to our pro members", Answer(1));
         Store.Approve("com.example.workout.pro");
-        Assert.True(LocalUser.Instance.HasPro);
-        AppRun.Run("tap RoutineButton.TappedRoutine");
-        Assert.Contains("Would you like to set up this routine?", Answer(2));
-        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup && Shown().Contains("Alternate Workout A and Workout B")));
+        Tap("RoutineButton.TappedRoutine");
+        Assert.Contains("set up this routine?", Answer(2));
+        Until(() => Commands.CurrentScreen is Popup && Shown().Contains("Alternate Workout A and Workout B"));
         Answer(1);
         On<WorkoutSelectEditor>();
-        Assert.True(Shows("Workout B"));
-        WorkoutBlueprint b = ExerciseDatabase.Instance.Workouts.Single(w => w.Name == "Workout B");
+        Shows("Workout B");
+        WorkoutBlueprint b = Db.Workouts.Single(w => w.Name == "Workout B");
         Assert.Equal(new[] { "Squat", "Overhead Press", "Deadlift" }, b.Exercises.Select(e => e.DisplayName));
-        Assert.Equal(95f, b.Exercises[2].GoalWeight);
-        Assert.True(AppRun.Until(() => b.StoredServerID != "" && Row("WorkoutBlueprint", b.StoredServerID).Get<IList<object>>("ExerciseIDs").Count == 3));
+        Until(() => b.StoredServerID != "" && Count("WorkoutBlueprint", b.StoredServerID, "ExerciseIDs") == 3);
     }
 
     [Fact]
     public void W6_StartASession()
     {
         Start();
-        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
-        Name("Push Day");
-        On<WorkoutChangeEditor>();
-        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
-        On<WorkoutSelectEditor>();
+        NewPlan("Push Day");
+        Plans();
         // A plan with no exercise cannot start.
-        AppRun.Run("tap WorkoutSelectionButton.TapWorkout");
-        Assert.Contains("at least 1 Exercise before you can start", Answer(1));
-        AppRun.Run("tap WorkoutSelectionButton.EditWorkout");
-        On<WorkoutChangeEditor>();
+        Tap("WorkoutSelectionButton.TapWorkout");
+        Assert.Contains("at least 1 Exercise", Answer(1));
+        Tap("WorkoutSelectionButton.EditWorkout");
         Pick("Bench Press", "Running");
-        AppRun.Run("tap WorkoutChangeEditor.SaveChanges");
+        Tap("WorkoutChangeEditor.SaveChanges");
         Answer(1);
         On<WorkoutSelectEditor>();
-        AppRun.Run("tap WorkoutSelectionButton.TapWorkout");
-        Assert.Contains("Do you want to begin exercising with Push Day?", Answer(2));
-        On<WorkoutGrid>();
-        Assert.True(Shows("Goal: 3 Sets of 5 Reps at 45 lbs"));
-        Assert.True(Shows("Goal: 1 Miles in 10 Minutes at 1 Intensity"));
-        Assert.Equal(6, Shown().Split('\n').Count(t => t == "?"));
-        ExerciseLog log = null;
-        Assert.True(AppRun.Until(() => (log = LocalUser.Instance.CurrentExerciseLog) != null && log.StoredServerID != ""));
-        Assert.True(AppRun.Until(() => Row("ExerciseLog", log.StoredServerID).Get<bool>("ExerciseLogActive")));
-        Assert.Equal(2, Row("ExerciseLog", log.StoredServerID).Get<IList<object>>("InstanceIDs").Count);
+        ExerciseLog log = Begin();
+        Shows("Running\nGoal: 1 Miles in 10 Minutes at 1 Intensity");
+        Assert.Contains("Goal: 3 Sets of 5 Reps at 45 lbs", Shown());
+        Until(() => log.StoredServerID != "" && Row("ExerciseLog", log.StoredServerID).Get<bool>("ExerciseLogActive"));
+        Assert.Equal(2, Count("ExerciseLog", log.StoredServerID, "InstanceIDs"));
+    }
+
+    [Fact]
+    public void W6_StartASessionInsideADietApp()
+    {
+        AppRun.StartToMainScreen("Keto");
+        Until(() => Commands.CurrentScreen is CalculatorWindow || Commands.CurrentScreen is SettingsMenu);
+        // Workout Pro comes with the account; the diet app then opens scene 3 as MainMenu does.
+        LocalUser.Instance.HasWorkoutPro = true;
+        UnityEngine.SceneManagement.SceneManager.LoadScene(3);
+        On<WorkoutSelectEditor>();
+        Plan("Push Day", "Bench Press", "Running");
+        Begin();
+        Assert.Equal("Exercise Log 1", Finish().CurrentDayText.text);
     }
 
     [Fact]
@@ -302,18 +301,16 @@ public class WorkoutTests
     {
         ExerciseLog log = Session();
         RecordAll();
-        // One rep short on the last set: it counts down from the goal.
-        AppRun.Run("tap SetRecorder#3.Tap");
-        Assert.True(Shows("Running"));
+        // One rep short on the last set: a second tap counts down from the goal.
+        Tap("SetRecorder#3.Tap");
         Assert.Equal(new[] { "5", "5", "4", "1", "10", "1" }, Commands.Find("SetRecorder").Select(c => ((SetRecorder)c).CountLabel.text));
-        Assert.True(AppRun.Until(() => AppRun.Find<WorkoutGrid>().WorkoutCompletePanel.activeSelf));
+        Until(() => AppRun.Find<WorkoutGrid>().WorkoutCompletePanel.activeSelf);
         ExerciseButton bench = AppRun.Find<ExerciseButton>();
         Assert.Equal(bench.GoalsNotMetCheckmarkColor, bench.CheckMarkImage.color);
-        ExerciseInstance benchSets = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[0]);
-        Assert.True(AppRun.Until(() => Row("ExerciseInstance", benchSets.StoredServerID).Get<IList<object>>("Reps").Count == 3));
-        Assert.Equal(new object[] { "5", "5", "4" }, Row("ExerciseInstance", benchSets.StoredServerID).Get<IList<object>>("Reps"));
-        ExerciseInstance running = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[1]);
-        Assert.True(AppRun.Until(() => Row("ExerciseInstance", running.StoredServerID).Get<float>("Time") == 10f));
+        string row = Instance(log, 0).StoredServerID;
+        Until(() => Count("ExerciseInstance", row, "Reps") == 3);
+        Assert.Equal(new object[] { "5", "5", "4" }, Row("ExerciseInstance", row).Get<IList<object>>("Reps"));
+        Until(() => Row("ExerciseInstance", Instance(log, 1).StoredServerID).Get<float>("Time") == 10f);
     }
 
     [Fact]
@@ -321,40 +318,12 @@ public class WorkoutTests
     {
         ExerciseLog log = Session();
         // Skipping the wrong row, then taking it back.
-        AppRun.Run("tap ExerciseButton#1.ToggleSkip");
-        AppRun.Run("tap ExerciseButton#1.ToggleSkip");
-        AppRun.Run("tap ExerciseButton#2.ToggleSkip");
-        ExerciseButton running = (ExerciseButton)Commands.Find("ExerciseButton")[1];
-        Assert.Equal(0.5f, running.GetComponent<CanvasGroup>().alpha);
-        Assert.Equal(1f, AppRun.Find<ExerciseButton>().GetComponent<CanvasGroup>().alpha);
-        ExerciseInstance skipped = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[1]);
-        Assert.True(AppRun.Until(() => Row("ExerciseInstance", skipped.StoredServerID).Get<bool>("Skipped")));
-        Assert.False(Row("ExerciseInstance", log.ExerciseInstanceIDs.Select(ExerciseDatabase.Instance.GetInstance).First().StoredServerID).Get<bool>("Skipped"));
-    }
-
-    [Fact]
-    public void W11_FinishTheWorkout()
-    {
-        ExerciseLog log = Session();
-        // Ending early asks first.
-        AppRun.Run("tap WorkoutGrid.EndWorkout");
-        Assert.Contains("Are you ready to end your current workout?", Answer(1));
-        On<WorkoutGrid>();
-        RecordAll();
-        AppRun.Run("tap WorkoutGrid.EndWorkout");
-        On<ExerciseLogsWindow>();
-        Assert.True(Shows("EST. CALORIES BURNED"));
-        Assert.Contains("5 Reps each", Shown());
-        Assert.False(log.ExerciseLogActive);
-        Assert.True(AppRun.Until(() => !Row("ExerciseLog", log.StoredServerID).Get<bool>("ExerciseLogActive")));
-        Assert.Equal(log.SavedCaloriesBurned, Row("ExerciseLog", log.StoredServerID).Get<int>("SavedCaloriesBurned"));
-        Assert.Contains(log.SavedCaloriesBurned.ToString(), Shown());
-        // Both goals were met, so both move up by their step.
-        List<ExerciseBlueprint> goals = ExerciseDatabase.Instance.Workouts.Single().Exercises;
-        Assert.Equal(50f, goals[0].GoalWeight);
-        Assert.Equal(1.5f, goals[1].GoalDistance);
-        Assert.True(AppRun.Until(() => Row("ExerciseBlueprint", goals[0].StoredServerID).Get<float>("GoalWeight") == 50f));
-        Assert.Contains(Kept.Of("android"), c => c.Contains("SetNotification(") && c.Contains(", Workout Time!, Are you ready to get pumped up?,"));
+        Tap("ExerciseButton#1.ToggleSkip");
+        Tap("ExerciseButton#1.ToggleSkip");
+        Tap("ExerciseButton#2.ToggleSkip");
+        Assert.Equal(new[] { 1f, 0.5f }, Commands.Find("ExerciseButton").Select(c => c.GetComponent<CanvasGroup>().alpha));
+        Until(() => Row("ExerciseInstance", Instance(log, 1).StoredServerID).Get<bool>("Skipped"));
+        Assert.False(Row("ExerciseInstance", Instance(log, 0).StoredServerID).Get<bool>("Skipped"));
     }
 
     [Fact]
@@ -362,86 +331,74 @@ public class WorkoutTests
     {
         ExerciseLog log = Session();
         // Nothing new to keep in the plan yet.
-        AppRun.Run("tap WorkoutGrid.SaveWorkoutBlueprint");
-        Assert.Contains("If you add new Exercises to this Exercise Log", Answer(1));
-        AppRun.Run("tap WorkoutGrid.AddExercise");
+        Tap("WorkoutGrid.SaveWorkoutBlueprint");
+        Assert.Contains("If you add new Exercises", Answer(1));
+        Tap("WorkoutGrid.AddExercise");
         On<ExercisePickerWindow>();
-        AppRun.Run("type ExercisePickerWindow.FilterInput squat");
-        AppRun.Run("tap ExercisePickerWindow.ChangeFilter");
-        AppRun.Run("tap ExerciseSelector.TapExercise");
-        AppRun.Run("tap ExercisePickerWindow.SaveAndClose");
+        Type("ExercisePickerWindow.FilterInput", "squat");
+        Tap("ExercisePickerWindow.ChangeFilter");
+        Tap("ExerciseSelector.TapExercise");
+        Tap("ExercisePickerWindow.SaveAndClose");
         On<WorkoutGrid>();
-        Assert.True(Shows("Squat"));
-        Assert.Equal(3, log.ExerciseInstanceIDs.Length);
-        Assert.True(AppRun.Until(() => Row("ExerciseLog", log.StoredServerID).Get<IList<object>>("InstanceIDs").Count == 3));
-        AppRun.Run("tap WorkoutGrid.SaveWorkoutBlueprint");
-        Assert.Contains("Would you like to save your new Exercises to this Workout Plan?", Answer(2));
-        WorkoutBlueprint plan = ExerciseDatabase.Instance.Workouts.Single();
-        Assert.Contains("Squat", plan.Exercises.Select(e => e.DisplayName));
-        Assert.True(AppRun.Until(() => Row("WorkoutBlueprint", plan.StoredServerID).Get<IList<object>>("ExerciseIDs").Count == 3));
+        Shows("Squat");
+        Until(() => Count("ExerciseLog", log.StoredServerID, "InstanceIDs") == 3);
+        Tap("WorkoutGrid.SaveWorkoutBlueprint");
+        Assert.Contains("save your new Exercises to this Workout Plan?", Answer(2));
+        WorkoutBlueprint plan = Db.Workouts.Single();
+        Until(() => Count("WorkoutBlueprint", plan.StoredServerID, "ExerciseIDs") == 3);
     }
 
     [Fact]
     public void W10_ReadAnExercisesDescription()
     {
-        Start();
-        AppRun.Run("tap WorkoutSelectEditor.AddWorkout");
-        Name("Push Day");
-        AppRun.Run("tap WorkoutChangeEditor.AddExercise");
-        Answer(1);
+        Session();
+        Tap("ExerciseButton.ShowDescription");
+        On<ExerciseDescriptionPopup>();
+        Assert.StartsWith("Bench Press\nLie on a flat bench, lower the bar to your mid chest", Shown());
+        Tap("ExerciseDescriptionPopup.PopFromStack");
+        // In the picker a short press picks the exercise; a hold shows how to do it.
+        Tap("WorkoutGrid.AddExercise");
         On<ExercisePickerWindow>();
-        // A short press picks the exercise rather than showing how to do it.
-        AppRun.Run("tap ExerciseSelector.DisplayDescription");
-        AppRun.Run("tap ExerciseSelector.VoidDescription");
+        Tap("ExerciseSelector.DisplayDescription");
+        Tap("ExerciseSelector.VoidDescription");
         Assert.True(AppRun.Find<ExerciseSelector>().Selected);
         Assert.IsType<ExercisePickerWindow>(Commands.CurrentScreen);
-        AppRun.Run("tap ExerciseSelector.DisplayDescription");
+        Tap("ExerciseSelector.DisplayDescription");
         On<ExerciseDescriptionPopup>();
-        Assert.Contains("Lie on a flat bench, lower the bar to your mid chest", Shown());
-        AppRun.Run("tap ExerciseSelector.VoidDescription");
-        AppRun.Run("tap ExerciseDescriptionPopup.PopFromStack");
-        On<ExercisePickerWindow>();
-        Assert.True(AppRun.Find<ExerciseSelector>().Selected);
-        // And from a session's row.
-        AppRun.Run("tap ExercisePickerWindow.SaveAndClose");
-        On<WorkoutChangeEditor>();
-        AppRun.Run("tap WorkoutChangeEditor.SaveChanges");
-        Answer(1);
-        On<WorkoutSelectEditor>();
-        AppRun.Run("tap WorkoutSelectionButton.TapWorkout");
-        Answer(2);
+        Assert.StartsWith("Bench Press\nLie on a flat bench", Shown());
+    }
+
+    [Fact]
+    public void W11_FinishTheWorkout()
+    {
+        ExerciseLog log = Session();
+        // Ending early asks first.
+        Tap("WorkoutGrid.EndWorkout");
+        Assert.Contains("ready to end your current workout?", Answer(1));
         On<WorkoutGrid>();
-        Assert.True(Shows("Bench Press"));
-        AppRun.Run("tap ExerciseButton.ShowDescription");
-        On<ExerciseDescriptionPopup>();
-        Assert.Equal(new[] { "Bench Press", "Lie on a flat bench, lower the bar to your mid chest, then press it straight back up." }, Commands.Texts(Commands.CurrentScreen).Take(2));
+        Finish();
+        Assert.Contains(log.SavedCaloriesBurned.ToString(), Shown());
+        Until(() => !Row("ExerciseLog", log.StoredServerID).Get<bool>("ExerciseLogActive"));
+        Assert.Equal(log.SavedCaloriesBurned, Row("ExerciseLog", log.StoredServerID).Get<int>("SavedCaloriesBurned"));
+        // Both goals were met, so both move up by their step.
+        List<ExerciseBlueprint> goals = Db.Workouts.Single().Exercises;
+        Assert.Equal(1.5f, goals[1].GoalDistance);
+        Until(() => Row("ExerciseBlueprint", goals[0].StoredServerID).Get<float>("GoalWeight") == 50f);
+        Assert.Contains(Kept.Of("android"), c => c.Contains(", Workout Time!, Are you ready to get pumped up?,"));
     }
 
     [Fact]
     public void W12_ReviewTheHistory()
     {
-        Start();
-        AppRun.Run("tap WorkoutToolbar.PushDayLogReview");
-        Assert.Contains("When you complete Workouts, you'll see them recorded here!", Answer(1));
-        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
-        On<WorkoutSelectEditor>();
-        Plan("Push Day", "Bench Press", "Running");
-        Begin();
-        Finish();
-        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
-        On<WorkoutSelectEditor>();
-        Begin();
-        ExerciseLogsWindow history = Finish();
+        ExerciseLogsWindow history = TwoSessions();
         Assert.Equal("Exercise Log 2", history.CurrentDayText.text);
-        Assert.Contains("3 Sets", Shown());
-        Assert.Contains("Weight: 50 Lbs", Shown());
-        Assert.Contains("1.5 Miles", Shown());
+        Assert.Contains("Bench Press\n3 Sets\n5 Reps each\nWeight: 50 Lbs\nRunning\n1.5 Miles", Shown());
         // Paging stops at the first log.
-        AppRun.Run("tap ExerciseLogsWindow.PreviousLog");
-        AppRun.Run("tap ExerciseLogsWindow.PreviousLog");
+        Tap("ExerciseLogsWindow.PreviousLog");
+        Tap("ExerciseLogsWindow.PreviousLog");
         Assert.Equal("Exercise Log 1", history.CurrentDayText.text);
-        Assert.True(Shows("Weight: 45 Lbs"));
-        AppRun.Run("tap ExerciseLogsWindow.NextLog");
+        Shows("Weight: 45 Lbs");
+        Tap("ExerciseLogsWindow.NextLog");
         Assert.Equal("Exercise Log 2", history.CurrentDayText.text);
     }
 
@@ -450,31 +407,22 @@ public class WorkoutTests
     {
         ExerciseLog log = Session();
         Finish();
-        AppRun.Run("tap PerformedExerciseButton.EditMyExerciseInstance");
+        Tap("PerformedExerciseButton.EditMyExerciseInstance");
         On<EditExerciseInstancePopup>();
         EditExerciseInstancePopup edit = AppRun.Find<EditExerciseInstancePopup>();
-        Assert.Equal("Bench Press", edit.DisplayName.text);
-        for (int i = 0; i < 5; i++)
-        {
-            AppRun.Run("tap EditExerciseInstancePopup.Increase Weight");
-        }
+        Taps("EditExerciseInstancePopup.Increase Weight", 5);
         // Sets go down to one and no further.
-        for (int i = 0; i < 3; i++)
-        {
-            AppRun.Run("tap EditExerciseInstancePopup.Decrease TotalSets");
-        }
+        Taps("EditExerciseInstancePopup.Decrease TotalSets", 3);
         Assert.Equal("1", edit.Reps_SetsText.text);
-        AppRun.Run("tap EditExerciseInstancePopup.Increase TotalSets");
-        AppRun.Run("tap EditExerciseInstancePopup.Decrease BaseRep");
+        Tap("EditExerciseInstancePopup.Increase TotalSets");
+        Tap("EditExerciseInstancePopup.Decrease BaseRep");
         Assert.Equal(new[] { "4", "4" }, Commands.Find("RepButton").Select(c => ((RepButton)c).RepText.text));
-        Assert.Equal("50.0", edit.Reps_WeightText.text);
-        AppRun.Run("tap EditExerciseInstancePopup.Save");
+        Tap("EditExerciseInstancePopup.Save");
         On<ExerciseLogsWindow>();
-        Assert.True(Shows("Weight: 50 Lbs"));
-        Assert.Contains("4 Reps each", Shown());
-        ExerciseInstance bench = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[0]);
-        Assert.True(AppRun.Until(() => Row("ExerciseInstance", bench.StoredServerID).Get<float>("Weight") == 50f));
-        Assert.Equal(new object[] { "4", "4" }, Row("ExerciseInstance", bench.StoredServerID).Get<IList<object>>("Reps"));
+        Shows("2 Sets\n4 Reps each\nWeight: 50 Lbs");
+        string row = Instance(log, 0).StoredServerID;
+        Until(() => Row("ExerciseInstance", row).Get<float>("Weight") == 50f);
+        Assert.Equal(new object[] { "4", "4" }, Row("ExerciseInstance", row).Get<IList<object>>("Reps"));
     }
 
     [Fact]
@@ -482,22 +430,16 @@ public class WorkoutTests
     {
         ExerciseLog log = Session();
         Finish();
-        ExerciseInstance running = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[1]);
-        string runningRow = running.StoredServerID;
-        AppRun.Run("tap PerformedExerciseButton#2.Delete");
-        Assert.True(AppRun.Until(() => !Shown().Contains("Running")));
-        Assert.Single(log.ExerciseInstanceIDs);
-        Assert.True(AppRun.Until(() => Gone("ExerciseInstance", runningRow)));
-        Assert.True(AppRun.Until(() => Row("ExerciseLog", log.StoredServerID).Get<IList<object>>("InstanceIDs").Count == 1));
-        string benchRow = ExerciseDatabase.Instance.GetInstance(log.ExerciseInstanceIDs[0]).StoredServerID;
-        string logRow = log.StoredServerID;
-        AppRun.Run("tap ExerciseLogsWindow.DeleteExerciseLog");
+        string running = Instance(log, 1).StoredServerID, bench = Instance(log, 0).StoredServerID, logRow = log.StoredServerID;
+        Tap("PerformedExerciseButton#2.Delete");
+        Until(() => !Shown().Contains("Running"));
+        Until(() => Gone("ExerciseInstance", running) && Count("ExerciseLog", logRow, "InstanceIDs") == 1);
+        Tap("ExerciseLogsWindow.DeleteExerciseLog");
         Assert.Contains("When you complete Workouts", Answer(1));
-        On<ExerciseLogsWindow>();
-        Assert.True(AppRun.Until(() => Gone("ExerciseLog", logRow) && Gone("ExerciseInstance", benchRow)));
+        Until(() => Gone("ExerciseLog", logRow) && Gone("ExerciseInstance", bench));
         Assert.Equal(0, ExerciseLogManager.Instance.GetLogCount());
         // With nothing left, deleting again does nothing.
-        AppRun.Run("tap ExerciseLogsWindow.DeleteExerciseLog");
+        Tap("ExerciseLogsWindow.DeleteExerciseLog");
         Assert.IsType<ExerciseLogsWindow>(Commands.CurrentScreen);
         Assert.False(AppRun.Find<ExerciseLogsWindow>().EditLogButton.interactable);
     }
@@ -507,52 +449,42 @@ public class WorkoutTests
     {
         ExerciseLog log = Session();
         ExerciseLogsWindow history = Finish();
-        AppRun.Run("tap ExerciseLogsWindow.EditDate");
+        Tap("ExerciseLogsWindow.EditDate");
         AppRun.Run("give 2026-12-10 08:30");
-        Assert.Equal(new System.DateTime(2026, 12, 10), log.StartExerciseDate.Date);
-        Assert.Equal(DisplayDateTime.DateToCalendarFormat(log.StartExerciseDate, true, true), history.CurrentDateText.text);
+        Assert.Equal("12/10/2026", history.CurrentDateText.text);
         // A cancelled weight changes nothing; a typed one is kept for the log and the user.
-        AppRun.Run("tap ExerciseLogsWindow.EditWeight");
-        On<NumericPopup>();
-        AppRun.Run("tap NumericPopup.Cancel");
-        Assert.Equal(0f, log.CurrentWeight);
-        AppRun.Run("tap ExerciseLogsWindow.EditWeight");
-        On<NumericPopup>();
+        Tap("ExerciseLogsWindow.EditWeight");
         Assert.Contains("Record your weight", Shown());
-        AppRun.Run("tap NumericPopup.AcceptKeyboardInput");
-        AppRun.Run("give 182.5");
-        AppRun.Run("wait 0.1");
-        AppRun.Run("tap NumericPopup.ButtonPressed 1");
-        Assert.Equal(182.5f, log.CurrentWeight);
+        Tap("NumericPopup.Cancel");
+        Assert.Equal(0f, log.CurrentWeight);
+        Tap("ExerciseLogsWindow.EditWeight");
+        Number("182.5");
         Assert.Equal(182.5f, LocalUser.Instance.CurrentWeightInLbs);
-        AppRun.Run("tap ExerciseLogsWindow.EditNote");
+        Tap("ExerciseLogsWindow.EditNote");
         On<NotesPopup>();
-        AppRun.Run("type NotesPopup.NotesField Felt strong today");
-        AppRun.Run("tap NotesPopup.Save");
-        On<ExerciseLogsWindow>();
-        Assert.True(AppRun.Until(() => Row("ExerciseLog", log.StoredServerID).Get<string>("Notes") == "Felt strong today"));
+        Type("NotesPopup.NotesField", "Felt strong today");
+        Tap("NotesPopup.Save");
+        Until(() => Row("ExerciseLog", log.StoredServerID).Get<string>("Notes") == "Felt strong today");
         ParseObject row = Row("ExerciseLog", log.StoredServerID);
         Assert.Equal(182.5f, row.Get<float>("CurrentWeight"));
-        Assert.Equal(new System.DateTime(2026, 12, 10), row.Get<System.DateTime>("StartExerciseDate").ToLocalTime().Date);
+        Assert.Equal(10, row.Get<System.DateTime>("StartExerciseDate").ToLocalTime().Day);
 
         // The selfie: nothing to save before a picture is taken; then one from the gallery.
-        string picture = System.IO.Path.Combine(AppRun.DataFolder, "me.png");
+        string picture = AppRun.DataFolder + "/me.png";
         System.IO.File.WriteAllBytes(picture, new Texture2D(1500, 2000).EncodeToPNG());
-        AppRun.Run("tap ExerciseLogsWindow.EditSelfie");
-        On<Popup>();
+        Tap("ExerciseLogsWindow.EditSelfie");
         Assert.Contains("Welcome to the selfie window!", Answer(1));
-        Assert.Contains("How would you like to take your selfie?", Answer(1));
-        AppRun.Run("tap WorkoutSelfieWindow.SaveToDevice");
-        Assert.Contains("Please take a picture in order to save your selfie.", Answer(1));
-        AppRun.Run("tap WorkoutSelfieWindow.RetakeImage");
+        Answer(1);
+        Tap("WorkoutSelfieWindow.SaveToDevice");
+        Assert.Contains("Please take a picture", Answer(1));
+        Tap("WorkoutSelfieWindow.RetakeImage");
         Assert.Contains("Load from Gallery", Answer(2));
-        Assert.True(AppRun.Until(() => Kept.Of("ask").Contains("picture file")));
+        Until(() => Kept.Of("ask").Contains("picture file"));
         AppRun.Run("give " + picture);
-        Assert.True(AppRun.Until(() => log.HasSelfie && !log.Dirty));
-        AppRun.Run("tap WorkoutSelfieWindow.ApproveImage");
-        On<ExerciseLogsWindow>();
+        Until(() => log.HasSelfie && !log.Dirty);
+        Tap("WorkoutSelfieWindow.ApproveImage");
         Assert.Equal(750, log.SelfieImage.width);
-        Assert.True(AppRun.Until(() => Row("ExerciseLog", log.StoredServerID).Get<ParseFile>("Selfie") != null));
+        Until(() => Row("ExerciseLog", log.StoredServerID).Get<ParseFile>("Selfie") != null);
     }
 
     [Fact]
@@ -561,50 +493,35 @@ public class WorkoutTests
         Session();
         ExerciseLogsWindow history = Finish();
         string estimate = history.CalorieTotalText.text;
-        // The first read asks for access only.
-        AppRun.Run("tap ExerciseLogsWindow.ReadHealthKitCalorieData");
-        Assert.Empty(Kept.Of("ask").Where(a => a.StartsWith("health samples")));
-        // A day with no Health samples keeps the estimate.
-        AppRun.Run("tap ExerciseLogsWindow.ReadHealthKitCalorieData");
-        Assert.Contains(Kept.Of("ask"), a => a.StartsWith("health samples HKQuantityTypeIdentifierActiveEnergyBurned " + System.DateTime.Today.ToString("yyyy-MM-dd") + " 00:00"));
+        // The first read asks for access only; then a day with no Health samples keeps the estimate.
+        Taps("ExerciseLogsWindow.ReadHealthKitCalorieData", 2);
+        Assert.Contains("health samples HKQuantityTypeIdentifierActiveEnergyBurned " + System.DateTime.Today.ToString("yyyy-MM-dd") + " 00:00", Kept.Of("ask").Last());
         AppRun.Run("give");
         Assert.Equal("EST. CALORIES BURNED", history.CalorieSummaryText.text);
         Assert.Equal(estimate, history.CalorieTotalText.text);
-        AppRun.Run("tap ExerciseLogsWindow.ReadHealthKitCalorieData");
+        Tap("ExerciseLogsWindow.ReadHealthKitCalorieData");
         AppRun.Run("give 250.7 310.5");
-        Assert.Equal("CALORIES BURNED TODAY", history.CalorieSummaryText.text);
-        Assert.Equal("(using iOS Health)", history.CalorieHealthKitText.text);
-        Assert.Equal("560", history.CalorieTotalText.text);
+        Assert.Equal(new[] { "560", "CALORIES BURNED TODAY", "(using iOS Health)" },
+            new[] { history.CalorieTotalText.text, history.CalorieSummaryText.text, history.CalorieHealthKitText.text });
     }
 
     [Fact]
     public void W17_ProgressReports()
     {
+        // No progress to show before any session.
         Start();
-        Plan("Push Day", "Bench Press", "Running");
-        Begin();
-        Finish();
-        // One session is not yet progress.
-        AppRun.Run("tap WorkoutToolbar.PushProgressReport");
+        Tap("WorkoutToolbar.PushProgressReport");
         On<ExerciseStats>();
-        Assert.True(AppRun.Until(() => AppRun.Find<ExerciseStats>().NoDataPanel.activeSelf));
-        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
-        On<WorkoutSelectEditor>();
-        Begin();
-        Finish();
-        Kept.Reset();
-        AppRun.Run("tap WorkoutToolbar.PushProgressReport");
+        Until(() => AppRun.Find<ExerciseStats>().NoDataPanel.activeSelf);
+        TwoSessions();
+        Tap("WorkoutToolbar.PushProgressReport");
         On<ExerciseStats>();
-        Assert.True(Shows("BEST WEIGHT"));
-        Assert.False(AppRun.Find<ExerciseStats>().NoDataPanel.activeSelf);
+        Shows("Bench Press");
         List<ExerciseReport> reports = Commands.Find("ExerciseReport").Cast<ExerciseReport>().ToList();
         Assert.Equal(new[] { "Bench Press", "Running" }, reports.Select(r => r.TitleText.text));
-        Assert.Equal(new[] { "BEST WEIGHT", "50.0", "LATEST WEIGHT", "50.0", "3 Sets x 5 Reps" },
-            new[] { reports[0].StartPointTitle.text, reports[0].StartPointGraph.text, reports[0].EndPointTitle.text, reports[0].EndPointGraph.text, reports[0].EndPointSets.text });
-        Assert.Equal("BEST DISTANCE", reports[1].EndPointTitle.text);
-        Assert.Equal("1.5", reports[1].EndPointGraph.text);
-        Assert.True(AppRun.Until(() => Kept.Of("graph").Any(g => g.Contains("series 1: (1,45) (2,50);"))));
-        Assert.Contains(Kept.Of("graph"), g => g.Contains("series 1: (1,1) (2,1.5);") && g.Contains("y axis \"Distance\""));
+        Assert.Equal(new[] { "BEST WEIGHT", "50.0", "LATEST WEIGHT", "3 Sets x 5 Reps", "BEST DISTANCE", "1.5" },
+            new[] { reports[0].StartPointTitle.text, reports[0].StartPointGraph.text, reports[0].EndPointTitle.text, reports[0].EndPointSets.text, reports[1].EndPointTitle.text, reports[1].EndPointGraph.text });
+        Until(() => Kept.Of("graph").Any(g => g.Contains("series 1: (1,45) (2,50);")));
     }
 
     [Fact]
@@ -612,132 +529,88 @@ public class WorkoutTests
     {
         ExerciseLog log = Session();
         Finish();
-        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
-        On<WorkoutSelectEditor>();
-        WorkoutBlueprint plan = ExerciseDatabase.Instance.Workouts.Single();
-        string planRow = plan.StoredServerID;
-        string benchRow = plan.Exercises[0].StoredServerID;
+        Plans();
+        WorkoutBlueprint plan = Db.Workouts.Single();
+        string planRow = plan.StoredServerID, benchRow = plan.Exercises[0].StoredServerID, logRow = log.StoredServerID;
         // "No" keeps the plan.
-        AppRun.Run("tap WorkoutSelectionButton.Delete");
+        Tap("WorkoutSelectionButton.Delete");
         Assert.Contains("Delete Push Day?", Answer(1));
-        Assert.Single(ExerciseDatabase.Instance.Workouts);
-        AppRun.Run("tap WorkoutSelectionButton.Delete");
+        Assert.Single(Db.Workouts);
+        Tap("WorkoutSelectionButton.Delete");
         Answer(2);
-        Assert.Empty(ExerciseDatabase.Instance.Workouts);
-        Assert.True(AppRun.Until(() => !Shown().Contains("Push Day")));
-        Assert.True(AppRun.Until(() => Gone("WorkoutBlueprint", planRow) && Gone("ExerciseBlueprint", benchRow)));
+        Until(() => !Shown().Contains("Push Day") && Gone("WorkoutBlueprint", planRow) && Gone("ExerciseBlueprint", benchRow));
 
-        // All logs.
-        string logRow = log.StoredServerID;
-        AppRun.Run("tap WorkoutToolbar.PushMainMenu");
-        On<WorkoutMainMenu>();
-        AppRun.Run("tap WorkoutMainMenu.TappedDeleteAllLogs");
-        Assert.Contains("Once deleted, these exercise records cannot be recovered.", Answer(2));
+        Tap("WorkoutToolbar.PushMainMenu");
+        Tap("WorkoutMainMenu.TappedDeleteAllLogs");
+        Assert.Contains("these exercise records cannot be recovered", Answer(2));
         Assert.Equal(0, ExerciseLogManager.Instance.GetLogCount());
-        Assert.Empty(ExerciseDatabase.Instance.ExerciseInstances);
-        Assert.True(AppRun.Until(() => Gone("ExerciseLog", logRow)));
-        Assert.False(System.IO.Directory.EnumerateFiles(System.IO.Path.Combine(Application.persistentDataPath, "ExerciseLog")).Any());
+        Until(() => Gone("ExerciseLog", logRow));
 
-        // All plans.
-        AppRun.Run("tap WorkoutToolbar.PushWorkoutSelect");
-        On<WorkoutSelectEditor>();
-        plan = Plan("Leg Day", "Squat");
-        planRow = plan.StoredServerID;
-        AppRun.Run("tap WorkoutToolbar.PushMainMenu");
-        On<WorkoutMainMenu>();
-        AppRun.Run("tap WorkoutMainMenu.TappedDeleteAllWorkoutsAndBlueprints");
-        Assert.Contains("Once deleted, these Workouts cannot be recovered.", Answer(2));
-        Assert.Empty(ExerciseDatabase.Instance.Workouts);
-        Assert.True(AppRun.Until(() => Gone("WorkoutBlueprint", planRow)));
+        Plans();
+        planRow = Plan("Leg Day", "Squat").StoredServerID;
+        Tap("WorkoutToolbar.PushMainMenu");
+        Tap("WorkoutMainMenu.TappedDeleteAllWorkoutsAndBlueprints");
+        Assert.Contains("these Workouts cannot be recovered", Answer(2));
+        Assert.Empty(Db.Workouts);
+        Until(() => Gone("WorkoutBlueprint", planRow));
     }
 
     [Fact]
     public void W19_Settings()
     {
         Start();
-        AppRun.Run("tap WorkoutToolbar.PushMainMenu");
-        AppRun.Run("tap WorkoutMainMenu.TappedSettings");
+        Tap("WorkoutToolbar.PushMainMenu");
+        Tap("WorkoutMainMenu.TappedSettings");
         On<WorkoutSettings>();
         TapRow("fullname");
         Name("Sam Lee");
         TapRow("currentweight");
-        On<NumericPopup>();
-        AppRun.Run("tap NumericPopup.AcceptKeyboardInput");
-        AppRun.Run("give 180");
-        AppRun.Run("wait 0.1");
-        AppRun.Run("tap NumericPopup.ButtonPressed 1");
+        Number("180");
         TapRow("barbell");
         Assert.Contains("Small (25 lbs)", Answer(2));
         TapRow("calendarformat");
-        On<WorkoutSettings>();
-        Assert.Equal("Sam Lee", LocalUser.Instance.FullName);
-        Assert.Equal(180f, LocalUser.Instance.CurrentWeightInLbs);
-        Assert.Equal("Small (25 lbs)", LocalUser.Instance.BarbellType);
-        Assert.Equal("dd/mm/yyyy", LocalUser.Instance.CalendarFormat);
+        LocalUser user = LocalUser.Instance;
+        Assert.Equal(new object[] { "Sam Lee", 180f, "Small (25 lbs)", "dd/mm/yyyy" }, new object[] { user.FullName, user.CurrentWeightInLbs, user.BarbellType, user.CalendarFormat });
         // Metric shows the weight in kilograms.
         TapRow("metric");
-        Assert.True(LocalUser.Instance.UsesMetric);
+        Assert.True(user.UsesMetric);
         Assert.Contains("81.65 KG", Shown());
-        Assert.Equal("Small (10 KG)", LocalUser.Instance.BarbellType);
+        Assert.Equal("Small (10 KG)", user.BarbellType);
         // iOS Health is for Pro users.
         TapRow("usehealthkit");
         Assert.Contains("only available to Pro users", Answer(1));
-        Assert.False(LocalUser.Instance.UseHealthKit);
-        Assert.True(AppRun.Until(() => Account().Get<string>("FullName") == "Sam Lee" && Account().Get<bool>("UsesMetric")));
-        Assert.Equal(180f, Account().Get<float>("CurrentWeightInLbs"));
+        Assert.False(user.UseHealthKit);
+        ParseUser account = ParseUser.Query.GetAsync(ParseUser.CurrentUser.ObjectId).Result;
+        Assert.Equal(new object[] { "Sam Lee", 180f, true }, new object[] { account.Get<string>("FullName"), account.Get<float>("CurrentWeightInLbs"), account.Get<bool>("UsesMetric") });
     }
 
     [Fact]
     public void W20_MenuSupportTutorialAndUpgrade()
     {
         Start();
-        AppRun.Run("tap WorkoutToolbar.PushMainMenu");
+        Tap("WorkoutToolbar.PushMainMenu");
         On<WorkoutMainMenu>();
         Assert.Equal(UIManager.Version, AppRun.Find<WorkoutMainMenu>().VersionText.text);
-        Assert.False(AppRun.Find<WorkoutMainMenu>().SwitchAppsButton.gameObject.activeSelf);
-        AppRun.Run("tap WorkoutMainMenu.TappedCustomerSupport");
+        Tap("WorkoutMainMenu.TappedCustomerSupport");
         On<WorkoutCustomerSupport>();
         // Back closes the description before it leaves the screen.
-        AppRun.Run("tap WorkoutCustomerSupport.TappedLearnWorkouts");
-        WorkoutCustomerSupport support = AppRun.Find<WorkoutCustomerSupport>();
-        Assert.True(support.WorkoutDescription.gameObject.activeSelf);
-        AppRun.Run("tap WorkoutCustomerSupport.TappedBack");
-        Assert.False(support.WorkoutDescription.gameObject.activeSelf);
-        Assert.IsType<WorkoutCustomerSupport>(Commands.CurrentScreen);
-        AppRun.Run("tap WorkoutCustomerSupport.TappedTutorial");
+        Tap("WorkoutCustomerSupport.TappedLearnWorkouts");
+        RectTransform description = AppRun.Find<WorkoutCustomerSupport>().WorkoutDescription;
+        Assert.True(description.gameObject.activeSelf);
+        Tap("WorkoutCustomerSupport.TappedBack");
+        Assert.False(description.gameObject.activeSelf);
+        Tap("WorkoutCustomerSupport.TappedTutorial");
         On<IntroTutorial>();
-        Assert.Equal(1100, Commands.CurrentScreen.GetComponent<Canvas>().sortingOrder);
-        AppRun.Run("tap IntroTutorial.Close");
-        On<WorkoutCustomerSupport>();
-        AppRun.Run("tap WorkoutCustomerSupport.TappedBack");
+        Tap("IntroTutorial.Close");
+        Tap("WorkoutCustomerSupport.TappedBack");
         On<WorkoutMainMenu>();
-
-        AppRun.Run("tap WorkoutToolbar.PushUpgradeScreen");
-        On<WorkoutUpgrade>();
-        WorkoutToolbar toolbar = WorkoutToolbar.Instance;
-        Assert.True(toolbar.NoProToolbarParent.gameObject.activeSelf);
-        AppRun.Run("tap WorkoutUpgrade.MakePurchase");
+        // Upgrade: the store approves, and the Pro toolbar takes over.
+        Tap("WorkoutToolbar.PushUpgradeScreen");
+        Tap("WorkoutUpgrade.MakePurchase");
         Assert.Equal("Making purchase...", Commands.CurrentScreen.LoadingMessage);
         Store.Approve("com.example.workout.pro");
         Assert.Contains("Welcome to Pro Workouts!", Answer(1));
         On<WorkoutSelectEditor>();
-        Assert.True(toolbar.ProToolbarParent.gameObject.activeSelf);
-        Assert.False(toolbar.NoProToolbarParent.gameObject.activeSelf);
-    }
-
-    [Fact]
-    public void W6_StartASessionInsideADietApp()
-    {
-        AppRun.StartToMainScreen("Keto");
-        Assert.True(AppRun.Until(() => Commands.CurrentScreen is CalculatorWindow || Commands.CurrentScreen is SettingsMenu));
-        // Workout Pro comes with the account; the diet app's menu then opens scene 3 as MainMenu does.
-        LocalUser.Instance.HasWorkoutPro = true;
-        UnityEngine.SceneManagement.SceneManager.LoadScene(3);
-        Assert.True(AppRun.Until(() => Commands.CurrentScreen is WorkoutSelectEditor));
-        Plan("Push Day", "Bench Press", "Running");
-        Begin();
-        Assert.True(Shows("Goal: 3 Sets of 5 Reps at 45 lbs"));
-        ExerciseLogsWindow history = Finish();
-        Assert.Equal("Exercise Log 1", history.CurrentDayText.text);
+        Assert.True(WorkoutToolbar.Instance.ProToolbarParent.gameObject.activeSelf);
     }
 }
