@@ -346,6 +346,12 @@ public class WorkoutTests
         Assert.Contains("save your new Exercises to this Workout Plan?", Answer(2));
         WorkoutBlueprint plan = Db.Workouts.Single();
         Until(() => Count("WorkoutBlueprint", plan.StoredServerID, "ExerciseIDs") == 3);
+        // Editing the plan meanwhile adds to the plan, not to the session.
+        Plans();
+        Tap("WorkoutSelectionButton.EditWorkout");
+        Pick("Deadlift");
+        Shows("Deadlift");
+        Assert.Equal(3, log.ExerciseInstanceIDs.Length);
     }
 
     [Fact]
