@@ -59,7 +59,7 @@ public static class WorkoutScene
         // The routine list holds its routines, each with the plans it sets up.
         if (template is RoutinePicker routines && routines.GetComponentsInChildren<RoutineButton>(true).Length == 0)
         {
-            RoutineButton routine = Child(routines, "StrongLifts").AddComponent<RoutineButton>();
+            RoutineButton routine = Child(routines, "Strength").AddComponent<RoutineButton>();
             routine.RoutineName = "Strength 5x5";
             routine.RoutineInstructions = "Alternate Workout A and Workout B, three days a week.";
             routine.MyWorkoutTemplates = new List<WorkoutTemplate>
