@@ -1,16 +1,52 @@
 // What the scenes and the screen prefabs hold for finding, scanning and making foods and meals (issue 6): only the values the
 // code reads from a scene.
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class FoodScene
 {
     /// <summary>A prefab was made for a serialized field: set what that prefab holds.</summary>
     public static void Prefab(Component template)
     {
+        if (template is CalculatorWindow calculator)
+        {
+            // The search panel's clear (X) and search (magnifying glass) buttons.
+            calculator.SearchField = Child<InputField>(calculator, "SearchField");
+            Child<Button>(calculator.SearchField, "Clear");
+            Child<Button>(calculator.SearchField, "PerformSearch");
+        }
+        if (template is VerifyNutritionWindow verify)
+        {
+            // A card is a tappable nutrition label; the grid starts with the "new food" card, which
+            // LoadResults moves behind the cards it adds.
+            Component card = StandIn.Engine.Template(typeof(NutritionCardButton));
+            card.gameObject.AddComponent<NutritionLabel>();
+            verify.NutritionPrefab = card.gameObject;
+            verify.Grid = Child<RectTransform>(verify, "Grid");
+            Child<NutritionCardButton>(verify.Grid, "NewFood");
+        }
+        if (template is NutritionEditorWindow editor)
+        {
+            editor.Label = Child<NutritionLabel>(editor, "Label");
+        }
+        if (template is Popup popup && popup.OptionButton1 == null)
+        {
+            // Each option's label sits on its own button, which Setup shows or hides.
+            popup.OptionButton1 = Child<Text>(Child<Button>(popup, "Option1"), "Text");
+            popup.OptionButton2 = Child<Text>(Child<Button>(popup, "Option2"), "Text");
+            popup.OptionButton3 = Child<Text>(Child<Button>(popup, "Option3"), "Text");
+        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>
     public static void Scene(int buildIndex)
     {
+    }
+
+    static T Child<T>(Component owner, string name) where T : Component
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(owner.transform);
+        return child.AddComponent<T>();
     }
 }
