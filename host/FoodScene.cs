@@ -41,6 +41,17 @@ public static class FoodScene
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>
     public static void Scene(int buildIndex)
     {
+        Toolbar toolbar = Object.FindObjectOfType<Toolbar>();
+        if (buildIndex != 1 || toolbar == null)
+        {
+            return;
+        }
+        // The barcode screen is the ScannerWindow; it finds the device camera on the main camera,
+        // with the decoder on a child.
+        toolbar.BarcodeScannerPrefab = (UIState)StandIn.Engine.Template(typeof(ScannerWindow));
+        Camera camera = Camera.main ?? new GameObject("Main Camera").AddComponent<Camera>();
+        camera.gameObject.AddComponent<DeviceCameraController>();
+        Child<QRCodeDecodeController>(camera, "Decoder");
     }
 
     static T Child<T>(Component owner, string name) where T : Component

@@ -94,7 +94,7 @@ public class ScannerWindow : UIState
 		}
 		else
 		{
-			Server.Instance.FindObjectByField("BrandedFood", "ID", upc, delegate(List<string> serverIDs)
+			Server.Instance.FindObjectByField("BrandedFood", "UniqueID", upc, delegate(List<string> serverIDs)
 			{
 				if (serverIDs.Count == 0)
 				{

@@ -75,6 +75,7 @@ public class VerifyNutritionWindow : UIState
 
         foreach(BrandedFood food in results)
         {
+            m_upc = food.ID;
             if(FingerprintList.Count > 0 && FingerprintList.Contains(food.Fingerprint))
             {
                 continue;
