@@ -29,6 +29,16 @@ public static class FoodScene
         {
             editor.Label = Child<NutritionLabel>(editor, "Label");
         }
+        if (template is CustomFoodWindow foods)
+        {
+            // The list: the top buttons, then the open "My Foods", "Meals" and "Scanned" headers.
+            foods.FoodGrid = Child<RectTransform>(foods, "FoodGrid");
+            Child<RectTransform>(foods.FoodGrid, "TopButtons");
+            foreach (string header in new[] { "FoodLabel", "MealLabel", "ScanLabel" })
+            {
+                Child<Expandable>(foods.FoodGrid, header).StartExpanded = true;
+            }
+        }
         if (template is Popup popup && popup.OptionButton1 == null)
         {
             // Each option's label sits on its own button, which Setup shows or hides.

@@ -42,11 +42,15 @@ public class FoodTests
         Assert.IsType<CalculatorWindow>(Commands.CurrentScreen);
     }
 
+    static ScannerWindow s_scanner;
+
     /// <summary>Opens the barcode screen from the calculator and holds the code up to the camera.</summary>
     static void Scan(string code)
     {
+        // The last barcode screen is gone (it stops the shared decoder when destroyed).
+        Assert.True(AppRun.Until(() => s_scanner == null));
         AppRun.Run("tap CalculatorWindow.ScanBarcode");
-        Assert.IsType<ScannerWindow>(Commands.CurrentScreen);
+        s_scanner = Assert.IsType<ScannerWindow>(Commands.CurrentScreen);
         AppRun.Run("give " + code);
         Assert.True(AppRun.Until(() => !(Commands.CurrentScreen is ScannerWindow)));
     }
@@ -96,5 +100,105 @@ public class FoodTests
         Scan("099887766554");
         AppRun.Run("tap NutritionCardButton#2.Tapped");
         Assert.Equal("0099887766554", ((CustomFood)AppRun.Find<NutritionEditorWindow>().EditedFood).UPC);
+    }
+
+    /// <summary>Types into the name popup that is up and closes it.</summary>
+    static void Name(string name)
+    {
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is StringPopup));
+        AppRun.Run("wait 0.2");
+        AppRun.Run("type StringPopup.TextField " + name);
+        AppRun.Run("tap StringPopup.ButtonPressed 1");
+    }
+
+    /// <summary>Opens a number of the open editor's label, sets it and closes the popup.</summary>
+    static void Enter(string field, float value)
+    {
+        AppRun.Run("tap NutritionEditorWindow.SetValue " + field);
+        AppRun.Find<NumericPopup>().Value = value;
+        AppRun.Run("tap NumericPopup.ButtonPressed 1");
+    }
+
+    /// <summary>From the calculator: My Foods, add a food, name it, fill it in and save it.</summary>
+    static CustomFood NewFood(string name, int calories, float carbs)
+    {
+        AppRun.Run("tap CalculatorWindow.PushCustomFoods");
+        AppRun.Run("tap CustomFoodWindow.AddFood");
+        Name(name);
+        Enter("Calories", calories);
+        Enter("Carbs", carbs);
+        AppRun.Run("tap NutritionEditorWindow.Save");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup));
+        Assert.Contains(name + " has been added to the My Foods category.", Screen());
+        AppRun.Run("tap Popup.ButtonPressed 1");
+        return FoodDatabase.Instance.CustomFoods.Single(f => f.DisplayName == name);
+    }
+
+    static Parse.ParseObject Row(BaseFood food)
+    {
+        return Parse.ParseObject.GetQuery(food.ServerClassName).GetAsync(food.StoredServerID).Result;
+    }
+
+    [Fact]
+    public void C12_CreateACustomFood()
+    {
+        StartPro();
+        AppRun.Run("tap CalculatorWindow.PushCustomFoods");
+        AppRun.Run("tap CustomFoodWindow.AddFood");
+        // No name: the editor says so, and the name can be given later.
+        Name("");
+        NutritionEditorWindow editor = AppRun.Find<NutritionEditorWindow>();
+        Assert.Equal("Missing Name", editor.FoodName.text);
+        AppRun.Run("tap NutritionEditorWindow.SetValue DisplayName");
+        Name("Seed Crackers");
+        Enter("Calories", 150);
+        Enter("Carbs", 12);
+        Enter("Fiber", 20);
+        Assert.Equal(new[] { "Seed Crackers", "1", "My Foods", "150", "8%" }, Screen().Take(5));
+
+        // More fiber than carbs is refused.
+        AppRun.Run("tap NutritionEditorWindow.Save");
+        Assert.Contains("Fiber needs to be equal to or less than the number of carbs. Net carbs will automatically be calculated, please enter the total carbs.", Screen());
+        AppRun.Run("tap Popup.ButtonPressed 1");
+        Enter("Fiber", 8);
+        AppRun.Run("tap NutritionEditorWindow.Save");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup));
+        Assert.Contains("Seed Crackers has been added to the My Foods category.", Screen());
+        AppRun.Run("tap Popup.ButtonPressed 1");
+        Assert.Equal(new[] { "-", "Seed Crackers", "150", "4 g" }, Screen().Take(4));
+
+        CustomFood food = FoodDatabase.Instance.CustomFoods.Single();
+        Parse.ParseObject row = Row(food);
+        Assert.Equal("Seed Crackers", row.Get<string>("DisplayName"));
+        Assert.Equal(8.0, System.Convert.ToDouble(row["Fiber"]));
+    }
+
+    [Fact]
+    public void C13_EditACustomFood()
+    {
+        StartPro();
+        CustomFood food = NewFood("Seed Crackers", 150, 12);
+        AppRun.Run("tap CustomFoodEntry.Clicked");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is NutritionEditorWindow));
+        // An empty name keeps the old one.
+        AppRun.Run("tap NutritionEditorWindow.SetValue DisplayName");
+        Name("");
+        Enter("Calories", 170);
+        AppRun.Run("tap NutritionEditorWindow.Save");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is CustomFoodWindow));
+        Assert.Equal(new[] { "-", "Seed Crackers", "170" }, Screen().Take(3));
+        Assert.Equal(170L, System.Convert.ToInt64(Row(food)["Calories"]));
+        Assert.Equal("Seed Crackers", Row(food).Get<string>("DisplayName"));
+    }
+
+    [Fact]
+    public void C14_DeleteACustomFood()
+    {
+        StartPro();
+        CustomFood food = NewFood("Seed Crackers", 150, 12);
+        AppRun.Run("tap CustomFoodEntry.DeleteFood");
+        Assert.Empty(FoodDatabase.Instance.CustomFoods);
+        Assert.True(AppRun.Find<CustomFoodWindow>().NoFoodMessage.activeSelf);
+        Assert.True(AppRun.Until(() => Row(food).Get<bool>("IsDeleted")));
     }
 }
