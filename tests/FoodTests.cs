@@ -201,4 +201,31 @@ public class FoodTests
         Assert.True(AppRun.Find<CustomFoodWindow>().NoFoodMessage.activeSelf);
         Assert.True(AppRun.Until(() => Row(food).Get<bool>("IsDeleted")));
     }
+
+    [Fact]
+    public void C15_FillACustomFoodFromTheOnlineDatabase()
+    {
+        StartPro();
+        AppRun.Run("tap CalculatorWindow.PushCustomFoods");
+        AppRun.Run("tap CustomFoodWindow.AddFood");
+        Name("");
+        // Without a name the editor asks what to look for; nothing online is called that.
+        AppRun.Run("tap NutritionEditorWindow.SearchDatabase");
+        Assert.Contains("Enter the food name to search for...", Screen());
+        Name("chocolate cake deluxe");
+        Assert.True(Commands.CurrentScreen.IsLoading);
+        Assert.True(AppRun.Until(() => !Commands.CurrentScreen.IsLoading));
+        Assert.IsType<NutritionEditorWindow>(Commands.CurrentScreen);
+
+        AppRun.Run("tap NutritionEditorWindow.SearchDatabase");
+        Name("greek yogurt");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is VerifyNutritionWindow));
+        AppRun.Run("tap NutritionCardButton.Tapped");
+        Assert.IsType<NutritionEditorWindow>(Commands.CurrentScreen);
+        Assert.Equal(new[] { "Plain Greek Yogurt, Whole Milk", "0.75", "cup", "My Foods", "150" }, Screen().Take(5));
+        AppRun.Run("tap NutritionEditorWindow.Save");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup));
+        Assert.Contains("Plain Greek Yogurt, Whole Milk has been added to the My Foods category.", Screen());
+        Assert.Equal(15f, FoodDatabase.Instance.CustomFoods.Single().Protein);
+    }
 }
