@@ -39,6 +39,11 @@ public static class FoodScene
                 Child<Expandable>(foods.FoodGrid, header).StartExpanded = true;
             }
         }
+        if (template is IconPickerWindow picker)
+        {
+            // The "new picture" button, ahead of the grid of library icons.
+            Child<IconPickerButton>(picker, "TakePicture");
+        }
         if (template is Popup popup && popup.OptionButton1 == null)
         {
             // Each option's label sits on its own button, which Setup shows or hides.

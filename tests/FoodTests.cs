@@ -228,4 +228,43 @@ public class FoodTests
         Assert.Contains("Plain Greek Yogurt, Whole Milk has been added to the My Foods category.", Screen());
         Assert.Equal(15f, FoodDatabase.Instance.CustomFoods.Single().Protein);
     }
+
+    [Fact]
+    public void C16_GiveAFoodAnIcon()
+    {
+        StartPro();
+        AppRun.Run("tap CalculatorWindow.PushCustomFoods");
+        AppRun.Run("tap CustomFoodWindow.AddFood");
+        Name("Seed Crackers");
+        NutritionEditorWindow editor = AppRun.Find<NutritionEditorWindow>();
+
+        // A library icon is kept by its name.
+        AppRun.Run("tap NutritionLabel.TakePic");
+        List<Component> cells = Commands.Find("IconPickerButton");
+        int muffin = cells.FindIndex(c => ((IconPickerButton)c).IconUI.sprite != null && ((IconPickerButton)c).IconUI.sprite.name == "muffin");
+        AppRun.Run("tap IconPickerButton#" + (muffin + 1) + ".Tapped");
+        Assert.IsType<NutritionEditorWindow>(Commands.CurrentScreen);
+        Assert.Equal("muffin", editor.EditedFood.IconName);
+        Assert.Equal("muffin", editor.Label.Icon.sprite.name);
+
+        // An own picture from the gallery; picking none leaves the picker open.
+        AppRun.Run("tap NutritionLabel.TakePic");
+        AppRun.Run("tap IconPickerButton.TakePicture");
+        AppRun.Run("tap Popup.ButtonPressed 2");
+        AppRun.Run("give ");
+        Assert.IsType<IconPickerWindow>(Commands.CurrentScreen);
+        string picture = System.IO.Path.Combine(AppRun.DataFolder, "photo.png");
+        Texture2D photo = new Texture2D(40, 30);
+        System.IO.File.WriteAllBytes(picture, photo.EncodeToPNG());
+        AppRun.Run("tap IconPickerButton.TakePicture");
+        AppRun.Run("tap Popup.ButtonPressed 2");
+        AppRun.Run("give " + picture);
+        Assert.IsType<NutritionEditorWindow>(Commands.CurrentScreen);
+        Assert.Equal("", editor.EditedFood.IconName);
+        Assert.Equal(40, editor.Label.Icon.sprite.texture.width);
+
+        AppRun.Run("tap NutritionEditorWindow.Save");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup));
+        Assert.NotNull(Row(FoodDatabase.Instance.CustomFoods.Single()).Get<Parse.ParseFile>("Icon").Url);
+    }
 }
