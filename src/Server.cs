@@ -684,6 +684,10 @@ public class Server : MonoBehaviour {
 							fileRef.Status = CloudFileReference.FileStatus.Syncronized;
 							serverObject[key] = file;
 						}
+					} else if(fileRef.ServerFile != null && !serverObject.ContainsKey(key)) {
+						// A file already uploaded for another object (a branded copy of a custom food) is
+						// pointed at from this one too.
+						serverObject[key] = fileRef.ServerFile;
 					}
 				}
 			} else if(val is CloudGeoPoint) {

@@ -267,4 +267,42 @@ public class FoodTests
         Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup));
         Assert.NotNull(Row(FoodDatabase.Instance.CustomFoods.Single()).Get<Parse.ParseFile>("Icon").Url);
     }
+
+    [Fact]
+    public void C17_ReportABrandedFoodPicture()
+    {
+        // One user adds a food nobody knew, with a picture of it, under its barcode.
+        StartPro();
+        string code = (System.Guid.NewGuid().GetHashCode() & 0x7fffffff).ToString().PadLeft(12, '8');
+        Scan(code);
+        AppRun.Run("tap Popup.ButtonPressed 2");
+        Name("Fig Bar");
+        AppRun.Run("tap NutritionLabel.TakePic");
+        AppRun.Run("tap IconPickerButton.TakePicture");
+        AppRun.Run("tap Popup.ButtonPressed 2");
+        string picture = System.IO.Path.Combine(AppRun.DataFolder, "photo.png");
+        System.IO.File.WriteAllBytes(picture, new Texture2D(40, 30).EncodeToPNG());
+        AppRun.Run("give " + picture);
+        AppRun.Run("tap NutritionEditorWindow.Save");
+        Assert.True(AppRun.Until(() => Parse.ParseObject.GetQuery("BrandedFood").WhereEqualTo("UniqueID", "0" + code).FindAsync().Result.Any()));
+
+        // Another user scans it and reports the picture.
+        StartPro();
+        Scan(code);
+        Assert.Equal("Fig Bar", Screen()[0]);
+        NutritionLabel card = AppRun.Find<NutritionLabel>();
+        Assert.True(AppRun.Until(() => card.Icon.sprite.texture.width == 40));
+        // The report button is only offered once the picture was loaded before the card is shown.
+        Assert.False(card.ReportButton.gameObject.activeSelf);
+        AppRun.Run("tap VerifyNutritionWindow.PopFromStack");
+        Scan(code);
+        card = AppRun.Find<NutritionLabel>();
+        Assert.True(card.ReportButton.gameObject.activeSelf);
+        AppRun.Run("tap NutritionLabel.ReportImage");
+        Assert.Contains("Why are you reporting this image?", Screen());
+        Name("That is not a fig bar");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup && Screen().Contains("Thank you for the report, we will investigate immediately.")));
+        Parse.ParseObject report = Parse.ParseObject.GetQuery("ReportedImage").WhereEqualTo("UserNote", "That is not a fig bar").FindAsync().Result.Single();
+        Assert.StartsWith("Fig Bar [", report.Get<string>("ExtraNote"));
+    }
 }
