@@ -44,6 +44,11 @@ public static class FoodScene
             // The "new picture" button, ahead of the grid of library icons.
             Child<IconPickerButton>(picker, "TakePicture");
         }
+        if (template is FoodButton cell && cell.MealButtonText == null)
+        {
+            // The meal-label button, which a meal creator's cell hides.
+            cell.MealButtonText = Child<Text>(Child<Button>(cell, "MealButton"), "Label");
+        }
         if (template is Popup popup && popup.OptionButton1 == null)
         {
             // Each option's label sits on its own button, which Setup shows or hides.

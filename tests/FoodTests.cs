@@ -305,4 +305,42 @@ public class FoodTests
         Parse.ParseObject report = Parse.ParseObject.GetQuery("ReportedImage").WhereEqualTo("UserNote", "That is not a fig bar").FindAsync().Result.Single();
         Assert.StartsWith("Fig Bar [", report.Get<string>("ExtraNote"));
     }
+
+    [Fact]
+    public void C18_BuildAMealFromSeveralFoods()
+    {
+        StartPro();
+        NewFood("Seed Crackers", 150, 12);
+        NewFood("Goat Cheese", 100, 1);
+        AppRun.Run("tap CustomFoodWindow.AddMeal");
+        // The cells come 0.1 s after the window, the (empty) list of the meal's foods 0.2 s after.
+        AppRun.Run("wait 0.3");
+        foreach (string food in new[] { "Seed Crackers", "Seed Crackers", "Goat Cheese" })
+        {
+            int cell = Commands.Find("FoodButton").FindIndex(c => Commands.Texts(c).Contains(food));
+            AppRun.Run("tap FoodButton#" + (cell + 1) + ".EatFood");
+        }
+        AppRun.Run("tap MealCreatorWindow.ChangePortion");
+        AppRun.Find<NumericPopup>().Value = 2;
+        AppRun.Run("tap NumericPopup.ButtonPressed 1");
+        MealCreatorWindow creator = AppRun.Find<MealCreatorWindow>();
+        Assert.Equal("Makes 2 Servings", creator.PortionText.text);
+        Assert.StartsWith("200 Calories", creator.NutritionSummary.text);
+
+        // Saving without a name asks for one; an empty one saves nothing.
+        AppRun.Run("tap MealCreatorWindow.Save");
+        Assert.Contains("Name Your Meal", Screen());
+        Name("");
+        Assert.Same(creator, Commands.CurrentScreen);
+        Assert.Equal("Missing Name - Tap to change", creator.MealName.text);
+        AppRun.Run("tap MealCreatorWindow.Save");
+        Name("Cracker Lunch");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is CustomFoodWindow));
+        Assert.Contains("Cracker Lunch", Screen());
+        Meal meal = FoodDatabase.Instance.Meals.Single();
+        Assert.Equal(200, meal.Calories);
+        Parse.ParseObject row = Row(meal);
+        Assert.Equal("Cracker Lunch", row.Get<string>("DisplayName"));
+        Assert.Equal(3, ((System.Collections.IList)row["FoodList"]).Count);
+    }
 }
