@@ -240,9 +240,7 @@ public class FoodTests
 
         // A library icon is kept by its name.
         AppRun.Run("tap NutritionLabel.TakePic");
-        List<Component> cells = Commands.Find("IconPickerButton");
-        int muffin = cells.FindIndex(c => ((IconPickerButton)c).IconUI.sprite != null && ((IconPickerButton)c).IconUI.sprite.name == "muffin");
-        AppRun.Run("tap IconPickerButton#" + (muffin + 1) + ".Tapped");
+        TapLibraryIcon("muffin");
         Assert.IsType<NutritionEditorWindow>(Commands.CurrentScreen);
         Assert.Equal("muffin", editor.EditedFood.IconName);
         Assert.Equal("muffin", editor.Label.Icon.sprite.name);
@@ -266,6 +264,23 @@ public class FoodTests
         AppRun.Run("tap NutritionEditorWindow.Save");
         Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup));
         Assert.NotNull(Row(FoodDatabase.Instance.CustomFoods.Single()).Get<Parse.ParseFile>("Icon").Url);
+
+        // A meal's icon.
+        AppRun.Run("tap Popup.ButtonPressed 1");
+        AppRun.Run("tap CustomFoodWindow.AddMeal");
+        AppRun.Run("wait 0.3");
+        AppRun.Run("tap MealCreatorWindow.ChangeIcon");
+        TapLibraryIcon("muffin");
+        AppRun.Run("tap MealCreatorWindow.Save");
+        Name("Cracker Plate");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is CustomFoodWindow));
+        Assert.Equal("muffin", Row(FoodDatabase.Instance.Meals.Single()).Get<string>("IconName"));
+    }
+
+    static void TapLibraryIcon(string name)
+    {
+        int cell = Commands.Find("IconPickerButton").FindIndex(c => ((IconPickerButton)c).IconUI.sprite?.name == name);
+        AppRun.Run("tap IconPickerButton#" + (cell + 1) + ".Tapped");
     }
 
     [Fact]
