@@ -142,7 +142,7 @@ public class AccountSetupMenu : UIState
 	{
 		if ( failed )
 		{
-			Toolbar.Instance.SendMessage( "Unable to change your password. Please contact support." );
+			Toolbar.Instance.ShowMessage( "Unable to change your password. Please contact support.", "OK", string.Empty );
 		}
 		else
 		{
@@ -270,7 +270,7 @@ public class AccountSetupMenu : UIState
 
 		if ( failed )
 		{
-			Toolbar.Instance.SendMessage( "Unable to create your account. Try logging in with the email address " + m_username );
+			Toolbar.Instance.ShowMessage( "Unable to create your account. Try logging in with the email address " + m_username, "OK", string.Empty );
 		}
 		else
 		{

@@ -429,7 +429,7 @@ public class FitnessUser : MonoBehaviour
 		m_logger.AppendLine(m_username + " WaitForLogin() is complete. Verified = " + Verified);
 		if(callback != null)
 		{
-			callback(!Verified, "Verify Failed");
+			callback(!Verified || ActiveUsername != m_username, "Verify Failed");
 		}
 		
 		yield return null;
@@ -556,7 +556,7 @@ public class FitnessUser : MonoBehaviour
 		
 		Debug.LogError("PROMPTING");
 		m_password = string.Empty;
-		StringPopup popup = Toolbar.Instance.PushStringPopup("Please enter the password for " + Username);
+		StringPopup popup = UIManager.ManagerInstance.PushStringPopup("Please enter the password for " + Username);
 		popup.StartingString = string.Empty;
 		popup.OnClosedCallback = PasswordSet;
 		popup.OnCancelledCallback = PasswordCancelled;

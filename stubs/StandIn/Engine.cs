@@ -76,6 +76,8 @@ namespace StandIn
             float now = Clock;
             Time.deltaTime = now - Time.time;
             Time.time = now;
+            // A tap between frames ran, as in Unity, in the frame before: what it destroyed goes before this frame's scene loads.
+            DestroyDue();
 
             var loads = s_loads.ToArray();
             s_loads.Clear();
@@ -112,6 +114,11 @@ namespace StandIn
                     Step(co);
             s_routines.RemoveAll(co => co.m_done);
 
+            DestroyDue();
+        }
+
+        static void DestroyDue()
+        {
             var due = s_destroys.FindAll(d => d.Due <= Time.time);
             s_destroys.RemoveAll(d => d.Due <= Time.time);
             foreach (var d in due)
