@@ -156,6 +156,7 @@ public class AccountHandler : MonoBehaviour {
 		
 		Toolbar.Instance.CurrentState.IsLoading = true;
 		Toolbar.Instance.CurrentState.LoadingMessage = "Logging you in...";
+		SaveableManager.ClearLocalDataForAllManagers();
 		FitnessUser.Instance.Login(username, password, (bool failed, string error) => {
 			Toolbar.Instance.CurrentState.IsLoading = false;
 			if (failed) {

@@ -758,6 +758,12 @@ public class FitnessUser : MonoBehaviour
 			CreateAnonUser();
 			yield break; 
 		}
+		// Only the e-mail changed: the session goes on, as there is no new password to log back in with.
+		if(m_password == string.Empty)
+		{
+			callback(false, string.Empty);
+			yield break;
+		}
 		
 		Debug.LogError("User account updated");
 		FriendRole = null;

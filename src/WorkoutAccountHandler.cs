@@ -195,6 +195,7 @@ public class WorkoutAccountHandler : MonoBehaviour
 		}
 		m_UIManager.CurrentState.IsLoading = true;
 		m_UIManager.CurrentState.LoadingMessage = "Logging you in...";
+		SaveableManager.ClearLocalDataForAllManagers();
 		FitnessUser.Instance.Login ( username, password, (failed,error)=>
 		{
 			m_UIManager.CurrentState.IsLoading = false;
