@@ -16,7 +16,8 @@ public static class AccountScene
             popup.OptionButton3 = ButtonLabel(popup, "Button3");
         }
         // Each product's account rows, "username" and "password", and the handler that binds them:
-        // the diet apps' on their account screen, the fasting and workout products' in their settings.
+        // the diet apps' on their account screen, the fasting and workout products' in their settings
+        // (inside a diet app, the fasting and workout parts share the diet app's account screen).
         string product = Application.productName;
         if (template is AccountSetupMenu)
         {

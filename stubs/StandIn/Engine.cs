@@ -76,7 +76,7 @@ namespace StandIn
             float now = Clock;
             Time.deltaTime = now - Time.time;
             Time.time = now;
-            // A tap between frames ran, as in Unity, in the frame before: what it destroyed goes before this frame's scene loads.
+            // As in Unity, what a frame (or a tap between frames) destroyed is gone before the next frame loads a scene.
             DestroyDue();
 
             var loads = s_loads.ToArray();
