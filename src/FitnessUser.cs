@@ -432,7 +432,7 @@ public class FitnessUser : MonoBehaviour
 		m_logger.AppendLine(m_username + " WaitForLogin() is complete. Verified = " + Verified);
 		if(callback != null)
 		{
-			callback(!Verified, "Verify Failed");
+			callback(!Verified || ActiveUsername != m_username, "Verify Failed");
 		}
 		
 		yield return null;
@@ -559,7 +559,7 @@ public class FitnessUser : MonoBehaviour
 		
 		Debug.LogError("PROMPTING");
 		m_password = string.Empty;
-		StringPopup popup = Toolbar.Instance.PushStringPopup("Please enter the password for " + Username);
+		StringPopup popup = UIManager.ManagerInstance.PushStringPopup("Please enter the password for " + Username);
 		popup.StartingString = string.Empty;
 		popup.OnClosedCallback = PasswordSet;
 		popup.OnCancelledCallback = PasswordCancelled;
@@ -760,6 +760,12 @@ public class FitnessUser : MonoBehaviour
 			callback(true, "Faulted");
 			CreateAnonUser();
 			yield break; 
+		}
+		// Only the e-mail changed: the session goes on, as there is no new password to log back in with.
+		if(m_password == string.Empty)
+		{
+			callback(false, string.Empty);
+			yield break;
 		}
 		
 		Debug.LogError("User account updated");

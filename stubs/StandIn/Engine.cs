@@ -76,6 +76,8 @@ namespace StandIn
             float now = Clock;
             Time.deltaTime = now - Time.time;
             Time.time = now;
+            // As in Unity, what a frame (or a tap between frames) destroyed is gone before the next frame loads a scene.
+            DestroyDue();
 
             var loads = s_loads.ToArray();
             s_loads.Clear();
@@ -112,6 +114,11 @@ namespace StandIn
                     Step(co);
             s_routines.RemoveAll(co => co.m_done);
 
+            DestroyDue();
+        }
+
+        static void DestroyDue()
+        {
             var due = s_destroys.FindAll(d => d.Due <= Time.time);
             s_destroys.RemoveAll(d => d.Due <= Time.time);
             foreach (var d in due)
