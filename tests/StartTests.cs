@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
 using StandIn;
 using UnityEngine;
 using UnityEngine.UI;
@@ -41,10 +43,13 @@ public class StartTests
         }
     }
 
-    [Fact]
-    public void A2_ResumingAfterMoreThanTwoSecondsRefreshesTheDay()
+    [Theory]
+    [InlineData("Keto")]
+    [InlineData("Fasting")]
+    [InlineData("Workout")]
+    public void A2_ResumingAfterMoreThanTwoSecondsRefreshesTheDay(string product)
     {
-        AppRun.StartToMainScreen("Keto");
+        AppRun.StartToMainScreen(product);
         Assert.True(AppRun.Until(() => LocalUser.Instance.CurrentLog != null && LocalUser.Instance.CurrentLog.StoredServerID != ""));
         DayLog day = LocalUser.Instance.CurrentLog;
         // Only an e-mail account's data is refreshed; a device account only gets its reminders.
@@ -70,5 +75,43 @@ public class StartTests
         AppRun.Run("wait 2.2");
         AppRun.Run("resume");
         Assert.True(AppRun.Until(() => day.Notes == "written on the tablet"));
+    }
+
+    [Theory]
+    [InlineData("Keto")]
+    [InlineData("Fasting")]
+    [InlineData("Workout")]
+    public void A3_AnInvalidSessionAsksForThePassword(string product)
+    {
+        AppRun.StartToMainScreen(product);
+        Assert.True(AppRun.Until(() => LocalUser.Instance.CurrentLog != null && LocalUser.Instance.CurrentLog.StoredServerID != ""));
+        string email = System.Guid.NewGuid().ToString("N") + "@example.com";
+        bool changed = false;
+        FitnessUser.Instance.ChangeUsernamePassword(email, "secret1", (failed, error) => changed = !failed);
+        Assert.True(AppRun.Until(() => changed));
+
+        // The session ends on the server, as a log-out on another device would end it.
+        string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(AppRun.DataFolder, "parse-user.json"));
+        HttpRequestMessage logout = new HttpRequestMessage(HttpMethod.Post, Settings.ServerUrl + "/logout");
+        logout.Headers.Add("X-Parse-Application-Id", Settings.AppId);
+        logout.Headers.Add("X-Parse-Session-Token", JsonDocument.Parse(saved).RootElement.GetProperty("sessionToken").GetString());
+        Assert.True(new HttpClient().Send(logout).IsSuccessStatusCode);
+
+        AppRun.Restart(product);
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is StringPopup));
+        Assert.Contains("Please enter your password for " + email, Commands.Texts(Commands.CurrentScreen));
+        AppRun.Run("type StringPopup.TextField wrong-password");
+        AppRun.Run("tap StringPopup.ButtonPressed 1");
+        // A wrong password asks again.
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is StringPopup && Commands.Texts(Commands.CurrentScreen).Contains("Please enter the password for " + email)));
+        Assert.False(FitnessUser.Instance.Verified);
+
+        AppRun.Run("type StringPopup.TextField secret1");
+        AppRun.Run("tap StringPopup.ButtonPressed 1");
+        // The log-out cleared the device's settings, so the start goes on as a first one.
+        Assert.True(AppRun.Until(() => FitnessUser.Instance.Verified && Commands.CurrentScreen is IntroTutorial));
+        AppRun.Run("tap IntroTutorial.Close");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen != null && Commands.CurrentScreen.Manager != null && Commands.CurrentScreen.Manager.name != "StartupScreens"));
+        Assert.Equal(email, Parse.ParseUser.CurrentUser.Username);
     }
 }
