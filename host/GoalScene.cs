@@ -1,16 +1,55 @@
 // What the scenes and the screen prefabs hold for goals, reports, pictures, settings and upkeep (issue 7): only the values the
 // code reads from a scene.
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class GoalScene
 {
     /// <summary>A prefab was made for a serialized field: set what that prefab holds.</summary>
     public static void Prefab(Component template)
     {
+        if (template is Popup popup)
+        {
+            // Each option label sits on its own button, which Setup shows or hides.
+            popup.OptionButton1 = popup.OptionButton1 ?? Text(Child(popup, "Button1"), "Label", string.Empty);
+            popup.OptionButton2 = popup.OptionButton2 ?? Text(Child(popup, "Button2"), "Label", string.Empty);
+            popup.OptionButton3 = popup.OptionButton3 ?? Text(Child(popup, "Button3"), "Label", string.Empty);
+        }
+        else if (template is GoalWindow goals)
+        {
+            // The macro sliders run in whole percent.
+            goals.CarbPercent = Percent(goals, "CarbPercent");
+            goals.FatPercent = Percent(goals, "FatPercent");
+            goals.ProteinPercent = Percent(goals, "ProteinPercent");
+        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>
     public static void Scene(int buildIndex)
     {
+    }
+
+    static Component Child(Component owner, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(owner.transform);
+        return child.transform;
+    }
+
+    static Slider Percent(Component owner, string name)
+    {
+        Slider slider = Child(owner, name).gameObject.AddComponent<Slider>();
+        slider.maxValue = 100f;
+        return slider;
+    }
+
+    /// <summary>A Text child of a screen or prefab that holds what the scene holds.</summary>
+    static Text Text(Component owner, string name, string text)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(owner.transform);
+        Text label = child.AddComponent<Text>();
+        label.text = text;
+        return label;
     }
 }

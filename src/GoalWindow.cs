@@ -637,6 +637,7 @@ public class GoalWindow : UIState
     {
         // The multiplier comes from the exercise list values, from 1.0 to 1.525.
         m_multiplier = (float)result;
+        LocalUser.Instance.ExerciseMultiplier = m_multiplier;
 
         if (m_goalWeight > m_currentWeight)
         {

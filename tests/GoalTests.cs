@@ -1,0 +1,76 @@
+using System.Linq;
+using Parse;
+using StandIn;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>Goals, the progress report, pictures, settings and upkeep in the calorie counter (issue 7).</summary>
+public class GoalTests
+{
+    static string Tap(string handler)
+    {
+        return AppRun.Run("tap " + handler);
+    }
+
+    /// <summary>Runs frames until the screen on top is a T, and returns it.</summary>
+    static T Screen<T>() where T : UIState
+    {
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is T), "no " + typeof(T).Name + " on top but " + Commands.CurrentScreen);
+        return (T)Commands.CurrentScreen;
+    }
+
+    /// <summary>A fresh Keto device past the first-run settings, on the calculator.</summary>
+    static void StartKeto(string product = "Keto")
+    {
+        AppRun.StartToMainScreen(product);
+        Screen<SettingsMenu>();
+        Tap("SettingsMenu.PopFromStack");
+        Screen<CalculatorWindow>();
+    }
+
+    static ParseUser UserRow()
+    {
+        return ParseUser.Query.GetAsync(ParseUser.CurrentUser.ObjectId).Result;
+    }
+
+    [Fact]
+    public void C28_SetGoalsWithTheGuidedCalculator()
+    {
+        StartKeto();
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.GoalsClicked");
+        Assert.Contains("Based on your settings we recommend", Commands.Texts(Screen<Popup>()).Last());
+        Tap("Popup.ButtonPressed 1");
+        GoalWindow goals = Screen<GoalWindow>();
+
+        Tap("GoalWindow.StartCalculator");
+        Tap("Popup.ButtonPressed 2");
+        Tap("NumericPopup.ButtonPressed 1");
+        // An age under 13 is raised to the popup's minimum.
+        Screen<NumericPopup>().Value = 5;
+        Tap("NumericPopup.ButtonPressed 1");
+        Screen<NumericPopup>().Value = 180;
+        Tap("NumericPopup.ButtonPressed 1");
+        Assert.Contains("We recommend 160 for you.", Commands.Texts(Screen<NumericPopup>()).Last());
+        Tap("NumericPopup.ButtonPressed 1");
+        AppRun.Run("give 1");
+        Assert.Equal("If you average no more than 1720 calories each day you'll reach your goal in 119 days!", Commands.Texts(Screen<Popup>()).Last());
+        Tap("Popup.ButtonPressed 1");
+        Assert.Equal("1720", goals.CalorieGoalText.text);
+
+        goals.CarbPercent.value = 10;
+        Tap("GoalWindow.PercentChanged carbs");
+        Assert.Equal(new[] { "10%", "65%", "25%", "43g", "124g" }, new[] { goals.CarbPercentLabel.text, goals.FatPercentLabel.text, goals.ProteinPercentLabel.text, goals.CarbGoalLabel.text, goals.FatGoalLabel.text });
+        Tap("GoalWindow.Save");
+        Screen<CalculatorWindow>();
+
+        Assert.Equal(1720, LocalUser.Instance.CalorieGoal);
+        Assert.Equal(43, LocalUser.Instance.CarbGoal);
+        Assert.Equal(13, LocalUser.Instance.Age);
+        ParseUser row = UserRow();
+        Assert.Equal(160f, row.Get<float>("GoalWeight"));
+        // The exercise level chosen in the calculator is what the next recommendation reads.
+        Assert.Equal(1.175f, row.Get<float>("ExerciseMultiplier"));
+    }
+}
