@@ -22,6 +22,20 @@ public static class GoalScene
             goals.FatPercent = Percent(goals, "FatPercent");
             goals.ProteinPercent = Percent(goals, "ProteinPercent");
         }
+        else if (template is IntroTutorial intro)
+        {
+            // A welcome page, then the quick calorie estimate.
+            Component welcome = Child(intro, "Welcome");
+            Text(welcome, "Title", "Welcome to Stupid Simple " + Application.productName + "!");
+            Component estimate = Child(intro, "Estimate");
+            estimate.gameObject.SetActive(false);
+            BMRCalculator bmr = estimate.gameObject.AddComponent<BMRCalculator>();
+            bmr.MaleToggle = Child(estimate, "Male").gameObject.AddComponent<Toggle>();
+            bmr.MaleToggle.isOn = true;
+            bmr.HeightSlider = Range(estimate, "Height", 4f, 7f, 5.75f);
+            bmr.AgeSlider = Range(estimate, "Age", 13f, 100f, 30f);
+            intro.Pages = new[] { welcome.gameObject, estimate.gameObject };
+        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>
@@ -38,8 +52,15 @@ public static class GoalScene
 
     static Slider Percent(Component owner, string name)
     {
+        return Range(owner, name, 0f, 100f, 0f);
+    }
+
+    static Slider Range(Component owner, string name, float min, float max, float value)
+    {
         Slider slider = Child(owner, name).gameObject.AddComponent<Slider>();
-        slider.maxValue = 100f;
+        slider.maxValue = max;
+        slider.minValue = min;
+        slider.value = value;
         return slider;
     }
 

@@ -73,4 +73,31 @@ public class GoalTests
         // The exercise level chosen in the calculator is what the next recommendation reads.
         Assert.Equal(1.175f, row.Get<float>("ExerciseMultiplier"));
     }
+
+    [Fact]
+    public void C29_QuickBmrEstimateOnTheIntro()
+    {
+        AppRun.Start("Keto", () => Commands.CurrentScreen is IntroTutorial);
+        Assert.Contains("Welcome to Stupid Simple Keto!", Commands.Texts(Commands.CurrentScreen));
+        AppRun.Run("wait 0.1");
+        Tap("IntroTutorial.Next");
+        BMRCalculator bmr = AppRun.Find<BMRCalculator>();
+        Assert.Equal("HEIGHT 5' 9\"", bmr.HeightText.text);
+        Assert.Equal("AGE 30", bmr.AgeText.text);
+        // An empty goal weight counts as 100 lbs.
+        Assert.Equal("1400 CALORIES", bmr.CalorieGoalText.text);
+
+        AppRun.Run("type BMRCalculator.GoalWeight 150");
+        bmr.AgeSlider.value = 40;
+        Tap("BMRCalculator.UpdateAgeVal");
+        Assert.Equal("AGE 40", bmr.AgeText.text);
+        Assert.Equal("1500 CALORIES", bmr.CalorieGoalText.text);
+        bmr.FemaleToggle.isOn = true;
+        Tap("BMRCalculator.FemaleToggled");
+        Tap("BMRCalculator.UpdateCalories");
+        Assert.False(bmr.MaleToggle.isOn);
+        Assert.Equal("1400 CALORIES", bmr.CalorieGoalText.text);
+        Tap("IntroTutorial.Next");
+        Screen<SettingsMenu>();
+    }
 }
