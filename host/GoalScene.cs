@@ -21,6 +21,13 @@ public static class GoalScene
             goals.CarbPercent = Percent(goals, "CarbPercent");
             goals.FatPercent = Percent(goals, "FatPercent");
             goals.ProteinPercent = Percent(goals, "ProteinPercent");
+            Wire(goals, made =>
+            {
+                GoalWindow window = made.GetComponent<GoalWindow>();
+                window.CarbPercent.onValueChanged.AddListener(value => window.PercentChanged("carbs"));
+                window.FatPercent.onValueChanged.AddListener(value => window.PercentChanged("fat"));
+                window.ProteinPercent.onValueChanged.AddListener(value => window.PercentChanged("protein"));
+            });
         }
         else if (template is IntroTutorial intro)
         {
@@ -36,6 +43,31 @@ public static class GoalScene
             bmr.AgeSlider = Range(estimate, "Age", 13f, 100f, 30f);
             intro.Pages = new[] { welcome.gameObject, estimate.gameObject };
         }
+        else if (template is SettingsMenu settings)
+        {
+            // The rows, found by their variable names; profile rows are added after the fixed ones.
+            Component rows = Child(settings, "Rows");
+            Row(rows, "metric", "Use Metric", SetVariableButton.FieldType.Options, "Yes", "No");
+            SetVariableButton nutrition = Row(rows, "nutrition", "Nutrition Goals", SetVariableButton.FieldType.Custom);
+            settings.DefaultNutritionButton = nutrition.TitleField;
+            Row(rows, "fullname", "Name", SetVariableButton.FieldType.String).PopupMessage = "Enter your name";
+            Row(rows, "gender", "Gender", SetVariableButton.FieldType.Options, "Male", "Female");
+            Row(rows, "age", "Age", SetVariableButton.FieldType.Int).PopupMessage = "Enter your age";
+            Row(rows, "height", "Height", SetVariableButton.FieldType.Float).PopupMessage = "Enter your height";
+            Row(rows, "weight", "Current Weight", SetVariableButton.FieldType.Float).PopupMessage = "Enter your current weight";
+            Row(rows, "goalweight", "Goal Weight", SetVariableButton.FieldType.Float).PopupMessage = "Enter your goal weight";
+            Row(rows, "exercise", "Exercise", SetVariableButton.FieldType.Options, "Never / Rarely", "1 to 3 days a week or physical job", "3 to 5 days a week", "6 or 7 days a week")
+                .PopupMessage = "How often do you exercise for at least 30 minutes?";
+            foreach (string meal in new[] { "breakfast", "lunch", "dinner", "snack" })
+            {
+                Row(rows, meal, "Remind Me: " + meal, SetVariableButton.FieldType.Options, "Yes", "No");
+            }
+            Row(rows, "onetouch", "One Touch Eating", SetVariableButton.FieldType.Options, "Yes", "No");
+            settings.ImportWorkoutButton = Row(rows, "importworkout", "Import Workouts", SetVariableButton.FieldType.Options, "Yes", "No").gameObject;
+            settings.AddProfileButton = Child(rows, "AddProfile").gameObject;
+            settings.NutritionProfilePrefab = (SetVariableButton)StandIn.Engine.Template(typeof(SetVariableButton));
+            settings.NutritionProfilePrefab.PopupType = SetVariableButton.FieldType.Custom;
+        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>
@@ -48,6 +80,26 @@ public static class GoalScene
         GameObject child = new GameObject(name);
         child.transform.SetParent(owner.transform);
         return child.transform;
+    }
+
+    /// <summary>
+    /// The prefab's persistent listeners (a slider's On Value Changed calling a handler): each
+    /// instance made from the prefab gets them as it wakes.
+    /// </summary>
+    static void Wire(Component prefab, System.Action<GameObject> listeners)
+    {
+        prefab.gameObject.AddComponent<PrefabListeners>().Add = listeners;
+    }
+
+    static SetVariableButton Row(Component rows, string variable, string title, SetVariableButton.FieldType type, params string[] options)
+    {
+        SetVariableButton row = Child(rows, variable).gameObject.AddComponent<SetVariableButton>();
+        row.VariableName = variable;
+        row.PopupType = type;
+        row.OptionLables = options;
+        row.TitleField = Text(row, "Title", title);
+        row.ValueField = Text(row, "Value", string.Empty);
+        return row;
     }
 
     static Slider Percent(Component owner, string name)
@@ -72,5 +124,16 @@ public static class GoalScene
         Text label = child.AddComponent<Text>();
         label.text = text;
         return label;
+    }
+}
+
+/// <summary>Adds a prefab's persistent listeners to each instance as it wakes.</summary>
+public class PrefabListeners : MonoBehaviour
+{
+    public System.Action<GameObject> Add;
+
+    void Awake()
+    {
+        Add(gameObject);
     }
 }

@@ -16,8 +16,14 @@ public class GoalTests
     /// <summary>Runs frames until the screen on top is a T, and returns it.</summary>
     static T Screen<T>() where T : UIState
     {
-        Assert.True(AppRun.Until(() => Commands.CurrentScreen is T), "no " + typeof(T).Name + " on top but " + Commands.CurrentScreen);
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is T), "no " + typeof(T).Name + " on top but " + Commands.Run("show"));
         return (T)Commands.CurrentScreen;
+    }
+
+    /// <summary>Runs frames until no T is left, as when a closed screen has faded out.</summary>
+    static void Gone<T>() where T : Component
+    {
+        Assert.True(AppRun.Until(() => Object.FindObjectsOfType<T>().Length == 0));
     }
 
     /// <summary>A fresh Keto device past the first-run settings, on the calculator.</summary>
@@ -26,7 +32,14 @@ public class GoalTests
         AppRun.StartToMainScreen(product);
         Screen<SettingsMenu>();
         Tap("SettingsMenu.PopFromStack");
-        Screen<CalculatorWindow>();
+        Gone<SettingsMenu>();
+    }
+
+    /// <summary>A tap on the settings row that edits the named variable.</summary>
+    static void TapRow(string variable)
+    {
+        SetVariableButton.FindVariable(variable).Tapped();
+        Engine.Frame();
     }
 
     static ParseUser UserRow()
@@ -59,8 +72,9 @@ public class GoalTests
         Tap("Popup.ButtonPressed 1");
         Assert.Equal("1720", goals.CalorieGoalText.text);
 
+        // The user moves the carb slider (the sliders follow only after the window has settled).
+        AppRun.Run("wait 0.2");
         goals.CarbPercent.value = 10;
-        Tap("GoalWindow.PercentChanged carbs");
         Assert.Equal(new[] { "10%", "65%", "25%", "43g", "124g" }, new[] { goals.CarbPercentLabel.text, goals.FatPercentLabel.text, goals.ProteinPercentLabel.text, goals.CarbGoalLabel.text, goals.FatGoalLabel.text });
         Tap("GoalWindow.Save");
         Screen<CalculatorWindow>();
@@ -99,5 +113,49 @@ public class GoalTests
         Assert.Equal("1400 CALORIES", bmr.CalorieGoalText.text);
         Tap("IntroTutorial.Next");
         Screen<SettingsMenu>();
+    }
+
+    [Fact]
+    public void C30_SeveralNutritionProfiles()
+    {
+        StartKeto("Macros");
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.SettingsMenuTapped");
+        Screen<SettingsMenu>();
+        TapRow("nutrition");
+        Tap("Popup.ButtonPressed 1");
+        Assert.Equal("My Nutrition Profile", Screen<GoalWindow>().ProfileName.text);
+        Tap("GoalWindow.Save");
+        Gone<SettingsMenu>();
+        Tap("Toolbar.PushSettingsMenu");
+        Assert.Contains("My Nutrition Profile", Commands.Texts(Screen<SettingsMenu>()));
+        Tap("SettingsMenu.AddProfile");
+        AppRun.Run("type StringPopup.TextField Rest Day");
+        Tap("StringPopup.ButtonPressed 1");
+        Tap("Popup.ButtonPressed 1");
+        GoalWindow goals = Screen<GoalWindow>();
+        Assert.Equal("Rest Day", goals.ProfileName.text);
+        Tap("GoalWindow.ManuallyChangeCalories");
+        Screen<NumericPopup>().Value = 1500;
+        Tap("NumericPopup.ButtonPressed 1");
+        // An empty new name keeps the old one.
+        Tap("GoalWindow.ChangeProfile");
+        Tap("Popup.ButtonPressed 3");
+        AppRun.Run("type StringPopup.TextField");
+        Tap("StringPopup.ButtonPressed 1");
+        Assert.Equal("Rest Day", goals.ProfileName.text);
+        Tap("GoalWindow.Save");
+        Screen<CalculatorWindow>();
+
+        Tap("CalculatorWindow.PromptForProfile");
+        AppRun.Run("give 0");
+        Assert.Equal("My Nutrition Profile", CalculatorWindow.Instance.ProfileText.text);
+        Assert.Equal(2000, LocalUser.Instance.CalorieGoal);
+        Tap("CalculatorWindow.PromptForProfile");
+        AppRun.Run("give 1");
+        Assert.Equal("Rest Day", CalculatorWindow.Instance.ProfileText.text);
+        Assert.Equal(1500, LocalUser.Instance.CalorieGoal);
+        Assert.Equal("Rest Day", LocalUser.Instance.CurrentLog.NutritionProfileName);
+        Assert.True(AppRun.Until(() => UserRow().Get<string>("NutritionProfileData").Contains("Rest Day▶1500▶")));
     }
 }
