@@ -68,6 +68,21 @@ public static class GoalScene
             settings.NutritionProfilePrefab = (SetVariableButton)StandIn.Engine.Template(typeof(SetVariableButton));
             settings.NutritionProfilePrefab.PopupType = SetVariableButton.FieldType.Custom;
         }
+        else if (template is StatsWindow stats)
+        {
+            // Format templates the report fills in, and the label under each intake figure.
+            stats.DaysField = Text(stats, "Days", "{0} Days Logged, {1} Missing");
+            stats.ComplianceField = Text(stats, "Compliance", "{0}%");
+            stats.StartingWeightField = Text(stats, "StartingWeight", "<b>{0}</b> {1}");
+            stats.CurrentWeightField = Text(stats, "CurrentWeight", "<b>{0}</b> {1}");
+            stats.WeightChangeField = Text(stats, "WeightChange", "You've {0} <color=yellow><b>{1}</b> {2}</color>!");
+            stats.ViewTypeText = Text(stats, "ViewType", "View Today's Chart");
+            stats.CaloriesEatenField = Labelled(stats, "Calories");
+            stats.CarbsEatenField = Labelled(stats, "Carbs");
+            stats.FatEatenField = Labelled(stats, "Fat");
+            stats.ProteinEatenField = Labelled(stats, "Protein");
+            stats.Day1Message = Text(stats, "Day1Message", "Come back tomorrow to see your progress report!").gameObject;
+        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>
@@ -100,6 +115,14 @@ public static class GoalScene
         row.TitleField = Text(row, "Title", title);
         row.ValueField = Text(row, "Value", string.Empty);
         return row;
+    }
+
+    /// <summary>A figure with its label as its first child.</summary>
+    static Text Labelled(Component owner, string name)
+    {
+        Text figure = Text(owner, name, string.Empty);
+        Text(figure, "Label", name);
+        return figure;
     }
 
     static Slider Percent(Component owner, string name)

@@ -70,9 +70,8 @@ public class StatsWindow : UIState
 			}
 		}
 		
-		// count only drops inside the loop above, so if any day's log was null this loop never
-		// ends and the frame coroutine spins forever.
-		while (count > 0)
+		// A day whose log is missing waits one frame; Refresh then reports the missing days.
+		if (count > 0)
 		{
 			yield return null;
 		}

@@ -158,4 +158,64 @@ public class GoalTests
         Assert.Equal("Rest Day", LocalUser.Instance.CurrentLog.NutritionProfileName);
         Assert.True(AppRun.Until(() => UserRow().Get<string>("NutritionProfileData").Contains("Rest Day▶1500▶")));
     }
+
+    /// <summary>Eats one serving of the first food on the grid, as a food button's tap does, then starts the next day.</summary>
+    static void EatAndStartNextDay()
+    {
+        CalculatorWindow.Instance.EatFood(FoodDatabase.Instance.GetAll().First(f => !(f is CustomFood)), 1f);
+        Tap("CalculatorWindow.ForceNewDay");
+        Tap("Popup.ButtonPressed 2");
+    }
+
+    [Fact]
+    public void C31_ProgressReport()
+    {
+        StartKeto();
+        // On day 1 there is nothing to report yet.
+        Tap("Toolbar.PushStatsWindow");
+        StatsWindow stats = Screen<StatsWindow>();
+        Assert.True(AppRun.Until(() => !stats.IsLoading && stats.Day1Message.activeSelf));
+        Tap("Toolbar.PushStatsWindow");
+        Screen<CalculatorWindow>();
+
+        float eaten = FoodDatabase.Instance.GetAll().First(f => !(f is CustomFood)).Calories;
+        EatAndStartNextDay();
+        Assert.Equal(2, LocalUser.DayCount);
+        Tap("Toolbar.PushStatsWindow");
+        stats = Screen<StatsWindow>();
+        Assert.True(AppRun.Until(() => stats.DaysField.text == "1 Days Logged, 0 Missing"));
+        Assert.False(stats.Day1Message.activeSelf);
+        Assert.Equal(((int)eaten).ToString(), stats.CaloriesEatenField.text);
+        Assert.Equal("Avg. Calories", Commands.Texts(stats.CaloriesEatenField)[1]);
+        Assert.Equal("100%", stats.ComplianceField.text);
+        Assert.Contains(Kept.Items, k => k.Kind == "graph" && k.Text.StartsWith("graph WeightChart: series 1: (1,150) (2,150)"));
+        Tap("StatsWindow.ToggleView");
+        Assert.Equal("Calories Today", Commands.Texts(stats.CaloriesEatenField)[1]);
+        Tap("StatsWindow.ShowEstimatedTimePopup");
+        Assert.Contains("You can set your Goal Weight", Commands.Texts(Screen<Popup>()).Last());
+    }
+
+    [Fact]
+    public void C31_ReportWithADayLogMissingOffline()
+    {
+        StartKeto();
+        EatAndStartNextDay();
+        DayLog first = FoodLogManager.Instance.GetLog(1);
+        Assert.True(AppRun.Until(() => !first.Dirty && !first.Syncing));
+        System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "DayLog", first.UniqueID + ".json"));
+        string server = Settings.ServerUrl;
+        try
+        {
+            Settings.ServerUrl = "http://127.0.0.1:9/parse";
+            AppRun.Restart("Keto", () => Commands.CurrentScreen is CalculatorWindow);
+            Tap("Toolbar.PushStatsWindow");
+            StatsWindow stats = Screen<StatsWindow>();
+            Assert.True(AppRun.Until(() => !stats.IsLoading));
+            Assert.Equal("Please connect to the internet so we can retrieve your day logs.", Commands.Texts(stats.Day1Message.transform)[0]);
+        }
+        finally
+        {
+            Settings.ServerUrl = server;
+        }
+    }
 }
