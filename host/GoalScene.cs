@@ -83,6 +83,14 @@ public static class GoalScene
             stats.ProteinEatenField = Labelled(stats, "Protein");
             stats.Day1Message = Text(stats, "Day1Message", "Come back tomorrow to see your progress report!").gameObject;
         }
+        else if (template is BeforeAfter beforeAfter)
+        {
+            // The two pictures keep their shape.
+            beforeAfter.LeftImage = Child(beforeAfter, "LeftImage").gameObject.AddComponent<RawImage>();
+            beforeAfter.LeftImage.gameObject.AddComponent<AspectRatioFitter>();
+            beforeAfter.RightImage = Child(beforeAfter, "RightImage").gameObject.AddComponent<RawImage>();
+            beforeAfter.RightImage.gameObject.AddComponent<AspectRatioFitter>();
+        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>

@@ -218,4 +218,44 @@ public class GoalTests
             Settings.ServerUrl = server;
         }
     }
+
+    /// <summary>A small picture file in the device's folder, for the gallery or the camera to hand back.</summary>
+    static string Picture(string name)
+    {
+        string path = System.IO.Path.Combine(AppRun.DataFolder, name);
+        System.IO.File.WriteAllBytes(path, new Texture2D(30, 40).EncodeToPNG());
+        return path;
+    }
+
+    [Fact]
+    public void C32_BeforeAfterPicture()
+    {
+        StartKeto();
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.CreateBeforeAfter");
+        Assert.Contains("It looks like we don't have any selfies of you.", Commands.Texts(Screen<Popup>()).Last());
+        Tap("Popup.ButtonPressed 1");
+        BeforeAfter picture = Screen<BeforeAfter>();
+        Assert.Equal("No Selfie", picture.LeftText.text);
+
+        Tap("BeforeAfter.PickLeftImage");
+        AppRun.Run("give " + Picture("before.png"));
+        Assert.Equal(750, picture.LeftImage.texture.width);
+        // Both pictures are needed before saving.
+        Tap("BeforeAfter.SaveImage");
+        Assert.Contains("You need to set both images", Commands.Texts(Screen<Popup>()).Last());
+        Tap("Popup.ButtonPressed 1");
+        Tap("BeforeAfter.PickRightImage");
+        AppRun.Run("give " + Picture("after.png"));
+        Assert.Equal(1000, picture.RightImage.texture.height);
+        Assert.False(picture.RightPicButton.gameObject.activeSelf);
+
+        Tap("BeforeAfter.ChangeUserText");
+        AppRun.Run("type StringPopup.TextField Ten pounds down!");
+        Tap("StringPopup.ButtonPressed 1");
+        Assert.Equal("Ten pounds down!", picture.UserText.text);
+        Tap("BeforeAfter.SaveImage");
+        Assert.True(AppRun.Until(() => Kept.Of("gallery").Count == 1));
+        Assert.True(System.IO.File.Exists(Kept.Of("gallery")[0].Substring("saved ".Length)));
+    }
 }
