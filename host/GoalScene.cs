@@ -91,6 +91,11 @@ public static class GoalScene
             beforeAfter.RightImage = Child(beforeAfter, "RightImage").gameObject.AddComponent<RawImage>();
             beforeAfter.RightImage.gameObject.AddComponent<AspectRatioFitter>();
         }
+        else if (template is SelfieWindow selfie)
+        {
+            selfie.PreviewImage = Child(selfie, "PreviewImage").gameObject.AddComponent<RawImage>();
+            selfie.PreviewImage.gameObject.AddComponent<AspectRatioFitter>();
+        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>

@@ -258,4 +258,53 @@ public class GoalTests
         Assert.True(AppRun.Until(() => Kept.Of("gallery").Count == 1));
         Assert.True(System.IO.File.Exists(Kept.Of("gallery")[0].Substring("saved ".Length)));
     }
+
+    /// <summary>From the day log: the selfie window, its first-time message closed, a picture from the gallery.</summary>
+    static SelfieWindow TakeSelfie(string picture)
+    {
+        Tap("Toolbar.PushFoodReview");
+        bool first = SaveSystem.GetBool("SelfieTutorial", true);
+        Tap("FoodLogWindow.SelfieTapped");
+        if (first)
+        {
+            Assert.Contains("Your pictures are safely encrypted on our servers.", Commands.Texts(Screen<Popup>()).Last());
+            Tap("Popup.ButtonPressed 1");
+        }
+        Assert.Contains("How would you like to take your selfie?", Commands.Texts(Screen<Popup>()));
+        Tap("Popup.ButtonPressed 2");
+        Assert.True(AppRun.Until(() => Device.Waiting.Any()));
+        AppRun.Run("give " + picture);
+        // The first time, the gallery opens a second time: the user closes it.
+        AppRun.Run("wait 0.1");
+        if (Device.Waiting.Any())
+        {
+            AppRun.Run("give");
+        }
+        return Screen<SelfieWindow>();
+    }
+
+    [Fact]
+    public void C34_DailySelfieEncrypted()
+    {
+        StartKeto();
+        SelfieWindow selfie = TakeSelfie(Picture("selfie.png"));
+        Assert.Equal(750, selfie.PreviewImage.texture.width);
+        Tap("SelfieWindow.RotateLeft");
+        Assert.Equal(1000, selfie.PreviewImage.texture.width);
+        Tap("SelfieWindow.SaveToDevice");
+        Assert.Equal("Saved!", Commands.Texts(Screen<Popup>()).Last());
+        Tap("Popup.ButtonPressed 1");
+        Tap("SelfieWindow.ApproveImage");
+        Screen<FoodLogWindow>();
+
+        DayLog day = LocalUser.Instance.CurrentLog;
+        byte[] local = System.IO.File.ReadAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "1.jpg"));
+        Texture2D decrypted = new Texture2D(2, 2);
+        Assert.False(decrypted.LoadImage(local));
+        Assert.True(decrypted.LoadImage(Belmelor.Crypto.decrypt(local, day.SelfieKey)));
+        Assert.Equal(1000, decrypted.width);
+        ParseFile file = ParseObject.GetQuery("DayLog").GetAsync(day.ServerID).Result.Get<ParseFile>("Selfie");
+        Assert.Equal(local, new System.Net.Http.HttpClient().GetByteArrayAsync(file.Url).Result);
+        Assert.Single(LocalUser.Instance.DayLogsWithSelfies);
+    }
 }
