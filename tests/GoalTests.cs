@@ -307,4 +307,40 @@ public class GoalTests
         Assert.Equal(local, new System.Net.Http.HttpClient().GetByteArrayAsync(file.Url).Result);
         Assert.Single(LocalUser.Instance.DayLogsWithSelfies);
     }
+
+    [Fact]
+    public void C33_FairUseOfTheBeforeAfterPicture()
+    {
+        StartKeto();
+        TakeSelfie(Picture("day1.png"));
+        Tap("SelfieWindow.ApproveImage");
+        Screen<FoodLogWindow>();
+        Tap("Toolbar.PushFoodReview");
+        Screen<CalculatorWindow>();
+        // Free users take a selfie once every 14 days.
+        for (int day = 1; day < 15; day++)
+        {
+            Tap("CalculatorWindow.ForceNewDay");
+            Tap("Popup.ButtonPressed 2");
+        }
+        TakeSelfie(Picture("day15.png"));
+        Tap("SelfieWindow.ApproveImage");
+        Screen<FoodLogWindow>();
+        Tap("Toolbar.PushFoodReview");
+
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.CreateBeforeAfter");
+        BeforeAfter picture = Screen<BeforeAfter>();
+        Assert.True(AppRun.Until(() => picture.LeftImage.texture != null && picture.RightImage.texture != null));
+        Assert.Equal("Day 15: 150 Lb", picture.RightText.text);
+        Tap("BeforeAfter.SaveImage");
+        Assert.Contains("Is it okay if we use this photo for promotional purposes?", Commands.Texts(Screen<Popup>()).Last());
+        Tap("Popup.ButtonPressed 2");
+        // The name is trimmed.
+        AppRun.Run("type StringPopup.TextField   Jo @jo  ");
+        Tap("StringPopup.ButtonPressed 1");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup p && p.Message == "Image has been sent to our admins. Thank you for sharing!"));
+        ParseObject row = ParseObject.GetQuery("FairUseImage").WhereEqualTo("DisplayName", "Jo @jo").FindAsync().Result.Single();
+        Assert.EndsWith("_fairuse.png", row.Get<ParseFile>("Image").Url.ToString());
+    }
 }
