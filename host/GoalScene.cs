@@ -96,6 +96,11 @@ public static class GoalScene
             selfie.PreviewImage = Child(selfie, "PreviewImage").gameObject.AddComponent<RawImage>();
             selfie.PreviewImage.gameObject.AddComponent<AspectRatioFitter>();
         }
+        else if (template is GridEditorButton cell)
+        {
+            // The cell's visibility switch.
+            Child(cell, "Visible").gameObject.AddComponent<Toggle>();
+        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>

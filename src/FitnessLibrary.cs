@@ -48,5 +48,6 @@ public class FitnessLibrary : SaveableManager<Library>
 		base.AddObject (newObj);
 		
 		Instance = newObj;
+		newObj.Refreshed = newObj.Registered;
 	}
 }

@@ -52,7 +52,7 @@ public class SaveableManager<T> : SaveableManager where T : SaveableSyncObject, 
     public virtual void LoadAllFromDisk()
     {
         // get from hard disk and store in memory - WILL be stored with server id and local data ID as well
-        T[] res = SaveableSyncObject.LoadAllFromDisk<T>(typeof(T).ToString());
+        T[] res = SaveableSyncObject.LoadAllFromDisk<T>(new T().ServerClassName);
 
         // Add all objects.
         foreach (T obj in res)

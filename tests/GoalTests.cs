@@ -343,4 +343,56 @@ public class GoalTests
         ParseObject row = ParseObject.GetQuery("FairUseImage").WhereEqualTo("DisplayName", "Jo @jo").FindAsync().Result.Single();
         Assert.EndsWith("_fairuse.png", row.Get<ParseFile>("Image").Url.ToString());
     }
+
+    /// <summary>The grid editor's cells, opened from the main menu.</summary>
+    static GridEditorButton[] OpenGridEditor()
+    {
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.EditFoodGrid");
+        Screen<FoodGridEditorWindow>();
+        AppRun.Run("wait 0.1");
+        return Object.FindObjectsOfType<GridEditorButton>();
+    }
+
+    static string LibraryRowHiddenFoods()
+    {
+        return ParseObject.GetQuery("FitnessLibrary").FindAsync().Result.Single().Get<string>("HiddenFoods");
+    }
+
+    [Fact]
+    public void C35_ChooseTheGridFoods()
+    {
+        StartKeto("Macros");
+        GridEditorButton[] cells = OpenGridEditor();
+        Assert.All(cells, cell => Assert.True(cell.IsVisible));
+        BaseFood hidden = FoodDatabase.Instance.GetObject(cells[0].ID);
+        cells[0].IsVisible = false;
+        Tap("FoodGridEditorWindow.Save");
+        Tap("Toolbar.PushMainMenu");
+        Screen<CalculatorWindow>();
+        Assert.DoesNotContain(hidden.DisplayName, Commands.Texts(CalculatorWindow.Instance));
+        Assert.Contains(FoodDatabase.Instance.GetObject(cells[1].ID).DisplayName, Commands.Texts(CalculatorWindow.Instance));
+        Assert.True(AppRun.Until(() => LibraryRowHiddenFoods() == hidden.UniqueID));
+    }
+
+    [Fact]
+    public void C35_HiddenFoodsComeBack()
+    {
+        StartKeto("Macros");
+        GridEditorButton[] cells = OpenGridEditor();
+        string a = cells[0].ID, c = cells[2].ID;
+        cells[0].IsVisible = false;
+        Tap("FoodGridEditorWindow.Save");
+        Assert.True(AppRun.Until(() => LibraryRowHiddenFoods() == a));
+
+        // What another device chose later comes back from the server.
+        ParseObject row = ParseObject.GetQuery("FitnessLibrary").FindAsync().Result.Single();
+        row["HiddenFoods"] = c;
+        row["LastSavedUTC"] = System.DateTime.UtcNow;
+        row.SaveAsync().Wait();
+        AppRun.Restart("Macros", () => Commands.CurrentScreen is CalculatorWindow);
+        Assert.True(AppRun.Until(() => LocalUser.Instance.HiddenFoods.SequenceEqual(new[] { c })));
+        cells = OpenGridEditor();
+        Assert.Equal(new[] { c }, cells.Where(cell => !cell.IsVisible).Select(cell => cell.ID));
+    }
 }
