@@ -395,4 +395,29 @@ public class GoalTests
         cells = OpenGridEditor();
         Assert.Equal(new[] { c }, cells.Where(cell => !cell.IsVisible).Select(cell => cell.ID));
     }
+
+    [Fact]
+    public void C36_MailMyFoodLogs()
+    {
+        StartKeto();
+        BaseFood food = FoodDatabase.Instance.GetAll().First(f => !(f is CustomFood));
+        EatAndStartNextDay();
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.ExportDayLogs");
+        Tap("NumericPopup.ButtonPressed 1");
+        Assert.True(AppRun.Until(() => Kept.Of("mail").Count == 1));
+        string mail = Kept.Of("mail")[0];
+        Assert.StartsWith("To: \nSubject: My Food Logs", mail);
+        Assert.Contains("DAY 1: " + System.DateTime.Today.ToShortDateString() + " |" + (int)food.Calories + " Calories", mail);
+        Assert.Contains(food.DisplayName + "&emsp;", mail);
+        Assert.Contains("DAY 2: ", mail);
+
+        // A start day past the last day is brought back to the last day.
+        Tap("MainMenu.ExportDayLogs");
+        Screen<NumericPopup>().Value = 9;
+        Tap("NumericPopup.ButtonPressed 1");
+        Assert.True(AppRun.Until(() => Kept.Of("mail").Count == 2));
+        Assert.DoesNotContain("DAY 1: ", Kept.Of("mail")[1]);
+        Assert.Contains("DAY 2: ", Kept.Of("mail")[1]);
+    }
 }
