@@ -420,4 +420,30 @@ public class GoalTests
         Assert.DoesNotContain("DAY 1: ", Kept.Of("mail")[1]);
         Assert.Contains("DAY 2: ", Kept.Of("mail")[1]);
     }
+
+    [Fact]
+    public void C37_EraseAllProgress()
+    {
+        StartKeto();
+        EatAndStartNextDay();
+        string[] days = { FoodLogManager.Instance.GetLog(1).ServerID, FoodLogManager.Instance.GetLog(2).ServerID };
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.PromptReset");
+        Assert.Contains("Are you sure you want to erase 2 days of progress?", Commands.Texts(Screen<Popup>()).Last());
+        // Cancel keeps everything.
+        Tap("Popup.ButtonPressed 1");
+        Assert.Equal(2, LocalUser.DayCount);
+
+        Toolbar before = Toolbar.Instance;
+        Tap("MainMenu.PromptReset");
+        Tap("Popup.ButtonPressed 2");
+        // The app starts again.
+        Assert.True(AppRun.Until(() => Toolbar.Instance != before && Commands.CurrentScreen is CalculatorWindow && LocalUser.Instance.CurrentLog != null));
+        Assert.Equal(1, LocalUser.DayCount);
+        Assert.Equal(1, LocalUser.Instance.CurrentLog.Day);
+        Assert.Empty(LocalUser.Instance.CurrentLog.FoodToday);
+        System.Collections.Generic.List<string> left = ParseObject.GetQuery("DayLog").FindAsync().Result.Select(r => r.ObjectId).ToList();
+        Assert.DoesNotContain(days[0], left);
+        Assert.DoesNotContain(days[1], left);
+    }
 }

@@ -252,9 +252,17 @@ namespace StandIn
             s_loads.Add(new PendingLoad { Index = buildIndex, Operation = operation });
         }
 
-        /// <summary>Destroys what is not DontDestroyOnLoad, then runs the scene's builder.</summary>
+        /// <summary>
+        /// Destroys what is not DontDestroyOnLoad, and what was destroyed before the load was asked
+        /// for (gone at the end of that frame in Unity), then runs the scene's builder.
+        /// </summary>
         static void DoLoad(int buildIndex, AsyncOperation operation)
         {
+            foreach (var d in s_destroys.FindAll(d => d.Due <= Time.time))
+            {
+                s_destroys.Remove(d);
+                DestroyNow(d.Target);
+            }
             foreach (GameObject go in s_objects.ToArray())
                 if (go.m_parent == null && !go.m_template && !go.m_dontDestroy)
                     DestroyNow(go);
