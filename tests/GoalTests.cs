@@ -446,4 +446,33 @@ public class GoalTests
         Assert.DoesNotContain(days[0], left);
         Assert.DoesNotContain(days[1], left);
     }
+
+    [Fact]
+    public void C38_SuggestAFoodIcon()
+    {
+        StartKeto();
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.SuggestIcon");
+        // A Pro feature: the store opens.
+        Screen<IAPMenu>();
+        Store.Approve("com.example.keto.pro");
+        Assert.True(LocalUser.Instance.HasPro);
+        Tap("Toolbar.PushIAPMenu");
+        Tap("Toolbar.PushMainMenu");
+
+        BaseFood known = FoodDatabase.Instance.GetAll().First(f => !(f is CustomFood));
+        Tap("MainMenu.SuggestIcon");
+        AppRun.Run("type StringPopup.TextField " + known.DisplayName);
+        Tap("StringPopup.ButtonPressed 1");
+        Assert.StartsWith("Good news! " + known.DisplayName + " is available already!", Commands.Texts(Screen<Popup>()).Last());
+        Tap("Popup.ButtonPressed 1");
+
+        Tap("MainMenu.SuggestIcon");
+        AppRun.Run("type StringPopup.TextField Kombucha");
+        Tap("StringPopup.ButtonPressed 1");
+        Assert.Equal("Thanks for the suggestion, it has been submitted.", Commands.Texts(Screen<Popup>()).Last());
+        Assert.True(AppRun.Until(() => ParseObject.GetQuery("Suggestion").WhereEqualTo("IconSuggestion", "Kombucha").FindAsync().Result.Any()));
+        ParseObject row = ParseObject.GetQuery("Suggestion").WhereEqualTo("IconSuggestion", "Kombucha").FindAsync().Result.Single();
+        Assert.Equal(ParseUser.CurrentUser.ObjectId, row.Get<ParseObject>("Owner").ObjectId);
+    }
 }
