@@ -475,4 +475,45 @@ public class GoalTests
         ParseObject row = ParseObject.GetQuery("Suggestion").WhereEqualTo("IconSuggestion", "Kombucha").FindAsync().Result.Single();
         Assert.Equal(ParseUser.CurrentUser.ObjectId, row.Get<ParseObject>("Owner").ObjectId);
     }
+
+    [Fact]
+    public void C39_PersonalSettings()
+    {
+        AppRun.StartToMainScreen("Keto");
+        // The first start opens the settings.
+        Screen<SettingsMenu>();
+        TapRow("fullname");
+        AppRun.Run("type StringPopup.TextField Sam");
+        Tap("StringPopup.ButtonPressed 1");
+        TapRow("gender");
+        Assert.Equal("Male", SetVariableButton.FindVariable("gender").GetValue());
+        TapRow("age");
+        Screen<NumericPopup>().Value = 41;
+        Tap("NumericPopup.ButtonPressed 1");
+        TapRow("metric");
+        Assert.Equal("68.04 KG", SetVariableButton.FindVariable("weight").ValueField.text);
+        TapRow("weight");
+        Screen<NumericPopup>().Value = 80;
+        Tap("NumericPopup.ButtonPressed 1");
+        TapRow("exercise");
+        AppRun.Run("give 2");
+        // Closing the list without a pick keeps the level.
+        TapRow("exercise");
+        AppRun.Run("give");
+        Assert.Equal("3 to 5 days a week", SetVariableButton.FindVariable("exercise").ValueField.text);
+        TapRow("breakfast");
+        TapRow("onetouch");
+        Assert.StartsWith("With this enabled, tap a food once", Commands.Texts(Screen<Popup>()).Last());
+        Tap("Popup.ButtonPressed 1");
+
+        Assert.Equal("Sam", LocalUser.Instance.FullName);
+        Assert.True(LocalUser.Instance.IsMale);
+        Assert.False(LocalUser.Instance.RemindBreakfast);
+        ParseUser row = UserRow();
+        Assert.Equal(41, row.Get<int>("Age"));
+        Assert.True(row.Get<bool>("UsesMetric"));
+        Assert.Equal(176.37f, row.Get<float>("CurrentWeightInLbs"), 0.01f);
+        Assert.Equal(1.35f, row.Get<float>("ExerciseMultiplier"));
+        Assert.True(row.Get<bool>("UsesOneTouchEat"));
+    }
 }
