@@ -106,6 +106,28 @@ public static class GoalScene
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>
     public static void Scene(int buildIndex)
     {
+        Toolbar toolbar = buildIndex == 1 ? Object.FindObjectOfType<Toolbar>() : null;
+        if (toolbar != null)
+        {
+            // The grid tutorial over the calculator, shown once the first food is eaten: its help
+            // button opens the day tutorial by itself the first time.
+            GameObject panel = new GameObject("GridTutorial");
+            panel.SetActive(false);
+            panel.transform.SetParent(toolbar.transform);
+            GridTutorial grid = panel.AddComponent<GridTutorial>();
+            grid.DayTutorial = Text(grid, "DayTutorial", "Each day starts fresh: tap a food each time you eat it.").gameObject;
+            grid.DayTutorial.SetActive(false);
+            grid.CalorieTutorial = Text(grid, "CalorieTutorial", "The number on top is what you have left to eat today.").gameObject;
+            grid.CalorieTutorial.SetActive(false);
+            TutorialPanel tutorial = panel.AddComponent<TutorialPanel>();
+            tutorial.Panel = panel.AddComponent<RectTransform>();
+            tutorial.UniqueID = "GridTutorialCount";
+            GameObject help = Child(grid, "Help").gameObject;
+            help.AddComponent<Button>().onClick.AddListener(grid.ShowDayTutorial);
+            help.AddComponent<HitHelpButtonFirstTime>().UniqueID = "GridTutorialHelp";
+            Object.Destroy(toolbar.TutorialPanel.gameObject);
+            toolbar.TutorialPanel = tutorial.Panel;
+        }
     }
 
     static Component Child(Component owner, string name)

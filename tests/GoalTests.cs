@@ -516,4 +516,36 @@ public class GoalTests
         Assert.Equal(1.35f, row.Get<float>("ExerciseMultiplier"));
         Assert.True(row.Get<bool>("UsesOneTouchEat"));
     }
+
+    [Fact]
+    public void C42_GridAndIntroTutorials()
+    {
+        StartKeto();
+        BaseFood food = FoodDatabase.Instance.GetAll().First(f => !(f is CustomFood));
+        CalculatorWindow.Instance.EatFood(food, 1f);
+        Engine.Frame();
+        GridTutorial grid = AppRun.Find<GridTutorial>();
+        Assert.True(grid.DayTutorial.activeSelf);
+        Tap("GridTutorial.ShowCalorieTutorial");
+        Assert.True(grid.CalorieTutorial.activeSelf);
+        Tap("TutorialPanel.CloseTutorial");
+        Assert.False(grid.gameObject.activeSelf);
+        // The grid tutorial shows only after the first food.
+        CalculatorWindow.Instance.EatFood(food, 1f);
+        Assert.False(grid.gameObject.activeSelf);
+
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.FAQClicked");
+        Screen<HelpMenu>();
+        Tap("HelpMenu.PushAppTutorial");
+        IntroTutorial intro = Screen<IntroTutorial>();
+        Assert.Equal(120, intro.GetComponent<Canvas>().sortingOrder);
+        AppRun.Run("wait 0.1");
+        Tap("IntroTutorial.Next");
+        Assert.True(intro.Pages[1].activeSelf);
+        Tap("IntroTutorial.Next");
+        Screen<HelpMenu>();
+        Tap("HelpMenu.TutorialOver");
+        Assert.StartsWith("That's all for now!", Commands.Texts(Screen<Popup>()).Last());
+    }
 }
