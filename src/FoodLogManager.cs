@@ -32,13 +32,13 @@ public class FoodLogManager : SaveableManager<DayLog>
 
 	public void LoadFromServer()
 	{
-		// With an empty cache, logs up to DayCount minus 30 are queried first; the full load waits
-		// until the cache holds at least one day.
+		// With an empty cache, the logs from DayCount minus 30 on are queried first; the full load
+		// waits until the cache holds at least one day.
 		if (m_dayCache.Count == 0)
 		{
 			QueryPair[] query = new QueryPair[2];
 			query[0] = new QueryPair("Owner", ParseUser.CurrentUser);
-			query[1] = new QueryPair("Day", LocalUser.DayCount - 30, QueryPair.QueryType.LessOrEqual);
+			query[1] = new QueryPair("Day", LocalUser.DayCount - 30, QueryPair.QueryType.GreaterOrEqual);
 			Server.Instance.FindObjectByField("DayLog", query, QueryResults);
 
 			StartCoroutine(LoadFromServerLater());

@@ -139,7 +139,7 @@ public class HelpMenu : UIState
 	/// Runs the check behind a loading overlay, then shows an error, a reboot notice, or offers the
 	/// support mail.
 	/// </summary>
-	IEnumerator MonitorErrorCheck()
+	public IEnumerator MonitorErrorCheck()
 	{
 		IsLoading = true;
 		LoadingMessage = "Please Wait...";

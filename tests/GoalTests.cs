@@ -548,4 +548,39 @@ public class GoalTests
         Tap("HelpMenu.TutorialOver");
         Assert.StartsWith("That's all for now!", Commands.Texts(Screen<Popup>()).Last());
     }
+
+    [Fact]
+    public void C43_RepairDuplicateDayLogs()
+    {
+        StartKeto();
+        EatAndStartNextDay();
+        DayLog mine = FoodLogManager.Instance.GetLog(1);
+        Assert.True(AppRun.Until(() => !mine.Dirty && !mine.Syncing && LocalUser.Instance.CurrentLog.Registered));
+        string[] kept = { mine.ServerID, LocalUser.Instance.CurrentLog.ServerID };
+        // Another device made its own day 1.
+        ParseObject duplicate = new ParseObject("DayLog");
+        duplicate["Day"] = 1;
+        duplicate["Owner"] = ParseUser.CurrentUser;
+        duplicate.ACL = new ParseACL(ParseUser.CurrentUser);
+        duplicate.SaveAsync().Wait();
+
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.FAQClicked");
+        Tap("HelpMenu.MonitorErrorCheck");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup p && p.Message == "We fixed some errors checking your account, the app will now reboot."));
+        Toolbar before = Toolbar.Instance;
+        Tap("Popup.ButtonPressed 1");
+        Assert.True(AppRun.Until(() => Toolbar.Instance != before && Commands.CurrentScreen is CalculatorWindow));
+        // The day 1 log with the food is kept, and the user points at the latest day.
+        Assert.Equal(kept.OrderBy(id => id), ParseObject.GetQuery("DayLog").FindAsync().Result.Select(r => r.ObjectId).OrderBy(id => id));
+        Assert.Equal(kept[1], UserRow().Get<string>("CurrentDayID"));
+
+        // With nothing to fix, the check offers the support mail.
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.FAQClicked");
+        Tap("HelpMenu.MonitorErrorCheck");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup p && p.Message == "No common errors found. Press Okay to contact support."));
+        Tap("Popup.ButtonPressed 1");
+        Assert.Contains("Subject: Keto Support Request", Kept.Of("mail").Single());
+    }
 }
