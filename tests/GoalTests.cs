@@ -259,8 +259,8 @@ public class GoalTests
         Assert.True(System.IO.File.Exists(Kept.Of("gallery")[0].Substring("saved ".Length)));
     }
 
-    /// <summary>From the day log: the selfie window, its first-time message closed, a picture from the gallery.</summary>
-    static SelfieWindow TakeSelfie(string picture)
+    /// <summary>From the day log: the selfie window, its first-time message closed.</summary>
+    static void OpenSelfie()
     {
         Tap("Toolbar.PushFoodReview");
         bool first = SaveSystem.GetBool("SelfieTutorial", true);
@@ -270,6 +270,11 @@ public class GoalTests
             Assert.Contains("Your pictures are safely encrypted on our servers.", Commands.Texts(Screen<Popup>()).Last());
             Tap("Popup.ButtonPressed 1");
         }
+    }
+
+    /// <summary>Answers the selfie window's question with a picture from the gallery.</summary>
+    static SelfieWindow PickSelfie(string picture)
+    {
         Assert.Contains("How would you like to take your selfie?", Commands.Texts(Screen<Popup>()));
         Tap("Popup.ButtonPressed 2");
         Assert.True(AppRun.Until(() => Device.Waiting.Any()));
@@ -283,11 +288,24 @@ public class GoalTests
         return Screen<SelfieWindow>();
     }
 
+    static SelfieWindow TakeSelfie(string picture)
+    {
+        OpenSelfie();
+        return PickSelfie(picture);
+    }
+
     [Fact]
     public void C34_DailySelfieEncrypted()
     {
         StartKeto();
-        SelfieWindow selfie = TakeSelfie(Picture("selfie.png"));
+        OpenSelfie();
+        Tap("Popup.ButtonPressed 1");
+        // Nothing to save before a picture is taken.
+        Tap("SelfieWindow.SaveToDevice");
+        Assert.Equal("Please take a picture in order to save your selfie.", Commands.Texts(Screen<Popup>()).Last());
+        Tap("Popup.ButtonPressed 1");
+        Tap("SelfieWindow.RetakeImage");
+        SelfieWindow selfie = PickSelfie(Picture("selfie.png"));
         Assert.Equal(750, selfie.PreviewImage.texture.width);
         Tap("SelfieWindow.RotateLeft");
         Assert.Equal(1000, selfie.PreviewImage.texture.width);
