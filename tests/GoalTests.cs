@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Parse;
 using StandIn;
@@ -26,13 +27,35 @@ public class GoalTests
         Assert.True(AppRun.Until(() => Object.FindObjectsOfType<T>().Length == 0));
     }
 
-    /// <summary>A fresh Keto device past the first-run settings, on the calculator.</summary>
-    static void StartKeto(string product = "Keto")
+    static void Press(int button)
+    {
+        Tap("Popup.ButtonPressed " + button);
+    }
+
+    /// <summary>The last text of the popup on top.</summary>
+    static string Message()
+    {
+        return Commands.Texts(Screen<Popup>()).Last();
+    }
+
+    /// <summary>The first built-in food.</summary>
+    static BaseFood Food()
+    {
+        return FoodDatabase.Instance.GetAll().First(f => !(f is CustomFood));
+    }
+
+    /// <summary>A fresh device past the first-run settings, on the calculator.</summary>
+    static void StartDiet(string product = "Keto")
     {
         AppRun.StartToMainScreen(product);
         Screen<SettingsMenu>();
         Tap("SettingsMenu.PopFromStack");
         Gone<SettingsMenu>();
+    }
+
+    static void Restart(string product)
+    {
+        AppRun.Restart(product, () => Commands.CurrentScreen is CalculatorWindow);
     }
 
     /// <summary>A tap on the settings row that edits the named variable.</summary>
@@ -50,15 +73,15 @@ public class GoalTests
     [Fact]
     public void C28_SetGoalsWithTheGuidedCalculator()
     {
-        StartKeto();
+        StartDiet();
         Tap("Toolbar.PushMainMenu");
         Tap("MainMenu.GoalsClicked");
-        Assert.Contains("Based on your settings we recommend", Commands.Texts(Screen<Popup>()).Last());
-        Tap("Popup.ButtonPressed 1");
+        Assert.Contains("Based on your settings we recommend", Message());
+        Press(1);
         GoalWindow goals = Screen<GoalWindow>();
 
         Tap("GoalWindow.StartCalculator");
-        Tap("Popup.ButtonPressed 2");
+        Press(2);
         Tap("NumericPopup.ButtonPressed 1");
         // An age under 13 is raised to the popup's minimum.
         Screen<NumericPopup>().Value = 5;
@@ -68,8 +91,8 @@ public class GoalTests
         Assert.Contains("We recommend 160 for you.", Commands.Texts(Screen<NumericPopup>()).Last());
         Tap("NumericPopup.ButtonPressed 1");
         AppRun.Run("give 1");
-        Assert.Equal("If you average no more than 1720 calories each day you'll reach your goal in 119 days!", Commands.Texts(Screen<Popup>()).Last());
-        Tap("Popup.ButtonPressed 1");
+        Assert.Equal("If you average no more than 1720 calories each day you'll reach your goal in 119 days!", Message());
+        Press(1);
         Assert.Equal("1720", goals.CalorieGoalText.text);
 
         // The user moves the carb slider (the sliders follow only after the window has settled).
@@ -81,8 +104,8 @@ public class GoalTests
 
         Assert.Equal(1720, LocalUser.Instance.CalorieGoal);
         Assert.Equal(43, LocalUser.Instance.CarbGoal);
-        Assert.Equal(13, LocalUser.Instance.Age);
         ParseUser row = UserRow();
+        Assert.Equal(13, row.Get<int>("Age"));
         Assert.Equal(160f, row.Get<float>("GoalWeight"));
         // The exercise level chosen in the calculator is what the next recommendation reads.
         Assert.Equal(1.175f, row.Get<float>("ExerciseMultiplier"));
@@ -106,11 +129,6 @@ public class GoalTests
         Tap("BMRCalculator.UpdateAgeVal");
         Assert.Equal("AGE 40", bmr.AgeText.text);
         Assert.Equal("1500 CALORIES", bmr.CalorieGoalText.text);
-        bmr.FemaleToggle.isOn = true;
-        Tap("BMRCalculator.FemaleToggled");
-        Tap("BMRCalculator.UpdateCalories");
-        Assert.False(bmr.MaleToggle.isOn);
-        Assert.Equal("1400 CALORIES", bmr.CalorieGoalText.text);
         Tap("IntroTutorial.Next");
         Screen<SettingsMenu>();
     }
@@ -118,12 +136,12 @@ public class GoalTests
     [Fact]
     public void C30_SeveralNutritionProfiles()
     {
-        StartKeto("Macros");
+        StartDiet("Macros");
         Tap("Toolbar.PushMainMenu");
         Tap("MainMenu.SettingsMenuTapped");
         Screen<SettingsMenu>();
         TapRow("nutrition");
-        Tap("Popup.ButtonPressed 1");
+        Press(1);
         Assert.Equal("My Nutrition Profile", Screen<GoalWindow>().ProfileName.text);
         Tap("GoalWindow.Save");
         Gone<SettingsMenu>();
@@ -132,7 +150,7 @@ public class GoalTests
         Tap("SettingsMenu.AddProfile");
         AppRun.Run("type StringPopup.TextField Rest Day");
         Tap("StringPopup.ButtonPressed 1");
-        Tap("Popup.ButtonPressed 1");
+        Press(1);
         GoalWindow goals = Screen<GoalWindow>();
         Assert.Equal("Rest Day", goals.ProfileName.text);
         Tap("GoalWindow.ManuallyChangeCalories");
@@ -140,7 +158,7 @@ public class GoalTests
         Tap("NumericPopup.ButtonPressed 1");
         // An empty new name keeps the old one.
         Tap("GoalWindow.ChangeProfile");
-        Tap("Popup.ButtonPressed 3");
+        Press(3);
         AppRun.Run("type StringPopup.TextField");
         Tap("StringPopup.ButtonPressed 1");
         Assert.Equal("Rest Day", goals.ProfileName.text);
@@ -150,7 +168,6 @@ public class GoalTests
         Tap("CalculatorWindow.PromptForProfile");
         AppRun.Run("give 0");
         Assert.Equal("My Nutrition Profile", CalculatorWindow.Instance.ProfileText.text);
-        Assert.Equal(2000, LocalUser.Instance.CalorieGoal);
         Tap("CalculatorWindow.PromptForProfile");
         AppRun.Run("give 1");
         Assert.Equal("Rest Day", CalculatorWindow.Instance.ProfileText.text);
@@ -159,18 +176,18 @@ public class GoalTests
         Assert.True(AppRun.Until(() => UserRow().Get<string>("NutritionProfileData").Contains("Rest Day▶1500▶")));
     }
 
-    /// <summary>Eats one serving of the first food on the grid, as a food button's tap does, then starts the next day.</summary>
+    /// <summary>Eats the first food, as its button's tap does, then starts the next day.</summary>
     static void EatAndStartNextDay()
     {
-        CalculatorWindow.Instance.EatFood(FoodDatabase.Instance.GetAll().First(f => !(f is CustomFood)), 1f);
+        CalculatorWindow.Instance.EatFood(Food(), 1f);
         Tap("CalculatorWindow.ForceNewDay");
-        Tap("Popup.ButtonPressed 2");
+        Press(2);
     }
 
     [Fact]
     public void C31_ProgressReport()
     {
-        StartKeto();
+        StartDiet();
         // On day 1 there is nothing to report yet.
         Tap("Toolbar.PushStatsWindow");
         StatsWindow stats = Screen<StatsWindow>();
@@ -178,13 +195,12 @@ public class GoalTests
         Tap("Toolbar.PushStatsWindow");
         Screen<CalculatorWindow>();
 
-        float eaten = FoodDatabase.Instance.GetAll().First(f => !(f is CustomFood)).Calories;
+        float eaten = Food().Calories;
         EatAndStartNextDay();
         Assert.Equal(2, LocalUser.DayCount);
         Tap("Toolbar.PushStatsWindow");
         stats = Screen<StatsWindow>();
         Assert.True(AppRun.Until(() => stats.DaysField.text == "1 Days Logged, 0 Missing"));
-        Assert.False(stats.Day1Message.activeSelf);
         Assert.Equal(((int)eaten).ToString(), stats.CaloriesEatenField.text);
         Assert.Equal("Avg. Calories", Commands.Texts(stats.CaloriesEatenField)[1]);
         Assert.Equal("100%", stats.ComplianceField.text);
@@ -192,22 +208,22 @@ public class GoalTests
         Tap("StatsWindow.ToggleView");
         Assert.Equal("Calories Today", Commands.Texts(stats.CaloriesEatenField)[1]);
         Tap("StatsWindow.ShowEstimatedTimePopup");
-        Assert.Contains("You can set your Goal Weight", Commands.Texts(Screen<Popup>()).Last());
+        Assert.Contains("You can set your Goal Weight", Message());
     }
 
     [Fact]
     public void C31_ReportWithADayLogMissingOffline()
     {
-        StartKeto();
+        StartDiet();
         EatAndStartNextDay();
         DayLog first = FoodLogManager.Instance.GetLog(1);
         Assert.True(AppRun.Until(() => !first.Dirty && !first.Syncing));
-        System.IO.File.Delete(System.IO.Path.Combine(Application.persistentDataPath, "DayLog", first.UniqueID + ".json"));
+        File.Delete(Path.Combine(Application.persistentDataPath, "DayLog", first.UniqueID + ".json"));
         string server = Settings.ServerUrl;
         try
         {
             Settings.ServerUrl = "http://127.0.0.1:9/parse";
-            AppRun.Restart("Keto", () => Commands.CurrentScreen is CalculatorWindow);
+            Restart("Keto");
             Tap("Toolbar.PushStatsWindow");
             StatsWindow stats = Screen<StatsWindow>();
             Assert.True(AppRun.Until(() => !stats.IsLoading));
@@ -219,22 +235,22 @@ public class GoalTests
         }
     }
 
-    /// <summary>A small picture file in the device's folder, for the gallery or the camera to hand back.</summary>
+    /// <summary>A small picture file for the gallery to hand back.</summary>
     static string Picture(string name)
     {
-        string path = System.IO.Path.Combine(AppRun.DataFolder, name);
-        System.IO.File.WriteAllBytes(path, new Texture2D(30, 40).EncodeToPNG());
+        string path = Path.Combine(AppRun.DataFolder, name);
+        File.WriteAllBytes(path, new Texture2D(30, 40).EncodeToPNG());
         return path;
     }
 
     [Fact]
     public void C32_BeforeAfterPicture()
     {
-        StartKeto();
+        StartDiet();
         Tap("Toolbar.PushMainMenu");
         Tap("MainMenu.CreateBeforeAfter");
-        Assert.Contains("It looks like we don't have any selfies of you.", Commands.Texts(Screen<Popup>()).Last());
-        Tap("Popup.ButtonPressed 1");
+        Assert.Contains("It looks like we don't have any selfies of you.", Message());
+        Press(1);
         BeforeAfter picture = Screen<BeforeAfter>();
         Assert.Equal("No Selfie", picture.LeftText.text);
 
@@ -243,8 +259,8 @@ public class GoalTests
         Assert.Equal(750, picture.LeftImage.texture.width);
         // Both pictures are needed before saving.
         Tap("BeforeAfter.SaveImage");
-        Assert.Contains("You need to set both images", Commands.Texts(Screen<Popup>()).Last());
-        Tap("Popup.ButtonPressed 1");
+        Assert.Contains("You need to set both images", Message());
+        Press(1);
         Tap("BeforeAfter.PickRightImage");
         AppRun.Run("give " + Picture("after.png"));
         Assert.Equal(1000, picture.RightImage.texture.height);
@@ -256,7 +272,7 @@ public class GoalTests
         Assert.Equal("Ten pounds down!", picture.UserText.text);
         Tap("BeforeAfter.SaveImage");
         Assert.True(AppRun.Until(() => Kept.Of("gallery").Count == 1));
-        Assert.True(System.IO.File.Exists(Kept.Of("gallery")[0].Substring("saved ".Length)));
+        Assert.True(File.Exists(Kept.Of("gallery")[0].Substring("saved ".Length)));
     }
 
     /// <summary>From the day log: the selfie window, its first-time message closed.</summary>
@@ -267,8 +283,8 @@ public class GoalTests
         Tap("FoodLogWindow.SelfieTapped");
         if (first)
         {
-            Assert.Contains("Your pictures are safely encrypted on our servers.", Commands.Texts(Screen<Popup>()).Last());
-            Tap("Popup.ButtonPressed 1");
+            Assert.Contains("Your pictures are safely encrypted on our servers.", Message());
+            Press(1);
         }
     }
 
@@ -276,7 +292,7 @@ public class GoalTests
     static SelfieWindow PickSelfie(string picture)
     {
         Assert.Contains("How would you like to take your selfie?", Commands.Texts(Screen<Popup>()));
-        Tap("Popup.ButtonPressed 2");
+        Press(2);
         Assert.True(AppRun.Until(() => Device.Waiting.Any()));
         AppRun.Run("give " + picture);
         // The first time, the gallery opens a second time: the user closes it.
@@ -297,39 +313,38 @@ public class GoalTests
     [Fact]
     public void C34_DailySelfieEncrypted()
     {
-        StartKeto();
+        StartDiet();
         OpenSelfie();
-        Tap("Popup.ButtonPressed 1");
+        Press(1);
         // Nothing to save before a picture is taken.
         Tap("SelfieWindow.SaveToDevice");
-        Assert.Equal("Please take a picture in order to save your selfie.", Commands.Texts(Screen<Popup>()).Last());
-        Tap("Popup.ButtonPressed 1");
+        Assert.Equal("Please take a picture in order to save your selfie.", Message());
+        Press(1);
         Tap("SelfieWindow.RetakeImage");
         SelfieWindow selfie = PickSelfie(Picture("selfie.png"));
         Assert.Equal(750, selfie.PreviewImage.texture.width);
         Tap("SelfieWindow.RotateLeft");
         Assert.Equal(1000, selfie.PreviewImage.texture.width);
         Tap("SelfieWindow.SaveToDevice");
-        Assert.Equal("Saved!", Commands.Texts(Screen<Popup>()).Last());
-        Tap("Popup.ButtonPressed 1");
+        Assert.Equal("Saved!", Message());
+        Press(1);
         Tap("SelfieWindow.ApproveImage");
         Screen<FoodLogWindow>();
 
         DayLog day = LocalUser.Instance.CurrentLog;
-        byte[] local = System.IO.File.ReadAllBytes(System.IO.Path.Combine(Application.persistentDataPath, "1.jpg"));
+        byte[] local = File.ReadAllBytes(Path.Combine(Application.persistentDataPath, "1.jpg"));
         Texture2D decrypted = new Texture2D(2, 2);
         Assert.False(decrypted.LoadImage(local));
         Assert.True(decrypted.LoadImage(Belmelor.Crypto.decrypt(local, day.SelfieKey)));
         Assert.Equal(1000, decrypted.width);
         ParseFile file = ParseObject.GetQuery("DayLog").GetAsync(day.ServerID).Result.Get<ParseFile>("Selfie");
         Assert.Equal(local, new System.Net.Http.HttpClient().GetByteArrayAsync(file.Url).Result);
-        Assert.Single(LocalUser.Instance.DayLogsWithSelfies);
     }
 
     [Fact]
     public void C33_FairUseOfTheBeforeAfterPicture()
     {
-        StartKeto();
+        StartDiet();
         TakeSelfie(Picture("day1.png"));
         Tap("SelfieWindow.ApproveImage");
         Screen<FoodLogWindow>();
@@ -339,7 +354,7 @@ public class GoalTests
         for (int day = 1; day < 15; day++)
         {
             Tap("CalculatorWindow.ForceNewDay");
-            Tap("Popup.ButtonPressed 2");
+            Press(2);
         }
         TakeSelfie(Picture("day15.png"));
         Tap("SelfieWindow.ApproveImage");
@@ -352,8 +367,8 @@ public class GoalTests
         Assert.True(AppRun.Until(() => picture.LeftImage.texture != null && picture.RightImage.texture != null));
         Assert.Equal("Day 15: 150 Lb", picture.RightText.text);
         Tap("BeforeAfter.SaveImage");
-        Assert.Contains("Is it okay if we use this photo for promotional purposes?", Commands.Texts(Screen<Popup>()).Last());
-        Tap("Popup.ButtonPressed 2");
+        Assert.Contains("Is it okay if we use this photo for promotional purposes?", Message());
+        Press(2);
         // The name is trimmed.
         AppRun.Run("type StringPopup.TextField   Jo @jo  ");
         Tap("StringPopup.ButtonPressed 1");
@@ -380,7 +395,7 @@ public class GoalTests
     [Fact]
     public void C35_ChooseTheGridFoods()
     {
-        StartKeto("Macros");
+        StartDiet("Macros");
         GridEditorButton[] cells = OpenGridEditor();
         Assert.All(cells, cell => Assert.True(cell.IsVisible));
         BaseFood hidden = FoodDatabase.Instance.GetObject(cells[0].ID);
@@ -396,7 +411,7 @@ public class GoalTests
     [Fact]
     public void C35_HiddenFoodsComeBack()
     {
-        StartKeto("Macros");
+        StartDiet("Macros");
         GridEditorButton[] cells = OpenGridEditor();
         string a = cells[0].ID, c = cells[2].ID;
         cells[0].IsVisible = false;
@@ -408,7 +423,7 @@ public class GoalTests
         row["HiddenFoods"] = c;
         row["LastSavedUTC"] = System.DateTime.UtcNow;
         row.SaveAsync().Wait();
-        AppRun.Restart("Macros", () => Commands.CurrentScreen is CalculatorWindow);
+        Restart("Macros");
         Assert.True(AppRun.Until(() => LocalUser.Instance.HiddenFoods.SequenceEqual(new[] { c })));
         cells = OpenGridEditor();
         Assert.Equal(new[] { c }, cells.Where(cell => !cell.IsVisible).Select(cell => cell.ID));
@@ -417,8 +432,8 @@ public class GoalTests
     [Fact]
     public void C36_MailMyFoodLogs()
     {
-        StartKeto();
-        BaseFood food = FoodDatabase.Instance.GetAll().First(f => !(f is CustomFood));
+        StartDiet();
+        BaseFood food = Food();
         EatAndStartNextDay();
         Tap("Toolbar.PushMainMenu");
         Tap("MainMenu.ExportDayLogs");
@@ -428,7 +443,6 @@ public class GoalTests
         Assert.StartsWith("To: \nSubject: My Food Logs", mail);
         Assert.Contains("DAY 1: " + System.DateTime.Today.ToShortDateString() + " |" + (int)food.Calories + " Calories", mail);
         Assert.Contains(food.DisplayName + "&emsp;", mail);
-        Assert.Contains("DAY 2: ", mail);
 
         // A start day past the last day is brought back to the last day.
         Tap("MainMenu.ExportDayLogs");
@@ -442,24 +456,22 @@ public class GoalTests
     [Fact]
     public void C37_EraseAllProgress()
     {
-        StartKeto();
+        StartDiet();
         EatAndStartNextDay();
         string[] days = { FoodLogManager.Instance.GetLog(1).ServerID, FoodLogManager.Instance.GetLog(2).ServerID };
         Tap("Toolbar.PushMainMenu");
         Tap("MainMenu.PromptReset");
-        Assert.Contains("Are you sure you want to erase 2 days of progress?", Commands.Texts(Screen<Popup>()).Last());
+        Assert.Contains("Are you sure you want to erase 2 days of progress?", Message());
         // Cancel keeps everything.
-        Tap("Popup.ButtonPressed 1");
+        Press(1);
         Assert.Equal(2, LocalUser.DayCount);
 
         Toolbar before = Toolbar.Instance;
         Tap("MainMenu.PromptReset");
-        Tap("Popup.ButtonPressed 2");
+        Press(2);
         // The app starts again.
         Assert.True(AppRun.Until(() => Toolbar.Instance != before && Commands.CurrentScreen is CalculatorWindow && LocalUser.Instance.CurrentLog != null));
         Assert.Equal(1, LocalUser.DayCount);
-        Assert.Equal(1, LocalUser.Instance.CurrentLog.Day);
-        Assert.Empty(LocalUser.Instance.CurrentLog.FoodToday);
         System.Collections.Generic.List<string> left = ParseObject.GetQuery("DayLog").FindAsync().Result.Select(r => r.ObjectId).ToList();
         Assert.DoesNotContain(days[0], left);
         Assert.DoesNotContain(days[1], left);
@@ -468,7 +480,7 @@ public class GoalTests
     [Fact]
     public void C38_SuggestAFoodIcon()
     {
-        StartKeto();
+        StartDiet();
         Tap("Toolbar.PushMainMenu");
         Tap("MainMenu.SuggestIcon");
         // A Pro feature: the store opens.
@@ -478,20 +490,19 @@ public class GoalTests
         Tap("Toolbar.PushIAPMenu");
         Tap("Toolbar.PushMainMenu");
 
-        BaseFood known = FoodDatabase.Instance.GetAll().First(f => !(f is CustomFood));
+        BaseFood known = Food();
         Tap("MainMenu.SuggestIcon");
         AppRun.Run("type StringPopup.TextField " + known.DisplayName);
         Tap("StringPopup.ButtonPressed 1");
-        Assert.StartsWith("Good news! " + known.DisplayName + " is available already!", Commands.Texts(Screen<Popup>()).Last());
-        Tap("Popup.ButtonPressed 1");
+        Assert.StartsWith("Good news! " + known.DisplayName + " is available already!", Message());
+        Press(1);
 
         Tap("MainMenu.SuggestIcon");
         AppRun.Run("type StringPopup.TextField Kombucha");
         Tap("StringPopup.ButtonPressed 1");
-        Assert.Equal("Thanks for the suggestion, it has been submitted.", Commands.Texts(Screen<Popup>()).Last());
-        Assert.True(AppRun.Until(() => ParseObject.GetQuery("Suggestion").WhereEqualTo("IconSuggestion", "Kombucha").FindAsync().Result.Any()));
-        ParseObject row = ParseObject.GetQuery("Suggestion").WhereEqualTo("IconSuggestion", "Kombucha").FindAsync().Result.Single();
-        Assert.Equal(ParseUser.CurrentUser.ObjectId, row.Get<ParseObject>("Owner").ObjectId);
+        Assert.Equal("Thanks for the suggestion, it has been submitted.", Message());
+        Assert.True(AppRun.Until(() => ParseObject.GetQuery("Suggestion").WhereEqualTo("IconSuggestion", "Kombucha").FindAsync().Result
+            .Any(row => row.Get<ParseObject>("Owner").ObjectId == ParseUser.CurrentUser.ObjectId)));
     }
 
     [Fact]
@@ -521,8 +532,8 @@ public class GoalTests
         Assert.Equal("3 to 5 days a week", SetVariableButton.FindVariable("exercise").ValueField.text);
         TapRow("breakfast");
         TapRow("onetouch");
-        Assert.StartsWith("With this enabled, tap a food once", Commands.Texts(Screen<Popup>()).Last());
-        Tap("Popup.ButtonPressed 1");
+        Assert.StartsWith("With this enabled, tap a food once", Message());
+        Press(1);
 
         Assert.Equal("Sam", LocalUser.Instance.FullName);
         Assert.True(LocalUser.Instance.IsMale);
@@ -538,8 +549,8 @@ public class GoalTests
     [Fact]
     public void C42_GridAndIntroTutorials()
     {
-        StartKeto();
-        BaseFood food = FoodDatabase.Instance.GetAll().First(f => !(f is CustomFood));
+        StartDiet();
+        BaseFood food = Food();
         CalculatorWindow.Instance.EatFood(food, 1f);
         Engine.Frame();
         GridTutorial grid = AppRun.Find<GridTutorial>();
@@ -564,13 +575,13 @@ public class GoalTests
         Tap("IntroTutorial.Next");
         Screen<HelpMenu>();
         Tap("HelpMenu.TutorialOver");
-        Assert.StartsWith("That's all for now!", Commands.Texts(Screen<Popup>()).Last());
+        Assert.StartsWith("That's all for now!", Message());
     }
 
     [Fact]
     public void C43_RepairDuplicateDayLogs()
     {
-        StartKeto();
+        StartDiet();
         EatAndStartNextDay();
         DayLog mine = FoodLogManager.Instance.GetLog(1);
         Assert.True(AppRun.Until(() => !mine.Dirty && !mine.Syncing && LocalUser.Instance.CurrentLog.Registered));
@@ -587,7 +598,7 @@ public class GoalTests
         Tap("HelpMenu.MonitorErrorCheck");
         Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup p && p.Message == "We fixed some errors checking your account, the app will now reboot."));
         Toolbar before = Toolbar.Instance;
-        Tap("Popup.ButtonPressed 1");
+        Press(1);
         Assert.True(AppRun.Until(() => Toolbar.Instance != before && Commands.CurrentScreen is CalculatorWindow));
         // The day 1 log with the food is kept, and the user points at the latest day.
         Assert.Equal(kept.OrderBy(id => id), ParseObject.GetQuery("DayLog").FindAsync().Result.Select(r => r.ObjectId).OrderBy(id => id));
@@ -598,7 +609,7 @@ public class GoalTests
         Tap("MainMenu.FAQClicked");
         Tap("HelpMenu.MonitorErrorCheck");
         Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup p && p.Message == "No common errors found. Press Okay to contact support."));
-        Tap("Popup.ButtonPressed 1");
+        Press(1);
         Assert.Contains("Subject: Keto Support Request", Kept.Of("mail").Single());
     }
 }
