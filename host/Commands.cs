@@ -41,7 +41,16 @@ public static class Commands
                 Engine.Pause(false);
                 return string.Empty;
             case "give":
-                Device.Give(rest);
+                try
+                {
+                    Device.Give(rest);
+                }
+                catch (Exception e)
+                {
+                    // An answer whose callback throws is logged and the app goes on, as in Unity.
+                    Debug.LogException(e);
+                    return "exception: " + e.Message;
+                }
                 return string.Empty;
             case "quit":
                 return null;
@@ -173,7 +182,7 @@ public static class Commands
         object result;
         try
         {
-            result = method.Invoke(target, values);
+            result = Device.Touch(() => method.Invoke(target, values));
         }
         catch (TargetInvocationException e)
         {
@@ -194,6 +203,7 @@ public static class Commands
         {
             return Enum.Parse(type, text);
         }
+        if (!type.IsValueType && type != typeof(string)) return Engine.LiveRoots.SelectMany(r => r.GetComponentsInChildren<Component>(false)).FirstOrDefault(c => c.name == text && type.IsInstanceOfType(c)); // an object: the live one of that name, else null
         return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
     }
 

@@ -1,5 +1,6 @@
 // What the scenes and the screen prefabs hold for goals, reports, pictures, settings and upkeep (issue 7): only the values the
 // code reads from a scene.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -63,7 +64,6 @@ public static class GoalScene
                 Row(rows, meal, "Remind Me: " + meal, SetVariableButton.FieldType.Options, "Yes", "No");
             }
             Row(rows, "onetouch", "One Touch Eating", SetVariableButton.FieldType.Options, "Yes", "No");
-            settings.ImportWorkoutButton = Row(rows, "importworkout", "Import Workouts", SetVariableButton.FieldType.Options, "Yes", "No").gameObject;
             settings.AddProfileButton = Child(rows, "AddProfile").gameObject;
             settings.NutritionProfilePrefab = (SetVariableButton)StandIn.Engine.Template(typeof(SetVariableButton));
             settings.NutritionProfilePrefab.PopupType = SetVariableButton.FieldType.Custom;
@@ -90,11 +90,6 @@ public static class GoalScene
             beforeAfter.LeftImage.gameObject.AddComponent<AspectRatioFitter>();
             beforeAfter.RightImage = Child(beforeAfter, "RightImage").gameObject.AddComponent<RawImage>();
             beforeAfter.RightImage.gameObject.AddComponent<AspectRatioFitter>();
-        }
-        else if (template is SelfieWindow selfie)
-        {
-            selfie.PreviewImage = Child(selfie, "PreviewImage").gameObject.AddComponent<RawImage>();
-            selfie.PreviewImage.gameObject.AddComponent<AspectRatioFitter>();
         }
         else if (template is GridEditorButton cell)
         {
@@ -146,9 +141,15 @@ public static class GoalScene
         prefab.gameObject.AddComponent<PrefabListeners>().Add = listeners;
     }
 
+    /// <summary>The settings row for the variable, unless the screen already holds one.</summary>
     static SetVariableButton Row(Component rows, string variable, string title, SetVariableButton.FieldType type, params string[] options)
     {
-        SetVariableButton row = Child(rows, variable).gameObject.AddComponent<SetVariableButton>();
+        SetVariableButton row = rows.transform.parent.GetComponentsInChildren<SetVariableButton>(true).FirstOrDefault(r => r.VariableName == variable);
+        if (row != null)
+        {
+            return row;
+        }
+        row = Child(rows, variable).gameObject.AddComponent<SetVariableButton>();
         row.VariableName = variable;
         row.PopupType = type;
         row.OptionLables = options;

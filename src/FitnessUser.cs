@@ -335,11 +335,14 @@ public class FitnessUser : MonoBehaviour
 	
 	public void CreateFriendsRole()
 	{
+		StartCoroutine(DoCreateFriendRole());
 	}
 	
 	private IEnumerator DoCreateFriendRole()
 	{
-		if(FriendRole == null && string.IsNullOrEmpty( FitnessLibrary.Instance.Get<string>("FriendRole") ) )
+		while(FitnessLibrary.Instance == null)//A login clears the library until it reloads
+			yield return null;
+		if(FriendRole == null && string.IsNullOrEmpty( FitnessLibrary.Instance.GetKey("FriendRole") ) )
 		{
 			ParseRole shareRole = new ParseRole(ParseUser.CurrentUser.ObjectId + "-friends", 
 			                                    new ParseACL(ParseUser.CurrentUser));
@@ -361,7 +364,7 @@ public class FitnessUser : MonoBehaviour
 		}
 		else if(FriendRole == null)
 		{
-			string roleID = FitnessLibrary.Instance.Get<string>("FriendRole");
+			string roleID = FitnessLibrary.Instance.GetKey("FriendRole");
 			ParseRole role = ParseObject.CreateWithoutData<ParseRole>(roleID);
 			System.Threading.Tasks.Task<ParseRole> fetchTask = role.FetchAsync();
 			
@@ -429,7 +432,7 @@ public class FitnessUser : MonoBehaviour
 		m_logger.AppendLine(m_username + " WaitForLogin() is complete. Verified = " + Verified);
 		if(callback != null)
 		{
-			callback(!Verified, "Verify Failed");
+			callback(!Verified || ActiveUsername != m_username, "Verify Failed");
 		}
 		
 		yield return null;
@@ -556,7 +559,7 @@ public class FitnessUser : MonoBehaviour
 		
 		Debug.LogError("PROMPTING");
 		m_password = string.Empty;
-		StringPopup popup = Toolbar.Instance.PushStringPopup("Please enter the password for " + Username);
+		StringPopup popup = UIManager.ManagerInstance.PushStringPopup("Please enter the password for " + Username);
 		popup.StartingString = string.Empty;
 		popup.OnClosedCallback = PasswordSet;
 		popup.OnCancelledCallback = PasswordCancelled;
@@ -757,6 +760,12 @@ public class FitnessUser : MonoBehaviour
 			callback(true, "Faulted");
 			CreateAnonUser();
 			yield break; 
+		}
+		// Only the e-mail changed: the session goes on, as there is no new password to log back in with.
+		if(m_password == string.Empty)
+		{
+			callback(false, string.Empty);
+			yield break;
 		}
 		
 		Debug.LogError("User account updated");

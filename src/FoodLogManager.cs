@@ -32,8 +32,8 @@ public class FoodLogManager : SaveableManager<DayLog>
 
 	public void LoadFromServer()
 	{
-		// With an empty cache, the logs from DayCount minus 30 on are queried first; the full load
-		// waits until the cache holds at least one day.
+		// With an empty cache, the logs from DayCount minus 30 on are queried first; the full load waits
+		// until the cache holds at least one day.
 		if (m_dayCache.Count == 0)
 		{
 			QueryPair[] query = new QueryPair[2];

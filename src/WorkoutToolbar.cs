@@ -108,11 +108,8 @@ public class WorkoutToolbar : UIManager
     public void PushExerciseSelector(WorkoutChangeEditor m_Editor_ = null)
     {
         ScreenNameText.text = "Pick Exercises";
-        var PickerWindow = PickerWindowPrefab;
-        // This sets a field on the prefab asset, not on an instance, so it stays set for later
-        // pushes.
+        var PickerWindow = Push(PickerWindowPrefab) as ExercisePickerWindow;
         PickerWindow.ChangeEditor = m_Editor_;
-        Push(PickerWindow);
     }
 
     public void PushWorkoutSelect()
@@ -232,7 +229,7 @@ public class WorkoutToolbar : UIManager
         ExerciseDescriptionPopup temp = Push(DescriptionPopupPrefab) as ExerciseDescriptionPopup;
         temp.SetUpDescription(myBase_.DisplayName, myBase_.Description, myBase_.Sprite);
     }
-    public void SendWorkoutNotification(float hoursUntilNextMessage_, string message_, string title_)
+    public void SendWorkoutNotification(float hoursUntilNextMessage_, string title_, string message_)
     {
         // Adds then subtracts UtcNow, so the span is about the given hours: 1.5 gives 90 minutes.
         var tempTimeSpan = DateTime.UtcNow.AddHours(hoursUntilNextMessage_) - DateTime.UtcNow;
