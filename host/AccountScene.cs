@@ -1,6 +1,7 @@
 // What the scenes and the screen prefabs hold for accounts and reminders (issue 4): only the values the
 // code reads from a scene.
 using UnityEngine;
+using static Scenes;
 using UnityEngine.UI;
 
 public static class AccountScene
@@ -9,12 +10,6 @@ public static class AccountScene
     public static void Prefab(Component template)
     {
         // A dialog's button labels sit on their own buttons, which Setup shows and hides.
-        if (template is Popup popup && popup.OptionButton1 == null)
-        {
-            popup.OptionButton1 = ButtonLabel(popup, "Button1");
-            popup.OptionButton2 = ButtonLabel(popup, "Button2");
-            popup.OptionButton3 = ButtonLabel(popup, "Button3");
-        }
         // Each product's account rows, "username" and "password", and the handler that binds them:
         // the diet apps' on their account screen, the fasting and workout products' in their settings
         // (inside a diet app, the fasting and workout parts share the diet app's account screen).
@@ -43,13 +38,6 @@ public static class AccountScene
     {
     }
 
-    static Text ButtonLabel(Component owner, string name)
-    {
-        GameObject button = Child(owner.gameObject, name);
-        button.AddComponent<Button>();
-        return Child(button, "Text").AddComponent<Text>();
-    }
-
     /// <summary>An "Account" child of the screen with the handler and its two rows.</summary>
     static T[] Rows<T>(Component screen, System.Type handler) where T : Component
     {
@@ -58,10 +46,4 @@ public static class AccountScene
         return new[] { Child(account, "username").AddComponent<T>(), Child(account, "password").AddComponent<T>() };
     }
 
-    static GameObject Child(GameObject parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        return child;
-    }
 }

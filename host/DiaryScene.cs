@@ -2,6 +2,7 @@
 // code reads from a scene.
 using System.Linq;
 using UnityEngine;
+using static Scenes;
 using UnityEngine.UI;
 
 public static class DiaryScene
@@ -47,13 +48,6 @@ public static class DiaryScene
             log.SnackHeader = log.SnackInfoText.transform.parent.gameObject;
             log.DinnerHeader = log.DinnerInfoText.transform.parent.gameObject;
             log.FastedMessage = Text(log, "FastedMessage", string.Empty).gameObject;
-        }
-        else if (template is Popup popup && popup.OptionButton1 == null)
-        {
-            // Each option's label sits on its own button, which Setup shows or hides.
-            popup.OptionButton1 = Text(Add<Button>(popup, "Option1"), "Label", string.Empty);
-            popup.OptionButton2 = Text(Add<Button>(popup, "Option2"), "Label", string.Empty);
-            popup.OptionButton3 = Text(Add<Button>(popup, "Option3"), "Label", string.Empty);
         }
     }
 
@@ -152,11 +146,4 @@ public static class DiaryScene
         return child.AddComponent<T>();
     }
 
-    /// <summary>A Text child of a screen or prefab that holds what the scene holds.</summary>
-    static Text Text(Component owner, string name, string text)
-    {
-        Text label = Add<Text>(owner, name);
-        label.text = text;
-        return label;
-    }
 }

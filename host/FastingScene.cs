@@ -1,6 +1,7 @@
 // What the scenes and the screen prefabs hold for the fasting part (issue 8): only the values the
 // code reads from a scene.
 using UnityEngine;
+using static Scenes;
 using UnityEngine.UI;
 
 public static class FastingScene
@@ -9,12 +10,6 @@ public static class FastingScene
     public static void Prefab(Component template)
     {
         // A dialog's option labels sit on their buttons: Popup.Setup hides a button through the label's parent.
-        if (template is Popup popup && popup.OptionButton1 == null)
-        {
-            popup.OptionButton1 = Text(Child(popup, "Button1"), "Label", string.Empty);
-            popup.OptionButton2 = Text(Child(popup, "Button2"), "Label", string.Empty);
-            popup.OptionButton3 = Text(Child(popup, "Button3"), "Label", string.Empty);
-        }
         // The screens whose number popups hand back a value stay shown under them, so that the
         // answer's coroutines (saving, moving on) can run on them.
         if (template is SelectScreen || template is CustomTimeScreen || template is FastScreen || template is LogsScreen)
@@ -83,14 +78,6 @@ public static class FastingScene
             Row(account, "username", ChangeVariableButton.FieldType.String, new string[0]);
             Row(account, "password", ChangeVariableButton.FieldType.String, new string[0]).IsPassword = true;
         }
-        // The upgrade button buys Fasting Pro.
-        if (template is UpgradeScreen upgrade)
-        {
-            GameObject button = Child(upgrade, "TopButton");
-            upgrade.TopButton = button.AddComponent<Button>();
-            Text(button, "Label", "Upgrade for {0}");
-            button.AddComponent<IAPButton>().SKU = "fasting_pro";
-        }
         // The history: two bars (the average, this fast) in each graph.
         if (template is LogsScreen logs)
         {
@@ -155,22 +142,4 @@ public static class FastingScene
         return (RectTransform)go.transform;
     }
 
-    static GameObject Child(Component owner, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(owner.transform);
-        return child;
-    }
-
-    static Text Text(Component owner, string name, string text)
-    {
-        Text label = Child(owner, name).AddComponent<Text>();
-        label.text = text;
-        return label;
-    }
-
-    static Text Text(GameObject owner, string name, string text)
-    {
-        return Text(owner.transform, name, text);
-    }
 }

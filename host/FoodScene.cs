@@ -49,13 +49,6 @@ public static class FoodScene
             // The meal-label button, which a meal creator's cell hides.
             cell.MealButtonText = Child<Text>(Child<Button>(cell, "MealButton"), "Label");
         }
-        if (template is Popup popup && popup.OptionButton1 == null)
-        {
-            // Each option's label sits on its own button, which Setup shows or hides.
-            popup.OptionButton1 = Child<Text>(Child<Button>(popup, "Option1"), "Text");
-            popup.OptionButton2 = Child<Text>(Child<Button>(popup, "Option2"), "Text");
-            popup.OptionButton3 = Child<Text>(Child<Button>(popup, "Option3"), "Text");
-        }
     }
 
     /// <summary>A scene's builder has run: add or set what that scene holds.</summary>

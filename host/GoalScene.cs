@@ -2,6 +2,7 @@
 // code reads from a scene.
 using System.Linq;
 using UnityEngine;
+using static Scenes;
 using UnityEngine.UI;
 
 public static class GoalScene
@@ -9,14 +10,7 @@ public static class GoalScene
     /// <summary>A prefab was made for a serialized field: set what that prefab holds.</summary>
     public static void Prefab(Component template)
     {
-        if (template is Popup popup)
-        {
-            // Each option label sits on its own button, which Setup shows or hides.
-            popup.OptionButton1 = popup.OptionButton1 ?? Text(Child(popup, "Button1"), "Label", string.Empty);
-            popup.OptionButton2 = popup.OptionButton2 ?? Text(Child(popup, "Button2"), "Label", string.Empty);
-            popup.OptionButton3 = popup.OptionButton3 ?? Text(Child(popup, "Button3"), "Label", string.Empty);
-        }
-        else if (template is GoalWindow goals)
+        if (template is GoalWindow goals)
         {
             // The macro sliders run in whole percent.
             goals.CarbPercent = Percent(goals, "CarbPercent");
@@ -180,15 +174,6 @@ public static class GoalScene
         return slider;
     }
 
-    /// <summary>A Text child of a screen or prefab that holds what the scene holds.</summary>
-    static Text Text(Component owner, string name, string text)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(owner.transform);
-        Text label = child.AddComponent<Text>();
-        label.text = text;
-        return label;
-    }
 }
 
 /// <summary>Adds a prefab's persistent listeners to each instance as it wakes.</summary>

@@ -52,6 +52,13 @@ public static class Scenes
         {
             template.gameObject.AddComponent<AlphaControl>();
         }
+        // A dialog's option labels sit on their own buttons, which Popup.Setup shows and hides.
+        if (template is Popup popup)
+        {
+            popup.OptionButton1 = Text(Child(popup, "Button1").AddComponent<Button>(), "Label", string.Empty);
+            popup.OptionButton2 = Text(Child(popup, "Button2").AddComponent<Button>(), "Label", string.Empty);
+            popup.OptionButton3 = Text(Child(popup, "Button3").AddComponent<Button>(), "Label", string.Empty);
+        }
         AccountScene.Prefab(template);
         DiaryScene.Prefab(template);
         FoodScene.Prefab(template);
@@ -113,14 +120,30 @@ public static class Scenes
         new GameObject("WorkoutToolbar").AddComponent<WorkoutToolbar>();
     }
 
-    /// <summary>A Text child of a screen or prefab that holds what the scene holds.</summary>
-    static Text Text(Component owner, string name, string text)
+    /// <summary>A child object of a scene object or prefab.</summary>
+    public static GameObject Child(Component owner, string name)
     {
         GameObject child = new GameObject(name);
         child.transform.SetParent(owner.transform);
-        Text label = child.AddComponent<Text>();
+        return child;
+    }
+
+    public static GameObject Child(GameObject owner, string name)
+    {
+        return Child(owner.transform, name);
+    }
+
+    /// <summary>A Text child of a scene object or prefab, holding what the scene holds.</summary>
+    public static Text Text(Component owner, string name, string text)
+    {
+        Text label = Child(owner, name).AddComponent<Text>();
         label.text = text;
         return label;
+    }
+
+    public static Text Text(GameObject owner, string name, string text)
+    {
+        return Text(owner.transform, name, text);
     }
 
     /// <summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using BeliefEngine.HealthKit;
 using UnityEngine;
+using static Scenes;
 using UnityEngine.UI;
 
 public static class WorkoutScene
@@ -13,12 +14,6 @@ public static class WorkoutScene
     public static void Prefab(Component template)
     {
         // A dialog's option labels sit on their own buttons, which Setup shows and hides.
-        if (template is Popup popup && popup.OptionButton1 == null)
-        {
-            popup.OptionButton1 = Text(Child(popup, "Button1"), "Label", "");
-            popup.OptionButton2 = Text(Child(popup, "Button2"), "Label", "");
-            popup.OptionButton3 = Text(Child(popup, "Button3"), "Label", "");
-        }
         // The plan list keeps a header and its add button as its first two children; the plan
         // editor's grid keeps a header first.
         if (template is WorkoutSelectEditor select && select.Grid == null)
@@ -169,20 +164,4 @@ public static class WorkoutScene
         return recorder;
     }
 
-    static GameObject Child(Component owner, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(owner.transform);
-        return child;
-    }
-
-    /// <summary>A Text child of a screen or prefab that holds what the scene holds.</summary>
-    static Text Text(GameObject owner, string name, string text)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(owner.transform);
-        Text label = child.AddComponent<Text>();
-        label.text = text;
-        return label;
-    }
 }
