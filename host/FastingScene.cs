@@ -70,13 +70,14 @@ public static class FastingScene
                 string[] parts = row.Split(':');
                 Row(settings, parts[0], (ChangeVariableButton.FieldType)System.Enum.Parse(typeof(ChangeVariableButton.FieldType), parts[1]), parts.Length > 2 ? parts[2].Split('|') : new string[0]);
             }
+            // The account panel, where AccountScene has not put the product's own (scene 2 of a diet app).
             if (template.GetComponentsInChildren<FastingAccountHandler>(true).Length == 0)
             {
-                Child(settings, "Account").AddComponent<FastingAccountHandler>();
+                GameObject account = Child(settings, "Account");
+                account.AddComponent<FastingAccountHandler>();
+                Row(account.transform, "username", ChangeVariableButton.FieldType.String, new string[0]);
+                Row(account.transform, "password", ChangeVariableButton.FieldType.String, new string[0]).IsPassword = true;
             }
-            Component account = template.GetComponentsInChildren<FastingAccountHandler>(true)[0];
-            Row(account, "username", ChangeVariableButton.FieldType.String, new string[0]);
-            Row(account, "password", ChangeVariableButton.FieldType.String, new string[0]).IsPassword = true;
         }
         // The history: two bars (the average, this fast) in each graph.
         if (template is LogsScreen logs)

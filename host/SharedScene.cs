@@ -9,12 +9,7 @@ public static class SharedScene
     /// <summary>A prefab was made for a serialized field: set what that prefab holds.</summary>
     public static void Prefab(Component template)
     {
-        // A dialog's option labels sit on their buttons: Popup.Setup hides a button through the label's parent.
-        // The settings screens hold the account panel, with its privacy link (A11).
-        if (template is FastingSettings && template.GetComponentsInChildren<FastingAccountHandler>(true).Length == 0)
-        {
-            Child(template, "Account").AddComponent<FastingAccountHandler>();
-        }
+        // The workout settings hold the account panel, with its privacy link (A11).
         if (template is WorkoutSettings && template.GetComponentsInChildren<WorkoutAccountHandler>(true).Length == 0)
         {
             Child(template, "Account").AddComponent<WorkoutAccountHandler>();
