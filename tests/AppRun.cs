@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using StandIn;
@@ -48,6 +49,24 @@ public static class AppRun
     {
         Start(product, () => Commands.CurrentScreen is IntroTutorial);
         Run("tap IntroTutorial.Close");
+    }
+
+    /// <summary>
+    /// Workout Pro, which no purchase in this code grants: the maker's server sets it on the user's
+    /// row with the master key, and the app reads it when it fetches its user on a resume.
+    /// </summary>
+    public static void GrantWorkoutPro()
+    {
+        string key = Environment.GetEnvironmentVariable("PARSE_MASTER_KEY");
+        HttpRequestMessage update = new HttpRequestMessage(HttpMethod.Put, Settings.ServerUrl + "/users/" + Parse.ParseUser.CurrentUser.ObjectId);
+        update.Headers.Add("X-Parse-Application-Id", Settings.AppId);
+        update.Headers.Add("X-Parse-Master-Key", string.IsNullOrEmpty(key) ? "local-master-key" : key);
+        update.Content = new StringContent("{\"HasWorkoutPro\":true}", System.Text.Encoding.UTF8, "application/json");
+        Assert.True(new HttpClient().Send(update).IsSuccessStatusCode);
+        Run("pause");
+        Run("wait 2.2");
+        Run("resume");
+        Assert.True(Until(() => LocalUser.Instance.HasWorkoutPro && !UIManager.ManagerInstance.IsLoading));
     }
 
     public static string Run(string command)

@@ -453,7 +453,7 @@ public class DiaryTests
     public void C40_AQuickFastFromTheDietApp()
     {
         Start();
-        LocalUser.Instance.HasFastingPro = true; // as a Fasting Pro purchase leaves it
+        Store.Approve("com.example.keto.fasting_pro");
         Tap("Toolbar.PushMainMenu");
         Assert.True(AppRun.Until(() => Commands.CurrentScreen is MainMenu));
         Tap("MainMenu.QuickFast");
@@ -482,9 +482,9 @@ public class DiaryTests
     public void C41_ExerciseCaloriesRaiseTheBudget()
     {
         Start();
-        // Pro and Workout Pro, as their purchases leave them, and a workout logged today.
-        LocalUser.Instance.HasPro = true;
-        LocalUser.Instance.HasWorkoutPro = true;
+        // Pro bought, Workout Pro from the account, and a workout logged today.
+        Store.Approve("com.example.keto.pro");
+        AppRun.GrantWorkoutPro();
         ExerciseLogManager.Instance.AddObject(new ExerciseLog { StartExerciseDate = System.DateTime.Now, SavedCaloriesBurned = 300 });
 
         Tap("Toolbar.PushSettingsMenu");

@@ -111,8 +111,7 @@ public class FastingTests
 
     static void GrantFastingPro()
     {
-        // As a Fasting Pro purchase sets it.
-        LocalUser.Instance.HasFastingPro = true;
+        Store.Approve("com.example." + Settings.ProductName.ToLowerInvariant() + ".fasting_pro");
     }
 
     [Fact]

@@ -268,7 +268,7 @@ public class SharedTests
         Assert.True(AppRun.Until(() => Commands.CurrentScreen is CalculatorWindow));
 
         // Workout Pro comes from the account: the workout part opens, its settings rows work, and it leads back.
-        LocalUser.Instance.HasWorkoutPro = true;
+        AppRun.GrantWorkoutPro();
         AppRun.Run("tap Toolbar.PushMainMenu");
         AppRun.Run("tap MainMenu.SelectedSwitchWorkout");
         Assert.True(AppRun.Until(() => UIManager.ManagerInstance is WorkoutToolbar && Commands.CurrentScreen != null));

@@ -288,7 +288,7 @@ public class WorkoutTests
         AppRun.StartToMainScreen("Keto");
         Until(() => Commands.CurrentScreen is CalculatorWindow || Commands.CurrentScreen is SettingsMenu);
         // Workout Pro comes with the account; the diet app then opens scene 3 as MainMenu does.
-        LocalUser.Instance.HasWorkoutPro = true;
+        AppRun.GrantWorkoutPro();
         UnityEngine.SceneManagement.SceneManager.LoadScene(3);
         On<WorkoutSelectEditor>();
         Plan("Push Day", "Bench Press", "Running");
