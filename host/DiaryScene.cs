@@ -73,10 +73,11 @@ public static class DiaryScene
         calculator.GridScrollRect.gameObject.AddComponent<ScrollRectEnsureVisible>();
         calculator.FoodGrid = Add<GridLayoutGroup>(calculator.GridScrollRect, "FoodGrid");
         calculator.GridScrollRect.content = (RectTransform)calculator.FoodGrid.transform;
-        QuickCell(calculator, "quickwater", "Water", "cup", 0f, 0f, 0f);
-        QuickCell(calculator, "quickcarbs", "Quick Add Carbs", "g", 1f, 0f, 0f);
-        QuickCell(calculator, "quickfat", "Quick Add Fat", "g", 0f, 1f, 0f);
-        QuickCell(calculator, "quickprotein", "Quick Add Protein", "g", 0f, 0f, 1f);
+        // A quick cell's calories are per unit: 4 a gram of carbs or protein, 9 a gram of fat.
+        QuickCell(calculator, "quickwater", "Water", "cup", 0, 0f, 0f, 0f);
+        QuickCell(calculator, "quickcarbs", "Quick Add Carbs", "g", 4, 1f, 0f, 0f);
+        QuickCell(calculator, "quickfat", "Quick Add Fat", "g", 9, 0f, 1f, 0f);
+        QuickCell(calculator, "quickprotein", "Quick Add Protein", "g", 4, 0f, 0f, 1f);
 
         calculator.PortionPanel = Add<PortionPanel>(calculator, "PortionPanel");
         calculator.PortionPanel.PortionTracker = Add<InlineNumericUpDown>(calculator.PortionPanel, "PortionTracker");
@@ -90,13 +91,14 @@ public static class DiaryScene
         }
     }
 
-    static void QuickCell(CalculatorWindow calculator, string id, string name, string unit, float carbs, float fat, float protein)
+    static void QuickCell(CalculatorWindow calculator, string id, string name, string unit, int calories, float carbs, float fat, float protein)
     {
         FoodButton cell = Add<FoodButton>(calculator.FoodGrid, name);
         cell.ID = id;
         cell.DisplayName = Text(cell, "DisplayName", name);
         cell.PortionSize = 1f;
         cell.PortionInfo = unit;
+        cell.Calories = calories;
         cell.Carbs = carbs;
         cell.Fat = fat;
         cell.Protein = protein;

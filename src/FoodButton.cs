@@ -115,6 +115,7 @@ public class FoodButton : MonoBehaviour {
             BaseFood food = new BaseFood();
             food.ID = ID;
             food.DisplayName = DisplayName.text;
+            food.Calories = Calories;
             food.Fat = Fat;
             food.Carbs = Carbs;
             food.Protein = Protein;

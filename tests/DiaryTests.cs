@@ -137,6 +137,7 @@ public class DiaryTests
         Enter("12");
         Assert.True(AppRun.Until(() => Log.FoodToday.Count == 1));
         Assert.True(AppRun.Until(() => CalculatorWindow.Instance.FatText.text == (LocalUser.Instance.FatGoal - 12).ToString()));
+        Assert.Equal(2000 - 108, LocalUser.Instance.CaloriesLeft);
         EatenFood fat = Assert.Single(SavedFoods());
         Assert.Equal(("quickfat", 12f, ""), (fat.FoodID, fat.Portion, fat.MealLabel));
     }
