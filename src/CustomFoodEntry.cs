@@ -150,6 +150,7 @@ public class CustomFoodEntry : MonoBehaviour
 		// foods with IsDeleted set.
 		MyFood.IsDeleted = true;
 		MyFood.Dirty = true;
+		MyFood.Removed();
 		
 		//destroy gameobject and refresh UI.
 		Destroy(this.gameObject);

@@ -200,6 +200,8 @@ public class FoodTests
         Assert.Empty(FoodDatabase.Instance.CustomFoods);
         Assert.True(AppRun.Find<CustomFoodWindow>().NoFoodMessage.activeSelf);
         Assert.True(AppRun.Until(() => Row(food).Get<bool>("IsDeleted")));
+        // Its cell leaves the calculator's grid at once.
+        Assert.DoesNotContain(Commands.Find("FoodButton"), c => ((FoodButton)c).ID == food.ID);
     }
 
     [Fact]
