@@ -143,9 +143,8 @@ public class Meal : CustomFood, System.IComparable<Meal>
                 }
             }
 
-            // Integer division truncates, and the serving count is cast to int first: 450 calories
-            // over 2.5 servings gives 450 / 2 = 225.
-            return cal / Mathf.Max(1, (int)NumberOfServings);
+            // Truncated to whole calories: 450 calories over 2.5 servings gives 180.
+            return (int)(cal / NumberOfServings);
         }
         // Totals are derived from the food list, so assigned values are discarded.
         set

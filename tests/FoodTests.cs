@@ -338,11 +338,11 @@ public class FoodTests
             AppRun.Run("tap FoodButton#" + (cell + 1) + ".EatFood");
         }
         AppRun.Run("tap MealCreatorWindow.ChangePortion");
-        AppRun.Find<NumericPopup>().Value = 2;
+        AppRun.Find<NumericPopup>().Value = 2.5f;
         AppRun.Run("tap NumericPopup.ButtonPressed 1");
         MealCreatorWindow creator = AppRun.Find<MealCreatorWindow>();
-        Assert.Equal("Makes 2 Servings", creator.PortionText.text);
-        Assert.StartsWith("200 Calories", creator.NutritionSummary.text);
+        Assert.Equal("Makes 2.5 Servings", creator.PortionText.text);
+        Assert.StartsWith("160 Calories", creator.NutritionSummary.text);
 
         // Saving without a name asks for one; an empty one saves nothing.
         AppRun.Run("tap MealCreatorWindow.Save");
@@ -355,7 +355,7 @@ public class FoodTests
         Assert.True(AppRun.Until(() => Commands.CurrentScreen is CustomFoodWindow));
         Assert.Contains("Cracker Lunch", Screen());
         Meal meal = FoodDatabase.Instance.Meals.Single();
-        Assert.Equal(200, meal.Calories);
+        Assert.Equal(160, meal.Calories);
         Parse.ParseObject row = Row(meal);
         Assert.Equal("Cracker Lunch", row.Get<string>("DisplayName"));
         Assert.Equal(3, ((System.Collections.IList)row["FoodList"]).Count);
