@@ -355,6 +355,7 @@ public class GoalWindow : UIState
 
         LocalUser.Instance.HeightInInches = m_height;
         LocalUser.Instance.Age = m_age;
+        LocalUser.Instance.IsMale = m_male;
 
         // The start weight is set only once, on the first save while it is still zero.
         if (LocalUser.Instance.StartWeightInLbs == 0)

@@ -81,7 +81,7 @@ public class GoalTests
         GoalWindow goals = Screen<GoalWindow>();
 
         Tap("GoalWindow.StartCalculator");
-        Press(2);
+        Press(1);
         Tap("NumericPopup.ButtonPressed 1");
         // An age under 13 is raised to the popup's minimum.
         Screen<NumericPopup>().Value = 5;
@@ -91,21 +91,22 @@ public class GoalTests
         Assert.Contains("We recommend 160 for you.", Commands.Texts(Screen<NumericPopup>()).Last());
         Tap("NumericPopup.ButtonPressed 1");
         AppRun.Run("give 1");
-        Assert.Equal("If you average no more than 1720 calories each day you'll reach your goal in 119 days!", Message());
+        Assert.Equal("If you average no more than 1881 calories each day you'll reach your goal in 99 days!", Message());
         Press(1);
-        Assert.Equal("1720", goals.CalorieGoalText.text);
+        Assert.Equal("1881", goals.CalorieGoalText.text);
 
         // The user moves the carb slider (the sliders follow only after the window has settled).
         AppRun.Run("wait 0.2");
         goals.CarbPercent.value = 10;
-        Assert.Equal(new[] { "10%", "65%", "25%", "43g", "124g" }, new[] { goals.CarbPercentLabel.text, goals.FatPercentLabel.text, goals.ProteinPercentLabel.text, goals.CarbGoalLabel.text, goals.FatGoalLabel.text });
+        Assert.Equal(new[] { "10%", "65%", "25%", "47g", "136g" }, new[] { goals.CarbPercentLabel.text, goals.FatPercentLabel.text, goals.ProteinPercentLabel.text, goals.CarbGoalLabel.text, goals.FatGoalLabel.text });
         Tap("GoalWindow.Save");
         Screen<CalculatorWindow>();
 
-        Assert.Equal(1720, LocalUser.Instance.CalorieGoal);
-        Assert.Equal(43, LocalUser.Instance.CarbGoal);
+        Assert.Equal(1881, LocalUser.Instance.CalorieGoal);
+        Assert.Equal(47, LocalUser.Instance.CarbGoal);
         ParseUser row = UserRow();
         Assert.Equal(13, row.Get<int>("Age"));
+        Assert.True(row.Get<bool>("IsMale"));
         Assert.Equal(160f, row.Get<float>("GoalWeight"));
         // The exercise level chosen in the calculator is what the next recommendation reads.
         Assert.Equal(1.175f, row.Get<float>("ExerciseMultiplier"));
