@@ -1137,6 +1137,14 @@ public class FastLogManager : SaveableManager<FastLog>
 	{
 		LoadAllFromServer(false, string.Empty);
 	}
+
+	public override List<FastLog> GetAll()
+	{
+		// In start order, whatever order the fasts were loaded in.
+		List<FastLog> list = base.GetAll();
+		list.Sort((a, b) => a.StartDate.CompareTo(b.StartDate));
+		return list;
+	}
 	
 	private System.Collections.IEnumerator HoldToRefresh()
 	{

@@ -345,8 +345,8 @@ public class FastingTests
     public void F9_BrowseHistory()
     {
         Start();
-        // Eight finished 16-hour fasts, one a day.
-        for (int i = 8; i >= 1; i--)
+        // Eight finished 16-hour fasts, one a day, handed over newest first.
+        for (int i = 1; i <= 8; i++)
         {
             FastLog log = new FastLog(DateTime.UtcNow.AddDays(-i), 16, -1f);
             log.FastActive = false;
@@ -355,6 +355,7 @@ public class FastingTests
         Tap("SelectScreen.ActivateLogsWindow");
         LogsScreen logs = On<LogsScreen>();
         Assert.Equal("Fast #8 of 8", logs.FastNumberText.text);
+        Assert.Equal(DisplayDateTime.DateToCalendarFormat(DateTime.Now.AddDays(-1), false, false), logs.LogDateText.text);
         Assert.Equal("00  16  00", logs.FastTimeText.text);
         Assert.Equal("--- lbs.", logs.StartWeightText.text);
         Tap("LogsScreen.MoveThroughLogs false");
