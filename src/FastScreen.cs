@@ -310,8 +310,7 @@ public class FastScreen : UIState {
     void CreateEndOfFastMessage() {
         TimeSpan fastTotalTime = ActiveFastLog.EndDate - ActiveFastLog.StartDate;
         string cancellationMessage = "You've reached the end of your " + Mathf.FloorToInt((float)fastTotalTime.TotalHours) + " hour fast!";
-        // CurrentTime is passed as the delay, so it must hold the remaining time when this runs.
-        m_splashManager.SendEndFastNotification(CurrentTime, cancellationMessage);
+        m_splashManager.SendEndFastNotification(ActiveFastLog.EndDate - System.DateTime.UtcNow, cancellationMessage);
         LocalUser.Instance.EndFastNotificationActive = true;
     }
 

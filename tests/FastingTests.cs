@@ -280,6 +280,11 @@ public class FastingTests
         Pick(DateTime.Now.AddHours(-1));
         Assert.Equal(shown, screen.EndTimeText.text);
         Assert.Equal(end, Fast.EndDate);
+        // A later end moves the end notice with it.
+        Tap("FastScreen.ActivateDateTimeChange false");
+        end = Pick(DateTime.Now.AddHours(3));
+        string notice = Kept.Of("android").Last(t => t.Contains("Fast Completed!"));
+        Assert.InRange((end - DateTime.Now).TotalMilliseconds - long.Parse(notice.Split(", ")[1]), -60000, 60000);
 
         // The time popup keeps the time it shows when confirmed.
         ChangeFastPopup popup = (ChangeFastPopup)Engine.Template(typeof(ChangeFastPopup));
