@@ -70,6 +70,8 @@ public static class FastingScene
                 string[] parts = row.Split(':');
                 Row(settings, parts[0], (ChangeVariableButton.FieldType)System.Enum.Parse(typeof(ChangeVariableButton.FieldType), parts[1]), parts.Length > 2 ? parts[2].Split('|') : new string[0]);
             }
+            // The nutrition-profile row, which Start hides or shows by product.
+            settings.SettingsProfileObjects.Add(Rect(Text(settings, "Profiles", "Nutrition Profiles").gameObject));
             // The account panel, where AccountScene has not put the product's own (scene 2 of a diet app).
             if (template.GetComponentsInChildren<FastingAccountHandler>(true).Length == 0)
             {

@@ -12,8 +12,9 @@ public class FastingSettings : UIState
 
 	void Start()
 	{
-		// Nutrition profile rows show only in the app whose product name is "Fasting".
-		if (Application.productName != "Fasting")
+		// Nutrition profile rows are hidden in the app whose product name is "Fasting", which has
+		// no calorie toolbar for them.
+		if (Application.productName == "Fasting")
 		{
 			foreach (RectTransform transform in SettingsProfileObjects)
 			{

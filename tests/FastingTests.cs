@@ -501,7 +501,8 @@ public class FastingTests
         Start();
         Tap("SplashManager.PushMainMenu");
         Tap("FastingMainMenu.TappedSettings");
-        On<FastingSettings>();
+        // The fasting app keeps no nutrition profiles: their rows stay hidden.
+        Assert.False(On<FastingSettings>().SettingsProfileObjects.Single().gameObject.activeSelf);
         ChangeVariableButton weight = ChangeVariableButton.FindVariable("weight");
         Assert.Equal("150 Lbs", weight.ValueField.text);
         // Metric on and off again: the weight comes back as it was.
