@@ -170,7 +170,7 @@ public class SetRecorder : MonoBehaviour {
 	void ValSet(float val) {
 		// Rounds the value to one decimal place, for example 12.46 becomes 12.5.
 		DisplayCount = float.Parse(val.ToString("#0.#"));
-		LocalUser.Instance.CurrentExerciseLog.Dirty = true;
+		Parent.MyInstance.Dirty = true;
 	}
 
 	void Update() {

@@ -311,6 +311,14 @@ public class WorkoutTests
         Until(() => Count("ExerciseInstance", row, "Reps") == 3);
         Assert.Equal(new object[] { "5", "5", "4" }, Row("ExerciseInstance", row).Get<IList<object>>("Reps"));
         Until(() => Row("ExerciseInstance", Instance(log, 1).StoredServerID).Get<float>("Time") == 10f);
+        // Typed values outlast closing the app; the popup rebuilds the rows, running first.
+        Taps("SetRecorder#3.Tap", 2);
+        Number("0");
+        Tap("SetRecorder#3.Tap");
+        Number("3");
+        AppRun.Restart("Workout");
+        Until(() => Commands.Find("SetRecorder").Count == 6);
+        Assert.Equal(new[] { "5", "5", "0", "1", "10", "3" }, Commands.Find("SetRecorder").Select(c => ((SetRecorder)c).CountLabel.text));
     }
 
     [Fact]
