@@ -342,7 +342,9 @@ public class WorkoutGrid : UIState
 	/// </summary>
 	void EndResponse(int val){
 		if(val == 2){
-			CompleteWorkout();
+			// Delayed so the rows rebuilt as the dialog closed have updated before CompleteWorkout
+			// reads whether each is complete.
+			Invoke ("CompleteWorkout", .03f);
 		}
 	}
 	

@@ -386,17 +386,23 @@ public class WorkoutTests
     public void W11_FinishTheWorkout()
     {
         ExerciseLog log = Session();
-        // Ending early asks first.
+        // Bench press done, running not: ending early asks first.
+        Tap("SetRecorder#1.Tap");
+        Tap("SetRecorder#2.Tap");
+        Tap("SetRecorder#3.Tap");
         Tap("WorkoutGrid.EndWorkout");
         Assert.Contains("ready to end your current workout?", Answer(1));
         On<WorkoutGrid>();
-        Finish();
+        Tap("WorkoutGrid.EndWorkout");
+        Answer(2);
+        On<ExerciseLogsWindow>();
+        Shows("EST. CALORIES BURNED");
         Assert.Contains(log.SavedCaloriesBurned.ToString(), Shown());
         Until(() => !Row("ExerciseLog", log.StoredServerID).Get<bool>("ExerciseLogActive"));
         Assert.Equal(log.SavedCaloriesBurned, Row("ExerciseLog", log.StoredServerID).Get<int>("SavedCaloriesBurned"));
-        // Both goals were met, so both move up by their step.
+        // Only bench press met its goals, so only it moves up by its step.
         List<ExerciseBlueprint> goals = Db.Workouts.Single().Exercises;
-        Assert.Equal(1.5f, goals[1].GoalDistance);
+        Assert.Equal(1f, goals[1].GoalDistance);
         Until(() => Row("ExerciseBlueprint", goals[0].StoredServerID).Get<float>("GoalWeight") == 50f);
         Assert.Contains(Kept.Of("android"), c => c.Contains(", Workout Time!, Are you ready to get pumped up?,"));
     }
