@@ -199,17 +199,13 @@ public class ExerciseInstance : BaseExercise
     }
 
     /// <summary>
-    /// False when the blueprint cannot be found, so the weightlifting formula is used.
+    /// Read from the instance's own copy of the category, so it holds after its plan is deleted.
     /// </summary>
     public bool IsCardio
     {
         get
         {
-            if (ExerciseDatabase.Instance.GetBlueprint(MyBlueprintID) != null)
-            {
-                return ExerciseDatabase.Instance.GetBlueprint(MyBlueprintID).Category == "Cardio";
-            }
-            else return false;
+            return Category == "Cardio";
         }
     }
 

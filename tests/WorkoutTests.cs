@@ -549,6 +549,7 @@ public class WorkoutTests
     {
         ExerciseLog log = Session();
         Finish();
+        int calories = log.SavedCaloriesBurned;
         Plans();
         WorkoutBlueprint plan = Db.Workouts.Single();
         string planRow = plan.StoredServerID, benchRow = plan.Exercises[0].StoredServerID, logRow = log.StoredServerID;
@@ -559,6 +560,10 @@ public class WorkoutTests
         Tap("WorkoutSelectionButton.Delete");
         Answer(2);
         Until(() => !Shown().Contains("Push Day") && Gone("WorkoutBlueprint", planRow) && Gone("ExerciseBlueprint", benchRow));
+        // Its logged running still counts as cardio in the history.
+        Tap("WorkoutToolbar.PushDayLogReview");
+        Shows(calories + "\nEST. CALORIES BURNED");
+        Assert.Equal(calories, log.SavedCaloriesBurned);
 
         Tap("WorkoutToolbar.PushMainMenu");
         Tap("WorkoutMainMenu.TappedDeleteAllLogs");
