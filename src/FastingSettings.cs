@@ -12,9 +12,9 @@ public class FastingSettings : UIState
 
 	void Start()
 	{
-		// Nutrition profile rows are hidden in the app whose product name is "Fasting", which has
-		// no calorie toolbar for them.
-		if (Application.productName == "Fasting")
+		// Nutrition profile rows show only where the calorie counter's toolbar, which their buttons
+		// use, is live: not in the Fasting app, nor in a diet app's fasting scene.
+		if (Toolbar.Instance == null)
 		{
 			foreach (RectTransform transform in SettingsProfileObjects)
 			{

@@ -520,6 +520,16 @@ public class FastingTests
         ParseUser user = ParseUser.Query.GetAsync(ParseUser.CurrentUser.ObjectId).Result;
         Assert.False(user.Get<bool>("TimerCountingDown"));
         Assert.Equal(41, user.Get<int>("Age"));
+
+        // Nor in a diet app's fasting part, where the calorie toolbar is gone.
+        AppRun.StartToMainScreen("Macros");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is SettingsMenu || Commands.CurrentScreen is CalculatorWindow));
+        GrantFastingPro();
+        SceneManager.LoadScene(2);
+        On<SelectScreen>();
+        Tap("SplashManager.PushMainMenu");
+        Tap("FastingMainMenu.TappedSettings");
+        Assert.False(On<FastingSettings>().SettingsProfileObjects.Single().gameObject.activeSelf);
     }
 
     [Fact]
