@@ -12,8 +12,9 @@ public class FastingSettings : UIState
 
 	void Start()
 	{
-		// Nutrition profile rows show only in the app whose product name is "Fasting".
-		if (Application.productName != "Fasting")
+		// Nutrition profile rows show only where the calorie counter's toolbar, which their buttons
+		// use, is live: not in the Fasting app, nor in a diet app's fasting scene.
+		if (Toolbar.Instance == null)
 		{
 			foreach (RectTransform transform in SettingsProfileObjects)
 			{

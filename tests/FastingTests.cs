@@ -279,6 +279,11 @@ public class FastingTests
         Pick(DateTime.Now.AddHours(-1));
         Assert.Equal(shown, screen.EndTimeText.text);
         Assert.Equal(end, Fast.EndDate);
+        // A later end moves the end notice with it.
+        Tap("FastScreen.ActivateDateTimeChange false");
+        end = Pick(DateTime.Now.AddHours(3));
+        string notice = Kept.Of("android").Last(t => t.Contains("Fast Completed!"));
+        Assert.InRange((end - DateTime.Now).TotalMilliseconds - long.Parse(notice.Split(", ")[1]), -60000, 60000);
 
         // The time popup keeps the time it shows when confirmed.
         ChangeFastPopup popup = (ChangeFastPopup)Engine.Template(typeof(ChangeFastPopup));
@@ -344,8 +349,8 @@ public class FastingTests
     public void F9_BrowseHistory()
     {
         Start();
-        // Eight finished 16-hour fasts, one a day.
-        for (int i = 8; i >= 1; i--)
+        // Eight finished 16-hour fasts, one a day, handed over newest first.
+        for (int i = 1; i <= 8; i++)
         {
             FastLog log = new FastLog(DateTime.UtcNow.AddDays(-i), 16, -1f);
             log.FastActive = false;
@@ -354,6 +359,7 @@ public class FastingTests
         Tap("SelectScreen.ActivateLogsWindow");
         LogsScreen logs = On<LogsScreen>();
         Assert.Equal("Fast #8 of 8", logs.FastNumberText.text);
+        Assert.Equal(DisplayDateTime.DateToCalendarFormat(DateTime.Now.AddDays(-1), false, false), logs.LogDateText.text);
         Assert.Equal("00  16  00", logs.FastTimeText.text);
         Assert.Equal("--- lbs.", logs.StartWeightText.text);
         Tap("LogsScreen.MoveThroughLogs false");
@@ -494,7 +500,8 @@ public class FastingTests
         Start();
         Tap("SplashManager.PushMainMenu");
         Tap("FastingMainMenu.TappedSettings");
-        On<FastingSettings>();
+        // The fasting app keeps no nutrition profiles: their rows stay hidden.
+        Assert.False(On<FastingSettings>().SettingsProfileObjects.Single().gameObject.activeSelf);
         ChangeVariableButton weight = ChangeVariableButton.FindVariable("weight");
         Assert.Equal("150 Lbs", weight.ValueField.text);
         // Metric on and off again: the weight comes back as it was.
@@ -512,6 +519,16 @@ public class FastingTests
         ParseUser user = ParseUser.Query.GetAsync(ParseUser.CurrentUser.ObjectId).Result;
         Assert.False(user.Get<bool>("TimerCountingDown"));
         Assert.Equal(41, user.Get<int>("Age"));
+
+        // Nor in a diet app's fasting part, where the calorie toolbar is gone.
+        AppRun.StartToMainScreen("Macros");
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is SettingsMenu || Commands.CurrentScreen is CalculatorWindow));
+        GrantFastingPro();
+        SceneManager.LoadScene(2);
+        On<SelectScreen>();
+        Tap("SplashManager.PushMainMenu");
+        Tap("FastingMainMenu.TappedSettings");
+        Assert.False(On<FastingSettings>().SettingsProfileObjects.Single().gameObject.activeSelf);
     }
 
     [Fact]

@@ -311,6 +311,14 @@ public class WorkoutTests
         Until(() => Count("ExerciseInstance", row, "Reps") == 3);
         Assert.Equal(new object[] { "5", "5", "4" }, Row("ExerciseInstance", row).Get<IList<object>>("Reps"));
         Until(() => Row("ExerciseInstance", Instance(log, 1).StoredServerID).Get<float>("Time") == 10f);
+        // Typed values outlast closing the app; the popup rebuilds the rows, running first.
+        Taps("SetRecorder#3.Tap", 2);
+        Number("0");
+        Tap("SetRecorder#3.Tap");
+        Number("3");
+        AppRun.Restart("Workout");
+        Until(() => Commands.Find("SetRecorder").Count == 6);
+        Assert.Equal(new[] { "5", "5", "0", "1", "10", "3" }, Commands.Find("SetRecorder").Select(c => ((SetRecorder)c).CountLabel.text));
     }
 
     [Fact]
@@ -378,17 +386,23 @@ public class WorkoutTests
     public void W11_FinishTheWorkout()
     {
         ExerciseLog log = Session();
-        // Ending early asks first.
+        // Bench press done, running not: ending early asks first.
+        Tap("SetRecorder#1.Tap");
+        Tap("SetRecorder#2.Tap");
+        Tap("SetRecorder#3.Tap");
         Tap("WorkoutGrid.EndWorkout");
         Assert.Contains("ready to end your current workout?", Answer(1));
         On<WorkoutGrid>();
-        Finish();
+        Tap("WorkoutGrid.EndWorkout");
+        Answer(2);
+        On<ExerciseLogsWindow>();
+        Shows("EST. CALORIES BURNED");
         Assert.Contains(log.SavedCaloriesBurned.ToString(), Shown());
         Until(() => !Row("ExerciseLog", log.StoredServerID).Get<bool>("ExerciseLogActive"));
         Assert.Equal(log.SavedCaloriesBurned, Row("ExerciseLog", log.StoredServerID).Get<int>("SavedCaloriesBurned"));
-        // Both goals were met, so both move up by their step.
+        // Only bench press met its goals, so only it moves up by its step.
         List<ExerciseBlueprint> goals = Db.Workouts.Single().Exercises;
-        Assert.Equal(1.5f, goals[1].GoalDistance);
+        Assert.Equal(1f, goals[1].GoalDistance);
         Until(() => Row("ExerciseBlueprint", goals[0].StoredServerID).Get<float>("GoalWeight") == 50f);
         Assert.Contains(Kept.Of("android"), c => c.Contains(", Workout Time!, Are you ready to get pumped up?,"));
     }
@@ -535,6 +549,7 @@ public class WorkoutTests
     {
         ExerciseLog log = Session();
         Finish();
+        int calories = log.SavedCaloriesBurned;
         Plans();
         WorkoutBlueprint plan = Db.Workouts.Single();
         string planRow = plan.StoredServerID, benchRow = plan.Exercises[0].StoredServerID, logRow = log.StoredServerID;
@@ -545,6 +560,10 @@ public class WorkoutTests
         Tap("WorkoutSelectionButton.Delete");
         Answer(2);
         Until(() => !Shown().Contains("Push Day") && Gone("WorkoutBlueprint", planRow) && Gone("ExerciseBlueprint", benchRow));
+        // Its logged running still counts as cardio in the history.
+        Tap("WorkoutToolbar.PushDayLogReview");
+        Shows(calories + "\nEST. CALORIES BURNED");
+        Assert.Equal(calories, log.SavedCaloriesBurned);
 
         Tap("WorkoutToolbar.PushMainMenu");
         Tap("WorkoutMainMenu.TappedDeleteAllLogs");
