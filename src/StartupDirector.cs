@@ -854,5 +854,6 @@ public class StartupDirector : MonoBehaviour
         // Bring them back into the fold... after a week.
         System.DateTime weekTime = System.DateTime.Today.AddDays(7).AddHours(18);
         ScheduleReminder(weekTime, "Haven't seen you in a week! Miss you. :(");
+        LocalUser.Instance.LastSeen = DateTime.Now;
     }
 }

@@ -312,5 +312,9 @@ public class AccountTests
         {
             Assert.Contains(calls, call => call.Contains(reminder));
         }
+
+        // Seen today: the next start's dinner reminder asks about today's food.
+        AppRun.Restart("Keto", () => Kept.Of("android").Count(call => call.Contains("SetNotification")) == 6);
+        Assert.Contains(Kept.Of("android"), call => call.Contains("Did you enter all of your food today?"));
     }
 }
