@@ -745,6 +745,7 @@ public class FitnessUser : MonoBehaviour
 
 		Debug.LogError("Changing password");
 		m_logger.AppendLine(m_username + " Changing password");
+		string oldUsername = ParseUser.CurrentUser.Username;
 		ParseUser.CurrentUser.Username = m_username;
 		ParseUser.CurrentUser.Email = m_username;
 		if(m_password != string.Empty)
@@ -757,6 +758,8 @@ public class FitnessUser : MonoBehaviour
 
 		if(task.IsCanceled || task.IsFaulted)
 		{
+			Username = string.Empty;
+			Username = ParseUser.CurrentUser.Username = oldUsername;
 			callback(true, "Faulted");
 			CreateAnonUser();
 			yield break; 

@@ -135,6 +135,13 @@ public class AccountTests
         Enter(Password);
         Answer(2);
         Assert.Equal("Unable to create your account. Try logging in with the email address " + taken, Message());
+        AppRun.Run("tap Popup.ButtonPressed 1");
+
+        // After a restart the device still has only its own account, not the other person's e-mail.
+        AppRun.Restart("Keto");
+        GoToAccount("Keto");
+        Assert.DoesNotContain(taken, Commands.Texts(Commands.CurrentScreen));
+        Assert.False(FitnessUser.Instance.HasAccount);
     }
 
     [Theory]
