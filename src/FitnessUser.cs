@@ -434,13 +434,6 @@ public class FitnessUser : MonoBehaviour
 		{
 			callback(!Verified || ActiveUsername != m_username, "Verify Failed");
 		}
-		
-		yield return null;
-
-		if(!Verified)
-		{
-			CreateAnonUser(callback);
-		}
 	}
 
 	private void LoginGenericCallback(bool failed, string error)
@@ -475,7 +468,8 @@ public class FitnessUser : MonoBehaviour
 	{
 		if(failed && ParseUser.CurrentUser == null)
 		{
-			CreateAnonUser();
+			if(!HasAccount)
+				CreateAnonUser();
 		}
 		else
 			Verified = true;
@@ -545,6 +539,7 @@ public class FitnessUser : MonoBehaviour
 		
 		Debug.LogError("FitnessUser DoLoging() : Login successful");
 		m_logger.AppendLine(m_username + "DoLogin() Success!");
+		Username = m_username;
 		Verified = true;
 		ParseUser.CurrentUser.Increment("Logins");
 		m_loggingIn = false;

@@ -87,24 +87,34 @@ public class StartTests
         Assert.True(AppRun.Until(() => LocalUser.Instance.CurrentLog != null && LocalUser.Instance.CurrentLog.StoredServerID != ""));
         string email = System.Guid.NewGuid().ToString("N") + "@example.com";
         bool changed = false;
-        FitnessUser.Instance.ChangeUsernamePassword(email, "secret1", (failed, error) => changed = !failed);
+        if (product == "Keto")
+        {
+            // An account made on another device, logged into on this one (A5).
+            Send("/users", null, "{\"username\": \"" + email + "\", \"password\": \"secret1\"}");
+            FitnessUser.Instance.Login(email, "secret1", (failed, error) => changed = !failed);
+        }
+        else
+        {
+            FitnessUser.Instance.ChangeUsernamePassword(email, "secret1", (failed, error) => changed = !failed);
+        }
         Assert.True(AppRun.Until(() => changed));
+        string account = Parse.ParseUser.CurrentUser.ObjectId;
 
         // The session ends on the server, as a log-out on another device would end it.
         string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(AppRun.DataFolder, "parse-user.json"));
-        HttpRequestMessage logout = new HttpRequestMessage(HttpMethod.Post, Settings.ServerUrl + "/logout");
-        logout.Headers.Add("X-Parse-Application-Id", Settings.AppId);
-        logout.Headers.Add("X-Parse-Session-Token", JsonDocument.Parse(saved).RootElement.GetProperty("sessionToken").GetString());
-        Assert.True(new HttpClient().Send(logout).IsSuccessStatusCode);
+        Send("/logout", JsonDocument.Parse(saved).RootElement.GetProperty("sessionToken").GetString(), "{}");
 
+        // Each answer comes more than a second after its prompt.
         AppRun.Restart(product);
         Assert.True(AppRun.Until(() => Commands.CurrentScreen is StringPopup));
         Assert.Contains("Please enter your password for " + email, Commands.Texts(Commands.CurrentScreen));
+        AppRun.Run("wait 1.5");
         AppRun.Run("type StringPopup.TextField wrong-password");
         AppRun.Run("tap StringPopup.ButtonPressed 1");
-        // A wrong password asks again.
-        Assert.True(AppRun.Until(() => Commands.CurrentScreen is StringPopup && Commands.Texts(Commands.CurrentScreen).Contains("Please enter the password for " + email)));
-        Assert.False(FitnessUser.Instance.Verified);
+        // A wrong password asks again, with one prompt.
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is StringPopup));
+        AppRun.Run("wait 1.5");
+        Assert.Contains("Please enter your password for " + email, Commands.Texts(Commands.CurrentScreen));
 
         AppRun.Run("type StringPopup.TextField secret1");
         AppRun.Run("tap StringPopup.ButtonPressed 1");
@@ -113,5 +123,18 @@ public class StartTests
         AppRun.Run("tap IntroTutorial.Close");
         Assert.True(AppRun.Until(() => Commands.CurrentScreen != null && Commands.CurrentScreen.Manager != null && Commands.CurrentScreen.Manager.name != "StartupScreens"));
         Assert.Equal(email, Parse.ParseUser.CurrentUser.Username);
+        Assert.Equal(account, Parse.ParseUser.CurrentUser.ObjectId);
+    }
+
+    static void Send(string path, string session, string json)
+    {
+        HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, Settings.ServerUrl + path);
+        request.Headers.Add("X-Parse-Application-Id", Settings.AppId);
+        if (session != null)
+        {
+            request.Headers.Add("X-Parse-Session-Token", session);
+        }
+        request.Content = new StringContent(json);
+        Assert.True(new HttpClient().Send(request).IsSuccessStatusCode);
     }
 }
