@@ -434,13 +434,6 @@ public class FitnessUser : MonoBehaviour
 		{
 			callback(!Verified || ActiveUsername != m_username, "Verify Failed");
 		}
-		
-		yield return null;
-
-		if(!Verified)
-		{
-			CreateAnonUser(callback);
-		}
 	}
 
 	private void LoginGenericCallback(bool failed, string error)
@@ -475,7 +468,8 @@ public class FitnessUser : MonoBehaviour
 	{
 		if(failed && ParseUser.CurrentUser == null)
 		{
-			CreateAnonUser();
+			if(!HasAccount)
+				CreateAnonUser();
 		}
 		else
 			Verified = true;
@@ -545,6 +539,7 @@ public class FitnessUser : MonoBehaviour
 		
 		Debug.LogError("FitnessUser DoLoging() : Login successful");
 		m_logger.AppendLine(m_username + "DoLogin() Success!");
+		Username = m_username;
 		Verified = true;
 		ParseUser.CurrentUser.Increment("Logins");
 		m_loggingIn = false;
@@ -745,6 +740,7 @@ public class FitnessUser : MonoBehaviour
 
 		Debug.LogError("Changing password");
 		m_logger.AppendLine(m_username + " Changing password");
+		string oldUsername = ParseUser.CurrentUser.Username;
 		ParseUser.CurrentUser.Username = m_username;
 		ParseUser.CurrentUser.Email = m_username;
 		if(m_password != string.Empty)
@@ -757,6 +753,8 @@ public class FitnessUser : MonoBehaviour
 
 		if(task.IsCanceled || task.IsFaulted)
 		{
+			Username = string.Empty;
+			Username = ParseUser.CurrentUser.Username = oldUsername;
 			callback(true, "Faulted");
 			CreateAnonUser();
 			yield break; 

@@ -135,6 +135,13 @@ public class AccountTests
         Enter(Password);
         Answer(2);
         Assert.Equal("Unable to create your account. Try logging in with the email address " + taken, Message());
+        AppRun.Run("tap Popup.ButtonPressed 1");
+
+        // After a restart the device still has only its own account, not the other person's e-mail.
+        AppRun.Restart("Keto");
+        GoToAccount("Keto");
+        Assert.DoesNotContain(taken, Commands.Texts(Commands.CurrentScreen));
+        Assert.False(FitnessUser.Instance.HasAccount);
     }
 
     [Theory]
@@ -312,5 +319,9 @@ public class AccountTests
         {
             Assert.Contains(calls, call => call.Contains(reminder));
         }
+
+        // Seen today: the next start's dinner reminder asks about today's food.
+        AppRun.Restart("Keto", () => Kept.Of("android").Count(call => call.Contains("SetNotification")) == 6);
+        Assert.Contains(Kept.Of("android"), call => call.Contains("Did you enter all of your food today?"));
     }
 }
