@@ -572,10 +572,14 @@ public class DayLog : SaveableSyncObject
 
 			// The selfie is a constant, so we must re-save it with the update.
 			string path = Path.Combine(Application.persistentDataPath, Day + ".jpg");
-			// Byte arrays of length 2 or less are treated as empty and are not written to disk.
+			// Byte arrays of length 2 or less are treated as empty and remove the file from disk.
 			if (value.Bytes != null && value.Bytes.Length > 2)
 			{
 				File.WriteAllBytes(path, value.Bytes);
+			}
+			else
+			{
+				File.Delete(path);
 			}
 			Dirty = true;
 		}

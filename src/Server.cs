@@ -681,8 +681,12 @@ public class Server : MonoBehaviour {
 								yield return null;
 							}
 							fileRef.ServerFile = file;
+							fileRef.URL = file.Url.AbsoluteUri;
 							fileRef.Status = CloudFileReference.FileStatus.Syncronized;
 							serverObject[key] = file;
+							// Saved again so the local file keeps the URL; a new object is saved once registered.
+							if(appObject.Registered)
+								appObject.Dirty = true;
 						}
 					} else if(fileRef.ServerFile != null && !serverObject.ContainsKey(key)) {
 						// A file already uploaded for another object (a branded copy of a custom food) is

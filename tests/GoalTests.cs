@@ -339,6 +339,18 @@ public class GoalTests
         Assert.Equal(1000, decrypted.width);
         ParseFile file = ParseObject.GetQuery("DayLog").GetAsync(day.ServerID).Result.Get<ParseFile>("Selfie");
         Assert.Equal(local, new System.Net.Http.HttpClient().GetByteArrayAsync(file.Url).Result);
+
+        // Reopened, the server keeps the picture; once deleted, it stays gone.
+        Restart("Keto");
+        Assert.True(AppRun.Until(() => LocalUser.Instance.CurrentLog.Registered && !LocalUser.Instance.CurrentLog.Dirty && !LocalUser.Instance.CurrentLog.Syncing));
+        Assert.True(ParseObject.GetQuery("DayLog").GetAsync(day.ServerID).Result.ContainsKey("Selfie"));
+        OpenSelfie();
+        Tap("SelfieWindow.RetakeImage");
+        Assert.Equal("Permanently delete this image?", Message());
+        Press(2);
+        Restart("Keto");
+        OpenSelfie();
+        Assert.Contains("How would you like to take your selfie?", Commands.Texts(Screen<Popup>()));
     }
 
     [Fact]
