@@ -949,23 +949,22 @@ public class FastLog : SaveableSyncObject
 	public CloudFileReference BeforeSelfie
 	{
 		get { return (CloudFileReference)Get("BeforeSelfie", new CloudFileReference()); }
-		// Setting a photo saves the whole log at once, which also writes the photo bytes to disk.
-		set { Set("BeforeSelfie", (CloudFileReference)value); Save();}
+		// Setting a photo saves the whole log at once, which also writes the photo bytes to disk; an
+		// empty photo removes them.
+		set { Set("BeforeSelfie", (CloudFileReference)value); if (value.Bytes.Length <= 1) File.Delete(Path.Combine(Application.persistentDataPath, StartDate.ToLongDateString() + "-Before.jpg")); Save();}
 	}
 	
 	public CloudFileReference AfterSelfie
 	{
 		get { return (CloudFileReference)Get("AfterSelfie", new CloudFileReference()); }
-		set { Set("AfterSelfie", (CloudFileReference)value); Save();}
+		set { Set("AfterSelfie", (CloudFileReference)value); if (value.Bytes.Length <= 1) File.Delete(Path.Combine(Application.persistentDataPath, EndDate.ToLongDateString() + "-After.jpg")); Save();}
 	}
 	
 	public bool HasBeforeSelfie
 	{
 		get
 		{
-			// This path uses the short date and time format, while images are saved under the long
-			// date format, so the two file names differ.
-			string path = Path.Combine(Application.persistentDataPath, StartDate.ToShortDateString() + "-" + StartDate.ToShortTimeString() +"-Before.jpg");
+			string path = Path.Combine(Application.persistentDataPath, StartDate.ToLongDateString() + "-Before.jpg");
 			if (File.Exists(path))
 				return true;
 			if (BeforeSelfie.Status == CloudFileReference.FileStatus.NotSet)
@@ -982,7 +981,7 @@ public class FastLog : SaveableSyncObject
 	{
 		get
 		{
-			string path = Path.Combine(Application.persistentDataPath, EndDate.ToShortDateString() +  "-" + EndDate.ToShortTimeString() +"-After.jpg");
+			string path = Path.Combine(Application.persistentDataPath, EndDate.ToLongDateString() + "-After.jpg");
 			if (File.Exists(path))
 				return true;
 			if (AfterSelfie.Status == CloudFileReference.FileStatus.NotSet)

@@ -247,7 +247,7 @@ public class SaveableSyncObject : SyncObject
         if (type == "CloudFile")
         {
             string url = strData;
-            CloudFileReference cloudFile = new CloudFileReference(url);
+            CloudFileReference cloudFile = url == string.Empty ? new CloudFileReference() : new CloudFileReference(url);
             newData = cloudFile;
         }
         else if (type == typeof(float).ToString())

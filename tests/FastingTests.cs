@@ -444,8 +444,14 @@ public class FastingTests
         string picture = System.IO.Path.Combine(Settings.ResourcesFolder, "Icons", "default.png");
         Start();
         StartFast();
+        // Reopened, a fast with no photos shows none.
+        AppRun.Restart("Fasting");
+        On<FastScreen>();
         Tap("SplashManager.PushComparison");
         ComparisonScreen comparison = On<ComparisonScreen>();
+        AppRun.Run("wait 0.2");
+        Assert.Empty(Kept.Of("exception"));
+        Assert.True(comparison.LeftPicButton.gameObject.activeSelf && comparison.RightPicButton.gameObject.activeSelf);
         Tap("ComparisonScreen.SaveImage");
         Assert.StartsWith("You need to set both images before you can save.", Dialog());
 
@@ -475,6 +481,7 @@ public class FastingTests
         comparison = On<ComparisonScreen>();
         Assert.True(AppRun.Until(() => comparison.LeftImage.texture != null && comparison.RightImage.texture != null));
         Assert.Equal("Before, " + today, comparison.LeftText.text);
+        Assert.NotNull(Saved(Fast).Get<ParseFile>("BeforeSelfie"));
 
         // A removed photo stays removed when the screen opens again.
         Tap("ComparisonScreen.RemoveImageActivate true");
