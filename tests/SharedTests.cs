@@ -325,6 +325,28 @@ public class SharedTests
         // Opened again, the photo is decrypted for the preview.
         AppRun.Run("tap FoodLogWindow.SelfieTapped");
         Assert.True(AppRun.Until(() => AppRun.Find<SelfieWindow>()?.PreviewImage.texture?.width == 750));
+        // Reopened, then on a second device logged into the account, the photo is still there.
+        string email = "a20-" + System.Guid.NewGuid().ToString("N") + "@example.com";
+        Parse.ParseUser user = Parse.ParseUser.CurrentUser;
+        user.Username = user.Email = email;
+        user.Password = "secret1";
+        user.SaveAsync().Wait();
+        AppRun.Restart("Keto", () => LocalUser.Instance?.CurrentLog is DayLog log && log.Registered && !log.Dirty && !log.Syncing);
+        Start("Keto");
+        AppRun.Run("tap Toolbar.PushAccountMenu");
+        AppRun.Run("tap AccountSetupMenu.Login");
+        foreach (string answer in new[] { email, "secret1" })
+        {
+            Assert.True(AppRun.Until(() => Commands.CurrentScreen is StringPopup));
+            AppRun.Run("type StringPopup.TextField " + answer);
+            AppRun.Run("tap StringPopup.ButtonPressed 1");
+        }
+        Assert.True(AppRun.Until(() => Commands.CurrentScreen is Popup p && p.Message == "You are now logged in!"));
+        AppRun.Run("tap Popup.ButtonPressed 1");
+        Assert.True(AppRun.Until(() => LocalUser.Instance?.CurrentLog?.StoredServerID == day.StoredServerID && Commands.CurrentScreen is CalculatorWindow));
+        AppRun.Run("tap Toolbar.PushFoodReview");
+        AppRun.Run("tap FoodLogWindow.SelfieTapped");
+        Assert.True(AppRun.Until(() => AppRun.Find<SelfieWindow>()?.PreviewImage.texture?.width == 750));
 
         // A workout log's selfie, once a workout is done.
         Start("Workout");
