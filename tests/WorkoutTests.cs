@@ -491,6 +491,9 @@ public class WorkoutTests
         Tap("WorkoutSelfieWindow.ApproveImage");
         Assert.Equal(750, log.SelfieImage.width);
         Until(() => Row("ExerciseLog", log.StoredServerID).Get<ParseFile>("Selfie") != null);
+        // Reopened, the server keeps it.
+        AppRun.Restart("Workout", () => ExerciseLogManager.Instance?.GetAll().SingleOrDefault() is ExerciseLog l && l.Registered && !l.Dirty && !l.Syncing);
+        Assert.True(Row("ExerciseLog", log.StoredServerID).ContainsKey("Selfie"));
     }
 
     [Fact]
