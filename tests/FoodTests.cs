@@ -275,6 +275,10 @@ public class FoodTests
         Name("Cracker Plate");
         Assert.True(AppRun.Until(() => Commands.CurrentScreen is CustomFoodWindow));
         Assert.Equal("muffin", Row(FoodDatabase.Instance.Meals.Single()).Get<string>("IconName"));
+
+        // Reopened, the server keeps the food's own picture.
+        AppRun.Restart("Keto", () => FoodDatabase.Instance?.CustomFoods.SingleOrDefault() is CustomFood f && f.Registered && !f.Dirty && !f.Syncing);
+        Assert.True(Row(FoodDatabase.Instance.CustomFoods.Single()).ContainsKey("Icon"));
     }
 
     static void TapLibraryIcon(string name)
