@@ -951,20 +951,24 @@ public class FastLog : SaveableSyncObject
 		get { return (CloudFileReference)Get("BeforeSelfie", new CloudFileReference()); }
 		// Setting a photo saves the whole log at once, which also writes the photo bytes to disk; an
 		// empty photo removes them.
-		set { Set("BeforeSelfie", (CloudFileReference)value); if (value.Bytes.Length <= 1) File.Delete(Path.Combine(Application.persistentDataPath, StartDate.ToLongDateString() + "-Before.jpg")); Save();}
+		set { Set("BeforeSelfie", (CloudFileReference)value); if (value.Bytes.Length <= 1) File.Delete(BeforeSelfiePath); Save();}
 	}
 	
 	public CloudFileReference AfterSelfie
 	{
 		get { return (CloudFileReference)Get("AfterSelfie", new CloudFileReference()); }
-		set { Set("AfterSelfie", (CloudFileReference)value); if (value.Bytes.Length <= 1) File.Delete(Path.Combine(Application.persistentDataPath, EndDate.ToLongDateString() + "-After.jpg")); Save();}
+		set { Set("AfterSelfie", (CloudFileReference)value); if (value.Bytes.Length <= 1) File.Delete(AfterSelfiePath); Save();}
 	}
 	
+	// Where each photo is kept on the device.
+	string BeforeSelfiePath { get { return Path.Combine(Application.persistentDataPath, StartDate.ToLongDateString() + "-Before.jpg"); } }
+	string AfterSelfiePath { get { return Path.Combine(Application.persistentDataPath, EndDate.ToLongDateString() + "-After.jpg"); } }
+
 	public bool HasBeforeSelfie
 	{
 		get
 		{
-			string path = Path.Combine(Application.persistentDataPath, StartDate.ToLongDateString() + "-Before.jpg");
+			string path = BeforeSelfiePath;
 			if (File.Exists(path))
 				return true;
 			if (BeforeSelfie.Status == CloudFileReference.FileStatus.NotSet)
@@ -981,7 +985,7 @@ public class FastLog : SaveableSyncObject
 	{
 		get
 		{
-			string path = Path.Combine(Application.persistentDataPath, EndDate.ToLongDateString() + "-After.jpg");
+			string path = AfterSelfiePath;
 			if (File.Exists(path))
 				return true;
 			if (AfterSelfie.Status == CloudFileReference.FileStatus.NotSet)
@@ -1017,7 +1021,7 @@ public class FastLog : SaveableSyncObject
 	{
 		get
 		{
-			string path = Path.Combine(Application.persistentDataPath, StartDate.ToLongDateString() + "-Before.jpg");
+			string path = BeforeSelfiePath;
 			byte[] bytes = null;
 			// NEW: if it has been downloaded, read it.
 			if (BeforeSelfie.Status == CloudFileReference.FileStatus.Syncronized)
@@ -1053,7 +1057,7 @@ public class FastLog : SaveableSyncObject
 	{
 		get
 		{
-			string path = Path.Combine(Application.persistentDataPath, EndDate.ToLongDateString() + "-After.jpg");
+			string path = AfterSelfiePath;
 			byte[] bytes = null;
 			// NEW: if it has been downloaded, read it.
 			if (AfterSelfie.Status == CloudFileReference.FileStatus.Syncronized)
@@ -1094,12 +1098,12 @@ public class FastLog : SaveableSyncObject
 			Debug.LogError("Saving before image to disk");
 			// The file name holds only the date, so two fasts started on the same date overwrite
 			// each other's photo.
-			File.WriteAllBytes(Path.Combine(Application.persistentDataPath, StartDate.ToLongDateString() + "-Before.jpg"), BeforeSelfie.Bytes);
+			File.WriteAllBytes(BeforeSelfiePath, BeforeSelfie.Bytes);
 		}
 		if (AfterSelfie.Bytes != null && AfterSelfie.Bytes.Length > 1)
 		{
 			Debug.LogError("Saving after image to disk");
-			File.WriteAllBytes(Path.Combine(Application.persistentDataPath, EndDate.ToLongDateString() + "-After.jpg"), AfterSelfie.Bytes);
+			File.WriteAllBytes(AfterSelfiePath, AfterSelfie.Bytes);
 		}
 
 		LocalUser.Instance.LastTouchedBy = FitnessUser.DeviceID;

@@ -58,15 +58,24 @@ public static class AppRun
     public static void GrantWorkoutPro()
     {
         string key = Environment.GetEnvironmentVariable("PARSE_MASTER_KEY");
-        HttpRequestMessage update = new HttpRequestMessage(HttpMethod.Put, Settings.ServerUrl + "/users/" + Parse.ParseUser.CurrentUser.ObjectId);
-        update.Headers.Add("X-Parse-Application-Id", Settings.AppId);
-        update.Headers.Add("X-Parse-Master-Key", string.IsNullOrEmpty(key) ? "local-master-key" : key);
-        update.Content = new StringContent("{\"HasWorkoutPro\":true}", System.Text.Encoding.UTF8, "application/json");
-        Assert.True(new HttpClient().Send(update).IsSuccessStatusCode);
+        Send(HttpMethod.Put, "/users/" + Parse.ParseUser.CurrentUser.ObjectId, "{\"HasWorkoutPro\":true}", "X-Parse-Master-Key", string.IsNullOrEmpty(key) ? "local-master-key" : key);
         Run("pause");
         Run("wait 2.2");
         Run("resume");
         Assert.True(Until(() => LocalUser.Instance.HasWorkoutPro && !UIManager.ManagerInstance.IsLoading));
+    }
+
+    /// <summary>A REST request to the local parse-server, with one more header when given (a session or the master key).</summary>
+    public static void Send(HttpMethod method, string path, string json, string header = null, string value = null)
+    {
+        HttpRequestMessage request = new HttpRequestMessage(method, Settings.ServerUrl + path);
+        request.Headers.Add("X-Parse-Application-Id", Settings.AppId);
+        if (header != null)
+        {
+            request.Headers.Add(header, value);
+        }
+        request.Content = new StringContent(json, System.Text.Encoding.UTF8, "application/json");
+        Assert.True(new HttpClient().Send(request).IsSuccessStatusCode);
     }
 
     public static string Run(string command)

@@ -90,7 +90,7 @@ public class StartTests
         if (product == "Keto")
         {
             // An account made on another device, logged into on this one (A5).
-            Send("/users", null, "{\"username\": \"" + email + "\", \"password\": \"secret1\"}");
+            AppRun.Send(HttpMethod.Post, "/users", "{\"username\": \"" + email + "\", \"password\": \"secret1\"}");
             FitnessUser.Instance.Login(email, "secret1", (failed, error) => changed = !failed);
         }
         else
@@ -102,7 +102,7 @@ public class StartTests
 
         // The session ends on the server, as a log-out on another device would end it.
         string saved = System.IO.File.ReadAllText(System.IO.Path.Combine(AppRun.DataFolder, "parse-user.json"));
-        Send("/logout", JsonDocument.Parse(saved).RootElement.GetProperty("sessionToken").GetString(), "{}");
+        AppRun.Send(HttpMethod.Post, "/logout", "{}", "X-Parse-Session-Token", JsonDocument.Parse(saved).RootElement.GetProperty("sessionToken").GetString());
 
         // Each answer comes more than a second after its prompt.
         AppRun.Restart(product);
@@ -124,17 +124,5 @@ public class StartTests
         Assert.True(AppRun.Until(() => Commands.CurrentScreen != null && Commands.CurrentScreen.Manager != null && Commands.CurrentScreen.Manager.name != "StartupScreens"));
         Assert.Equal(email, Parse.ParseUser.CurrentUser.Username);
         Assert.Equal(account, Parse.ParseUser.CurrentUser.ObjectId);
-    }
-
-    static void Send(string path, string session, string json)
-    {
-        HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, Settings.ServerUrl + path);
-        request.Headers.Add("X-Parse-Application-Id", Settings.AppId);
-        if (session != null)
-        {
-            request.Headers.Add("X-Parse-Session-Token", session);
-        }
-        request.Content = new StringContent(json);
-        Assert.True(new HttpClient().Send(request).IsSuccessStatusCode);
     }
 }
