@@ -11,20 +11,25 @@ public class AccountHandler : MonoBehaviour {
 	public CanvasGroup NoAccountPanel;
 	public CanvasGroup HasAccountPanel;
 
+	private SetVariableButton subscribedUsernameButton;
+	private SetVariableButton subscribedPassButton;
+
 	// Use this for initialization
 	void Start () {
 		Load();
 	}
 
 	/// <summary>
-	/// Subscribes new OnValueChanged handlers each time it runs, and it runs again after create and
-	/// after an email change, so handlers can pile up.
+	/// Subscribes OnValueChanged handlers once per button; it runs again after create and
+	/// after an email change.
 	/// </summary>
 	public void Load() {
 		SetVariableButton usernameButton = SetVariableButton.FindVariable("username");
 		if (usernameButton) {
 			usernameButton.StringResult(FitnessUser.Instance.LoggedIntoAccount ? FitnessUser.Instance.ActiveUsername : "No Account");
-			usernameButton.OnValueChanged += (object a, EventArgs b) => {
+			bool newUsernameButton = usernameButton != subscribedUsernameButton;
+			subscribedUsernameButton = usernameButton;
+			if (newUsernameButton) usernameButton.OnValueChanged += (object a, EventArgs b) => {
 				UpdateButtons();
 				if (FitnessUser.Instance.LoggedIntoAccount && FitnessUser.Instance.ActiveUsername != usernameButton.GetValue()) {
 					ChangeUsername(usernameButton.GetValue());
@@ -37,7 +42,9 @@ public class AccountHandler : MonoBehaviour {
 			// The six-dot mask stands for a password already set; the handler below treats that
 			// exact value as unchanged.
 			passButton.StringResult( FitnessUser.Instance.LoggedIntoAccount ? "••••••" : string.Empty );
-			passButton.OnValueChanged += (object a, EventArgs b) => {
+			bool newPassButton = passButton != subscribedPassButton;
+			subscribedPassButton = passButton;
+			if (newPassButton) passButton.OnValueChanged += (object a, EventArgs b) => {
 				UpdateButtons();
 				if (FitnessUser.Instance.LoggedIntoAccount) {
 					string newPass = passButton.GetValue();
