@@ -27,11 +27,11 @@ public class AlphaControl : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// On fade-out with DestroyOnFadeOut, destruction is scheduled FadeTime seconds ahead so it
-	/// falls when the fade ends.
+	/// On fade-out with DestroyOnFadeOut, destruction happens when the fade ends, unless a
+	/// FadeIn has run meanwhile.
 	/// </summary>
 	private IEnumerator DoFade() {
-		if (m_fadeIn == false && DestroyOnFadeOut) {
+		if (m_fadeIn == false && DestroyOnFadeOut && m_group == null) {
 			DestroyObject(gameObject, FadeTime);
 		}
 		
@@ -55,6 +55,9 @@ public class AlphaControl : MonoBehaviour {
 			m_group.alpha = 0;
 			// A faded-out panel is deactivated, and it takes no input until FadeIn runs.
 			m_group.gameObject.SetActive(false);
+			if (DestroyOnFadeOut) {
+				DestroyObject(gameObject);
+			}
 		}
 		m_group.interactable = m_fadeIn;
 		m_group.blocksRaycasts = m_fadeIn;

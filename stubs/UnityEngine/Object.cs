@@ -70,6 +70,11 @@ namespace UnityEngine
             Engine.DestroyLater(obj, 0f);
         }
 
+        public static void DestroyObject(Object obj)
+        {
+            Engine.DestroyLater(obj, 0f);
+        }
+
         public static void DestroyObject(Object obj, float t)
         {
             Engine.DestroyLater(obj, t);
