@@ -57,9 +57,10 @@ public class BMRCalculator : MonoBehaviour
 
     public void Calculate()
     {
-        // An empty field defaults to 100. The text is always read as pounds, even in metric mode.
+        // An empty field defaults to 100. The text is read as kilograms in metric mode, else as pounds.
         // Non-numeric text makes float.Parse throw a FormatException.
-        float goalInKG = PoundsToKG(GoalWeight.text == string.Empty ? 100.0f : float.Parse(GoalWeight.text));
+        float goalValue = GoalWeight.text == string.Empty ? 100.0f : float.Parse(GoalWeight.text);
+        float goalInKG = m_metric ? goalValue : PoundsToKG(goalValue);
         float calculation = 2000f;
 
         if (MaleToggle.isOn == true)
