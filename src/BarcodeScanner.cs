@@ -128,7 +128,14 @@ public class BarcodeScanner : UIState
 
         if (m_expectedCount <= 0)
         {
-            ShowSearchResults ();
+            if (m_searchResults.Count == 0)
+            {
+                BarcodeNotFound ();
+            }
+            else
+            {
+                ShowSearchResults ();
+            }
         }
     }
 
