@@ -155,6 +155,11 @@ public class BaseExercise : SaveableSyncObject, IComparer<BaseExercise>, ICompar
         // Set after DeSerialize, whose setters run while the parent ID is still empty.
         clone.m_parentServerID = this.ID;
         clone.Sprite = this.Sprite;
+        clone.GoalIncrement = this.GoalIncrement;
+        clone.GoalSets = this.GoalSets;
+        clone.GoalReps = this.GoalReps;
+        clone.GoalWeight = this.GoalWeight;
+        clone.GoalMinutes = this.GoalMinutes;
         return clone;
     }
 
@@ -248,15 +253,15 @@ public class BaseExercise : SaveableSyncObject, IComparer<BaseExercise>, ICompar
             }
         }
 	    
-		//Notify we just got our icon.
-		if (OnUpdated != null) {
-			// Listeners run before Sprite is assigned below, so reading Sprite inside a handler
-			// still sees the old icon.
-			OnUpdated (this, EventArgs.Empty);
-		}
-        
 		// Load picture associated with group or exercise name
         Sprite = exerciseIcon;
+
+		//Notify we just got our icon.
+		if (OnUpdated != null) {
+			// Listeners run after Sprite is assigned above, so reading Sprite inside a handler
+			// sees the new icon.
+			OnUpdated (this, EventArgs.Empty);
+		}
     }
 
     public int Compare(BaseExercise x, BaseExercise y)
