@@ -125,6 +125,10 @@ public class BeforeAfter : UIState
             // With both logs present, the difference comes from the two logs' recorded weights
             // instead.
             diff = m_leftLog.WeightRecord - m_rightLog.WeightRecord;
+            if (LocalUser.Instance.UsesMetric == true)
+            {
+                diff = GoalWindow.PoundsToKG(diff);
+            }
         }
 
         // A zero difference reads as "gained". A negative one is flipped, so -3.5 shows "3.5 Lbs
