@@ -279,6 +279,7 @@ public class BelmelorNative : MonoBehaviour {
 		if (m_bannerView != null)
 		{
 			m_bannerView.Destroy();
+			m_bannerView = null;
 		}
 	}
 
