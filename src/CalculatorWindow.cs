@@ -355,8 +355,9 @@ public class CalculatorWindow : UIState
         SortGrid();
         yield return null;
 		RefreshValues (false);
-        // Assigning the filter runs the visibility pass, because m_filter still holds a different
-        // value at this point.
+        // Assigning the filter runs the visibility pass, because m_filter is first set to a
+        // different value.
+        m_filter = "reset";
         Filter = string.Empty;
         yield return null;
 		ExpandInfoPanels ();
@@ -1386,7 +1387,8 @@ public class CalculatorWindow : UIState
 	{
 		var popup = Manager.Push (Toolbar.Instance.NumericPopupPrefab) as NumericPopup;
 		popup.IncrementAmount = 1f;
-		// The popup range is -9999..0, and the current bank is the starting value.
+		// A Max of 0 leaves the popup without an upper limit, so the range is -9999 and up; the
+		// current bank is the starting value.
 		popup.Max = 0;
         popup.Min = -9999;
 		popup.StartingValue = LocalUser.Instance.CaloriesInBank;
