@@ -145,7 +145,8 @@ public class CloudUser : MonoBehaviour
         }
         if (logoutTask.IsCanceled || logoutTask.IsFaulted)
         {
-            // The loop reads Exception, which is null for a task that was only cancelled.
+            // The loop is skipped when Exception is null, as for a task that was only cancelled.
+            if (logoutTask.Exception != null)
             foreach (Exception exn in logoutTask.Exception.InnerExceptions)
             {
                 if (exn is ParseException)
@@ -211,6 +212,7 @@ public class CloudUser : MonoBehaviour
         if (task.IsCanceled || task.IsFaulted)
         {
             // Handle exception!
+            if (task.Exception != null)
             foreach (Exception exn in task.Exception.InnerExceptions)
             {
                 if (exn is ParseException)
