@@ -49,6 +49,7 @@ public class ConnectionMonitor : MonoBehaviour
 	{
 		CheckingStatus = true;
 		// The field is set directly, so starting a check raises no change event.
+		bool wasOnline = m_online;
 		m_online = false;
 		ConnectTime = 0.0f;
 
@@ -56,6 +57,7 @@ public class ConnectionMonitor : MonoBehaviour
 		if ( Application.internetReachability ==  NetworkReachability.NotReachable )
 		{
 			Debug.LogError( "ConnectionMonitor: Internet is unreachable" );
+			m_online = wasOnline;
 			IsOnline = false;
 			CheckingStatus = false;
 			yield break;
@@ -73,7 +75,8 @@ public class ConnectionMonitor : MonoBehaviour
 			if ( (DateTime.Now.Subtract(start)).TotalSeconds > 10 )
 			{
 				Debug.LogError( "Connection Monitor took too long!!" );
-				m_online = false;
+				m_online = wasOnline;
+				IsOnline = false;
 				CheckingStatus = false;
 				ConnectTime = 50f;
 				yield break;
@@ -98,13 +101,15 @@ public class ConnectionMonitor : MonoBehaviour
 			}
 
 			Debug.LogError( "FAULT ERROR: " + task.Exception.Flatten().InnerExceptions[0].Message );
-			m_online = false;
+			m_online = wasOnline;
+			IsOnline = false;
 			CheckingStatus = false;
 			ConnectTime = 10f;
 			yield break;
 		}
 
 		var diff = (DateTime.Now - start);
+		m_online = wasOnline;
 		IsOnline = true;
 		ConnectTime = (float)diff.TotalSeconds;
 
