@@ -98,10 +98,10 @@ public class CustomFoodEntry : MonoBehaviour
 		else if(MyFood.IconSprite == null)
 		{
 			// Reached when no icon name is set and IconSprite came back null.
-			Debug.LogError("Default icon for " + MyFood.DisplayName + ". Status = " + MyFood.Icon.Status.ToString());
+			Debug.LogError("Default icon for " + MyFood.DisplayName + ". Status = " + (MyFood.Icon == null ? "None" : MyFood.Icon.Status.ToString()));
 			
 			//Wait for icon to load before rendering.
-			if(MyFood.Icon.Status == CloudFileReference.FileStatus.ServerOnly)
+			if(MyFood.Icon != null && MyFood.Icon.Status == CloudFileReference.FileStatus.ServerOnly)
 			{
 				// The sprite is assigned again once the file arrives, because the value set below
 				// is only what was available at this point.
