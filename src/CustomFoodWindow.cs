@@ -406,10 +406,10 @@ public class CustomFoodWindow : UIState
 		if(MyFood.Registered)
 		{
 			MyFood.Dirty = true;
-			MyFood = null;
 
 			//Adding new food, will force UI update.
 			FoodDatabase.Instance.AddObject(MyFood);
+			MyFood = null;
 		}
 		else
 		{
@@ -548,7 +548,7 @@ public class CustomFoodWindow : UIState
 					}
 				}
 				//Skip on any with UPCs.
-				if(food.UPC != string.Empty)
+				if(food == null || food.UPC != string.Empty)
 				{
 					continue;
 				}
