@@ -175,6 +175,8 @@ public class CustomTimeScreen : UIState
         }
         else
         {
+            IsLoading = false;
+            LoadingMessage = string.Empty;
             SplashManager.Instance.ShowMessage("Sorry, something seems to have gone wrong with your fast. Please try again.");
         }
     }
