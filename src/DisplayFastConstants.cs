@@ -13,9 +13,8 @@ public class DisplayFastConstants : MonoBehaviour
     public void UpdateRecords(double totalFastingTime_, int numberOfFasts_)
     {
         double fullHours_ = totalFastingTime_;
-        // When numberOfFasts_ is 0 this double division gives infinity or NaN rather than
-        // throwing.
-        double avgHours_ = (fullHours_ / numberOfFasts_);
+        // When numberOfFasts_ is 0 the average is shown as 0.
+        double avgHours_ = numberOfFasts_ > 0 ? (fullHours_ / numberOfFasts_) : 0;
 
         string k_ = string.Empty;
 
