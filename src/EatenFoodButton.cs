@@ -107,7 +107,7 @@ public class EatenFoodButton : MonoBehaviour
 
     public void PromptDeletion()
     {
-        Toolbar.Instance.ShowYesNoDialog("Delete " + ConsumedItem.Food.DisplayName + "?", DeleteFood, string.Empty);
+        Toolbar.Instance.ShowYesNoDialog("Delete " + ConsumedItem.DisplayName + "?", DeleteFood, string.Empty);
     }
 
     /// <summary>
