@@ -82,9 +82,9 @@ public class EditExerciseInstancePopup : UIState {
             //(2)
             //Get and Save Rep Info
             DisplayedWeight = myExercise_.Weight;
-            // This is the instance's own array, not a copy, so the BaseRep and per-rep edits write
-            // straight into it before Save or Cancel.
-            DisplayedReps = myExercise_.Reps;
+            // This is a copy of the instance's array, so the BaseRep and per-rep edits only reach
+            // the instance on Save.
+            DisplayedReps = (string[])myExercise_.Reps.Clone();
             DisplayedTotalSets = DisplayedReps.Length;
             GoalRep = myExercise_.RepMax;
             MyScrollRect.horizontalNormalizedPosition = 0;
