@@ -110,7 +110,7 @@ public class ExerciseButton : MonoBehaviour, IComparable {
         else {
             for (int i = 0; i < SetButtonPanel.childCount; i++) {
                 // Destroy is deferred to the end of the frame, so the old children still count in
-                // childCount for the check below.
+                // childCount until then.
                 Destroy(SetButtonPanel.GetChild(i).gameObject);
             }
             // The number of recorders follows the goal set count, not the logged reps. Extra
@@ -131,9 +131,9 @@ public class ExerciseButton : MonoBehaviour, IComparable {
                 }
             }
 
-            // Past seven children the grid gets left padding and scrolling. Because of the
-            // deferred destroy, the count can include recorders being removed this frame.
-            if (SetButtonPanel.childCount > 7) {
+            // Past seven recorders the grid gets left padding and scrolling. The goal set count
+            // is used, so recorders being removed this frame are not included.
+            if (GoalSets > 7) {
                 MyGridLayout.padding.left = 174;
                 MyScrollRect.enabled = true;
             }
