@@ -58,6 +58,7 @@ public class ExerciseGoalWindow : UIState
     private int m_barbellWeight;            //How much does this barbell weigh, in the user's units
     private Stack<int> m_weightStack = new Stack<int>();
     private float m_OriginalWeight;
+    private float m_preCalcWeight;
     #endregion
 
     // Use this for initialization
@@ -502,8 +503,8 @@ public class ExerciseGoalWindow : UIState
             }
             else
             {
-                unpairedWeight = 0;
                 weightList.Add(unpairedWeight);
+                unpairedWeight = 0;
             }
         }
 
@@ -589,7 +590,7 @@ public class ExerciseGoalWindow : UIState
 
     /// <summary>
     /// The pound version splits the starting weight greedily into 90, 70, 50, 20 and 10. For
-    /// example, a 45 lb bar with a 200 lb start gives plates 90, 50 and 10, for a total of 195.
+    /// example, a 45 lb bar with a 200 lb start gives plates 90, 50, 10 and 5, for a total of 200.
     /// </summary>
     private void RecalcWeights()
     {
@@ -653,8 +654,8 @@ public class ExerciseGoalWindow : UIState
             }
             else
             {
-                unpairedWeight = 0;
                 weightList.Add(unpairedWeight);
+                unpairedWeight = 0;
             }
         }
 
@@ -752,6 +753,7 @@ public class ExerciseGoalWindow : UIState
     public void OpenCalcWindow()
     {
         m_weightStack.Clear();
+        m_preCalcWeight = MainWeight.Value;
         if(MainWeight.Value > m_barbellWeight)
         {
             m_OriginalWeight = MainWeight.Value;
@@ -778,7 +780,7 @@ public class ExerciseGoalWindow : UIState
     //Revert main weight back to original value
     public void CancelCalc()
     {
-        MainWeight.Value = m_OriginalWeight;
+        MainWeight.Value = m_preCalcWeight;
         CloseCalcWindow();
     }
 
