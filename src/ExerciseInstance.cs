@@ -158,7 +158,9 @@ public class ExerciseInstance : BaseExercise
             //Kcal = 0.039 * sumOfRepNum * bodyWeight  (medium weight 4-10 reps)
             //Kcal = 0.055 * sumOfRepNum * bodyWeight  (high weight 1-4 reps)
 
-            int totalWeightliftingReps = 3*Reps.Length;
+            int totalWeightliftingReps = 0;
+            foreach (string rep in Reps)
+                totalWeightliftingReps += int.Parse(rep);
             float sumBodyWeight = LocalUser.Instance.CurrentWeightInLbs * totalWeightliftingReps;
 
             // Lifted weight relative to bodyweight; a bodyweight of 0 makes this infinite and
