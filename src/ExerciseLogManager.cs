@@ -92,18 +92,9 @@ public class ExerciseLogManager : SaveableManager<ExerciseLog>
     //Returns a sorted list of the workout logs
     public List<ExerciseLog> GetAllExerciseLogsByDate()
     {
-        //Using a list, since they're autosorted by date, sweet
-        SortedList<DateTime, ExerciseLog> sortedExercises = new SortedList<DateTime, ExerciseLog>();
-        foreach (ExerciseLog currLog in m_uidTable.Values)
-        {
-            if (sortedExercises.ContainsKey(currLog.StartExerciseDate) == false)
-            {
-                sortedExercises.Add(currLog.StartExerciseDate, currLog);
-            }
-        }
-
-        List<ExerciseLog> retList = new List<ExerciseLog>();
-        retList.AddRange(sortedExercises.Values);
+        //Using a list, sorted by date below
+        List<ExerciseLog> retList = new List<ExerciseLog>(m_uidTable.Values);
+        retList.Sort((a, b) => a.StartExerciseDate.CompareTo(b.StartExerciseDate));
 
         return retList;
     }
@@ -165,7 +156,7 @@ public class ExerciseLogManager : SaveableManager<ExerciseLog>
 
     public void ClearAllLocalExerciseData(bool removePrefs_)
     {
-        // Only logs that survive the date de-duplication have their files deleted here.
+        // Every log in the table has its file deleted here.
         List<ExerciseLog> allLogs = GetAllExerciseLogsByDate();
         for (int i = 0; i < allLogs.Count; i++)
         {
