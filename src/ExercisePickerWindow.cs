@@ -64,6 +64,7 @@ public class ExercisePickerWindow : UIState {
 	private string m_prevCategory = string.Empty;
 	private string m_nextCategory = string.Empty;
 	private string m_filter = string.Empty;
+	private bool m_finished = false;
 	#endregion
 
 	#region Delegate methods
@@ -369,9 +370,10 @@ public class ExercisePickerWindow : UIState {
 		}
 
 		// BreakOut closes the window after 5 seconds even if the adding coroutine has not
-		// finished. If both finish, DoFinish runs twice.
+		// finished. Whichever ends first runs DoFinish, and the other does nothing.
 		if (addThese.Count > 0)
 		{
+			m_finished = false;
 			//check if working inside the exerciselog editor
 			if (ChangeEditor == null)
 			{
@@ -470,6 +472,11 @@ public class ExercisePickerWindow : UIState {
 
 	private void DoFinish()
 	{
+		if (m_finished)
+		{
+			return;
+		}
+		m_finished = true;
 		IsLoading = false;
 		LoadingMessage = string.Empty;
 		PopFromStack();
