@@ -90,7 +90,17 @@ public class ExerciseReport : MonoBehaviour {
 		List<ExerciseInstance> exercises = new List<ExerciseInstance>();
 		foreach (string exerciseInstanceID_ in reportInstanceIDs_)
 		{
-			exercises.Add(ExerciseDatabase.Instance.GetInstance(exerciseInstanceID_));
+			ExerciseInstance foundInstance = ExerciseDatabase.Instance.GetInstance(exerciseInstanceID_);
+			if (foundInstance != null)
+			{
+				exercises.Add(foundInstance);
+			}
+		}
+
+		if (exercises.Count < 2)
+		{
+			Destroy(gameObject);
+			return;
 		}
 
 		GraphType = string.Empty;
@@ -214,12 +224,15 @@ public class ExerciseReport : MonoBehaviour {
 
 			StartPointTitle.text = "BEST REPS";
 			EndPointTitle.text = "LATEST REPS";
-			// These labels show the set count and the first set's reps only, and they require at
-			// least one set.
-			StartPointGraph.text = exercises[mostRepsIndex].Reps.Length + " Sets x " + 
-				exercises[mostRepsIndex].Reps[0] + " Reps";
-			EndPointGraph.text = exercises[exercises.Count - 1].Reps.Length + " Sets x " + 
-				exercises[exercises.Count - 1].Reps[0] + " Reps";
+			// These labels show the set count and the first set's reps only, and are set only
+			// when both instances have at least one set.
+			if (exercises[mostRepsIndex].Reps.Length > 0 && exercises[exercises.Count - 1].Reps.Length > 0)
+			{
+				StartPointGraph.text = exercises[mostRepsIndex].Reps.Length + " Sets x " + 
+					exercises[mostRepsIndex].Reps[0] + " Reps";
+				EndPointGraph.text = exercises[exercises.Count - 1].Reps.Length + " Sets x " + 
+					exercises[exercises.Count - 1].Reps[0] + " Reps";
+			}
 
 			GraphType = "Reps";
 			// ============================== Bodyweight exercise end ============================== //
@@ -243,8 +256,8 @@ public class ExerciseReport : MonoBehaviour {
 
 			StartPointTitle.text = "BEST WEIGHT";
 			EndPointTitle.text = "LATEST WEIGHT";
-			StartPointGraph.text = exercises[mostWeightIndex].Weight.ToString("####0.0");
-			EndPointGraph.text = exercises[exercises.Count - 1].Weight.ToString("####0.0");
+			StartPointGraph.text = GoalWindow.LbsToLocal(exercises[mostWeightIndex].Weight).ToString("####0.0");
+			EndPointGraph.text = GoalWindow.LbsToLocal(exercises[exercises.Count - 1].Weight).ToString("####0.0");
 
 			if (exercises.Count > 1 && exercises[mostWeightIndex].Reps.Length > 0 &&
 				exercises[exercises.Count - 1].Reps.Length > 0)
@@ -301,8 +314,7 @@ public class ExerciseReport : MonoBehaviour {
 				continue;
 			}
 
-			// Points are numbered from 1 in list order. A missing instance leaves a gap in the
-			// numbering.
+			// Points are numbered from 1 in list order.
 			int graphChartPosition = i + 1;
 
 			// Display according to what type of exercise was used.
