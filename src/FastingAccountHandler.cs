@@ -11,6 +11,9 @@ public class FastingAccountHandler : MonoBehaviour
     public CanvasGroup NoAccountPanel;
     public CanvasGroup HasAccountPanel;
 
+    ChangeVariableButton usernameHandlerTarget;
+    ChangeVariableButton passHandlerTarget;
+
     void Start()
     {
         if (Application.productName == "Fasting")
@@ -26,14 +29,18 @@ public class FastingAccountHandler : MonoBehaviour
         if (usernameButton)
         {
             usernameButton.StringResult(FitnessUser.Instance.LoggedIntoAccount ? FitnessUser.Instance.ActiveUsername : "No Account");
-            // Each Load call adds another handler, so calling it again after create or change
-            // attaches duplicates.
-            usernameButton.OnValueChanged += (a, b) =>
+            // The handler is attached once per button, so calling Load again after create or change
+            // does not attach duplicates.
+            if (usernameHandlerTarget != usernameButton)
             {
-                UpdateButtons();
-                if (FitnessUser.Instance.LoggedIntoAccount && FitnessUser.Instance.ActiveUsername != usernameButton.GetValue())
-                    ChangeUsername(usernameButton.GetValue());
-            };
+                usernameHandlerTarget = usernameButton;
+                usernameButton.OnValueChanged += (a, b) =>
+                {
+                    UpdateButtons();
+                    if (FitnessUser.Instance.LoggedIntoAccount && FitnessUser.Instance.ActiveUsername != usernameButton.GetValue())
+                        ChangeUsername(usernameButton.GetValue());
+                };
+            }
         }
 
         ChangeVariableButton passButton = ChangeVariableButton.FindVariable("password");
@@ -41,27 +48,31 @@ public class FastingAccountHandler : MonoBehaviour
         if (passButton)
         {
             passButton.StringResult(FitnessUser.Instance.LoggedIntoAccount ? "••••••" : string.Empty);
-            passButton.OnValueChanged += (a, b) =>
+            if (passHandlerTarget != passButton)
             {
-                UpdateButtons();
-
-                if (FitnessUser.Instance.LoggedIntoAccount)
+                passHandlerTarget = passButton;
+                passButton.OnValueChanged += (a, b) =>
                 {
-                    string newPass = passButton.GetValue();
+                    UpdateButtons();
 
-                    // The mask string is what Load displays, so getting it back means the password
-                    // was not edited.
-                    if (newPass != "••••••")
+                    if (FitnessUser.Instance.LoggedIntoAccount)
                     {
-                        if (newPass.Length >= 6)
+                        string newPass = passButton.GetValue();
+
+                        // The mask string is what Load displays, so getting it back means the password
+                        // was not edited.
+                        if (newPass != "••••••")
                         {
-                            ChangePassword(newPass);
+                            if (newPass.Length >= 6)
+                            {
+                                ChangePassword(newPass);
+                            }
+                            else
+                                SplashManager.Instance.ShowMessage("Your password must be at least 6 characters");
                         }
-                        else
-                            SplashManager.Instance.ShowMessage("Your password must be at least 6 characters");
                     }
-                }
-            };
+                };
+            }
         }
 
         UpdateButtons();
