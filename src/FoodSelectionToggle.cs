@@ -62,6 +62,10 @@ public class FoodSelectionToggle : MonoBehaviour
             m_ignoreToggle = false;
             return;
         }
+        if (!ToggleBox.isOn)
+        {
+            return;
+        }
         Color c = CheckMark.color;
         c.a = 1;
         CheckMark.color = c;
@@ -78,7 +82,10 @@ public class FoodSelectionToggle : MonoBehaviour
             CheckMark.color = c;
             yield return null;
         }
-        m_ignoreToggle = true;
-        ToggleBox.isOn = false;
+        if (ToggleBox.isOn)
+        {
+            m_ignoreToggle = true;
+            ToggleBox.isOn = false;
+        }
     }
 }
