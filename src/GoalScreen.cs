@@ -117,9 +117,9 @@ public class GoalScreen : UIState {
             }
         }
         else {
-            // A zero total still draws an empty bar and a "00" label; elapsed 0.1 over a max of 0
-            // gives a non-finite offset, so the bar position there is not meaningful.
-            ChangeElapsedBar(ElapsedBar_01, ElapsedText_01, 0.0f, 0.1f, 0.0f, ElapsedLabel_01);
+            // A zero total still draws an empty bar and a "00" label; elapsed 0.1 is measured
+            // against the bar's own max, so the bar stays at its starting position.
+            ChangeElapsedBar(ElapsedBar_01, ElapsedText_01, MaxElapsed_01, 0.1f, 0.0f, ElapsedLabel_01);
         }
 
         float tempTime_02 = 0.0f;
@@ -134,7 +134,7 @@ public class GoalScreen : UIState {
             }
         }
         else {
-            ChangeElapsedBar(ElapsedBar_02, ElapsedText_02, 0.0f, 0.1f, 0.0f, ElapsedLabel_02);
+            ChangeElapsedBar(ElapsedBar_02, ElapsedText_02, MaxElapsed_02, 0.1f, 0.0f, ElapsedLabel_02);
         }
 
         float tempTime_03 = 0.0f;
@@ -149,7 +149,7 @@ public class GoalScreen : UIState {
             }
         }
         else {
-            ChangeElapsedBar(ElapsedBar_03, ElapsedText_03, 0.0f, 0.1f, 0.0f, ElapsedLabel_03);
+            ChangeElapsedBar(ElapsedBar_03, ElapsedText_03, MaxElapsed_03, 0.1f, 0.0f, ElapsedLabel_03);
         }
 
         CheckRatingPopup();
