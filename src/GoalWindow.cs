@@ -609,7 +609,7 @@ public class GoalWindow : UIState
         }
         else
         {
-            np.StartingValue = Mathf.RoundToInt(m_goalWeight);
+            np.StartingValue = Mathf.RoundToInt(m_metric ? PoundsToKG(m_goalWeight) : m_goalWeight);
         }
         np.OnClosedCallback = GoalWeightEntered;
 
