@@ -300,6 +300,11 @@ public class HelpMenu : UIState
 			{
 				yield return null;
 			}
+			if(saveTask.IsFaulted || saveTask.IsCanceled)
+			{
+				m_errorMessage = "Server Error!";
+				yield break;
+			}
 		}
 
 		m_needsReboot = didFix;
