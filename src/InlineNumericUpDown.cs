@@ -106,8 +106,13 @@ public class InlineNumericUpDown : MonoBehaviour {
 		bool hasSet = false;
 		while (m_keyboard != null && m_keyboard.active) {
 			if (m_keyboard.text != string.Empty) {
-				// float.Parse runs on each frame's keyboard text.
-				Value = float.Parse( m_keyboard.text );
+				// float.TryParse runs on each frame's keyboard text.
+				float parsed;
+				if (!float.TryParse( m_keyboard.text, out parsed )) {
+					yield return null;
+					continue;
+				}
+				Value = parsed;
 				if (MaxValue != 0) {
 					Value = Mathf.Clamp(Value, MinValue, MaxValue);
 				} else {
