@@ -491,8 +491,8 @@ public class LocalUser : MonoBehaviour
         // The account's DayCount is lower than the one stored locally, so the account is behind
         // this device. Setting the flag before rebooting makes IsLocalDataAccurate report false on
         // the next run.
-        if (FitnessUser.Instance.Get<int>("DayCount", DayCount) < SaveSystem.GetInt("DayCount",
-                DayCount))
+        int localDayCount = SaveSystem.GetInt("DayCount", 0);
+        if (FitnessUser.Instance.Get<int>("DayCount", localDayCount) < localDayCount)
         {
             ForceDataRefresh = true;
             UIManager.Reboot();
