@@ -34,16 +34,15 @@ public class NumericPopup : Popup {
 				m_value = Min;
 			}
 			if (FormatNumberFunction != null) {
-				// The display is formatted from the value passed in, not the clamped m_value, so
-				// it can show a number outside the range.
-				NumberValue.text = FormatNumberFunction((int)value);
+				// The display is formatted from the clamped m_value, so it stays within the range.
+				NumberValue.text = FormatNumberFunction((int)m_value);
 			} else if (FloatFormatNumberFunction != null) {
-				NumberValue.text = FloatFormatNumberFunction(value);
+				NumberValue.text = FloatFormatNumberFunction(m_value);
 			} else {
 				if (IncrementAmount < 1f) {
-					NumberValue.text = value.ToString("########0.0");
+					NumberValue.text = m_value.ToString("########0.0");
 				} else {
-					NumberValue.text = value.ToString();
+					NumberValue.text = m_value.ToString();
 				}
 			}
 		}
@@ -180,7 +179,12 @@ public class NumericPopup : Popup {
 		bool hasSet = false;
 		while (m_keyboard != null && m_keyboard.active) {
 			if (m_keyboard.text != string.Empty) {
-				Value = float.Parse( m_keyboard.text );
+				float parsed;
+				if (!float.TryParse( m_keyboard.text, out parsed )) {
+					yield return null;
+					continue;
+				}
+				Value = parsed;
 				if (Max != 0) {
 					Value = Mathf.Clamp(Value, Min, Max);
 				} else if (Value < Min){
