@@ -63,6 +63,9 @@ public class NutritionLabel : MonoBehaviour {
 		CarbsPercent.text = Mathf.RoundToInt(carbs * 100) + "%";
 		ProteinPercent.text = Mathf.RoundToInt(protein * 100) + "%";
 
+		if (MyFood != null) {
+			MyFood.OnUpdated -= OnFoodUpdated;
+		}
 		MyFood = f;
 		
 		Icon.sprite = f.IconSprite;
@@ -79,11 +82,20 @@ public class NutritionLabel : MonoBehaviour {
 			FavoriteToggle.isOn = LocalUser.Instance.IsFavorite(MyFood.ID);
 		}
 
-		// Every call adds another handler, including calls through Refresh, so handlers pile up on
-		// the food.
-		f.OnUpdated += delegate(object sender, EventArgs e) {
-			UpdateImage();
-		};
+		// One handler is kept on the current food only; the previous food's handler is removed above.
+		f.OnUpdated += OnFoodUpdated;
+	}
+
+	private void OnFoodUpdated(object sender, EventArgs e)
+	{
+		UpdateImage();
+	}
+
+	private void OnDestroy()
+	{
+		if (MyFood != null) {
+			MyFood.OnUpdated -= OnFoodUpdated;
+		}
 	}
 
 	public void UpdateImage()
