@@ -52,6 +52,7 @@ public class PortionPanel : MonoBehaviour
 		Shadow.SetActive(false);
 
 		StartCoroutine(CalculatorWindow.Instance.AnimateTransform(rectTransform, 0.0f, RectTransform.Axis.Vertical, 0.25f));
+		CancelInvoke("Lock");
 		Unlock();
 	}
 

@@ -303,6 +303,11 @@ namespace StandIn
             s_invokes.Add(new Invocation { Owner = mb, Method = method, Due = Clock + seconds });
         }
 
+        internal static void CancelInvokes(MonoBehaviour mb, string method)
+        {
+            s_invokes.RemoveAll(invocation => invocation.Owner == (object)mb && invocation.Method == method);
+        }
+
         // ---- coroutines ----
 
         internal static Coroutine StartRoutine(MonoBehaviour owner, IEnumerator routine, string method)

@@ -52,5 +52,11 @@ namespace UnityEngine
         {
             Engine.InvokeLater(this, methodName, time);
         }
+
+        /// <summary>Drops this behaviour's pending Invoke calls of that method.</summary>
+        public void CancelInvoke(string methodName)
+        {
+            Engine.CancelInvokes(this, methodName);
+        }
     }
 }
