@@ -462,7 +462,10 @@ public class SaveableManager<T> : SaveableManager where T : SaveableSyncObject, 
         // found and deleted.
         if (m_uidTable.Count == 0)
         {
-            LoadAllFromDisk();
+            foreach (T obj in SaveableSyncObject.LoadAllFromDisk<T>(new T().ServerClassName))
+            {
+                AddObjectLocal(obj);
+            }
         }
 
         foreach (T value in m_uidTable.Values)
@@ -477,7 +480,10 @@ public class SaveableManager<T> : SaveableManager where T : SaveableSyncObject, 
     {
         // Always reloads from disk first so every subT file on disk is in the table before
         // deleting.
-        LoadAllSubClassFromDisk<subT>();
+        foreach (subT obj in SaveableSyncObject.LoadAllFromDisk<subT>(typeof(subT).ToString()))
+        {
+            AddObjectLocal(obj);
+        }
 
         List<subT> itemsToDelete = new List<subT>();
         foreach (T value in m_uidTable.Values)
