@@ -297,6 +297,12 @@ public class SaveableSyncObject : SyncObject
 
     protected virtual void Save()
     {
+        // Setting the id to itself makes sure one exists before the fields and save path are used.
+        if (Path.GetFileNameWithoutExtension(Filename) == string.Empty)
+        {
+            UniqueID = UniqueID;
+        }
+
         JSONClass keyClass = new JSONClass();
         keyClass.Value = ServerClassName;
 
@@ -350,12 +356,6 @@ public class SaveableSyncObject : SyncObject
         }
 
         keyClass.Add("KeyClass", kd);
-
-        // Setting the id to itself makes sure one exists before the save path is used.
-        if (Path.GetFileNameWithoutExtension(Filename) == string.Empty)
-        {
-            UniqueID = UniqueID;
-        }
 
         keyClass.SaveToFile(SavePath);
         
