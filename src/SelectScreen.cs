@@ -294,6 +294,8 @@ public class SelectScreen : UIState
         }
         else
         {
+            IsLoading = false;
+            LoadingMessage = string.Empty;
             SplashManager.Instance.ShowMessage("Sorry, something seems to have gone wrong with your fast. Please try again.", "OK");
         }
     }
