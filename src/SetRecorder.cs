@@ -83,7 +83,7 @@ public class SetRecorder : MonoBehaviour {
 			else {
 				// For weight exercises the count is stored as reps for this set; the goal weight
 				// is copied each time.
-				Parent.MyInstance.Sets = (int)value;
+				Parent.MyInstance.Sets = Mathf.Max(Parent.MyInstance.Sets, SetNumber + 1);
 				Parent.MyInstance.Weight = Parent.GoalWeight;
 
 				// A set beyond the current reps array extends it by one; this only lines up when
