@@ -580,9 +580,9 @@ public class StartupDirector : MonoBehaviour
                     if (failed)
                     {
                         MessageText = error;
-                        // Counts 0 and 1 reopen the popup. Count 3 sends a reset email and reopens
-                        // after 5 s. Count 2 and counts above 3 do neither, so the prompt stops.
-                        if (loginErrorCount < 2)
+                        // Counts 0 to 2 reopen the popup. Count 3 sends a reset email and reopens
+                        // after 5 s. Counts above 3 do neither, so the prompt stops.
+                        if (loginErrorCount < 3)
                         {
                             Invoke("NeedToLogin", 1f);
                         }
@@ -835,8 +835,8 @@ public class StartupDirector : MonoBehaviour
         if (LocalUser.Instance.RemindSnack)
         {
             System.DateTime time = System.DateTime.Today;
-            // Any time from 02:00 moves the 16:00 snack reminder to tomorrow.
-            if (currentTime >= 2)
+            // Any time from 16:00 moves the 16:00 snack reminder to tomorrow.
+            if (currentTime >= 16)
             {
                 time = time.AddDays(1);
             }
