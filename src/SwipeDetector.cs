@@ -12,6 +12,7 @@ public class SwipeDetector : MonoBehaviour
 	
 	private bool m_detecting;
 	private bool m_isOffset;
+	private bool m_offsetRight;
 	private RectTransform m_transform;
 	
 	private float m_startX;
@@ -104,6 +105,13 @@ public class SwipeDetector : MonoBehaviour
 
 	public void GoLeft()
 	{
+		if (m_offsetRight)
+		{
+			StartCoroutine(AnimateTransform(m_transform, m_startX, RectTransform.Axis.Horizontal, 0.25f));
+			m_isOffset = false;
+			m_offsetRight = false;
+			return;
+		}
 		StartCoroutine(AnimateTransform(m_transform, m_startX - AmountToMove, RectTransform.Axis.Horizontal, 0.25f));
 		m_isOffset = true;
 	}
@@ -124,6 +132,7 @@ public class SwipeDetector : MonoBehaviour
 		}
 		StartCoroutine(AnimateTransform(m_transform, m_startX + val, RectTransform.Axis.Horizontal, 0.25f));
 		m_isOffset = !m_isOffset;
+		m_offsetRight = val != 0;
 	}
 	
 	IEnumerator AnimateTransform(RectTransform xform, float newValue, RectTransform.Axis axis, float time)
