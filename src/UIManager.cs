@@ -22,6 +22,7 @@ public class UIManager : MonoBehaviour
     public bool InstantiateDefault = true;
 
     protected Stack<UIState> m_stack = new Stack<UIState>();
+    private UIState m_noInternetInstance;
 
     public UIState DefaultInstance { get; set; }
     public bool NoNetworkAvailable { get; private set; }
@@ -228,14 +229,18 @@ public class UIManager : MonoBehaviour
                 Debug.LogError("NO NETWORK");
                 if(!NoNetworkAvailable)
                 {
-                    Push(NoInternetScreen);
+                    m_noInternetInstance = Push(NoInternetScreen);
                     NoNetworkAvailable = true;
                 }
             }
             else if(NoNetworkAvailable && Application.internetReachability != NetworkReachability.NotReachable)
             {
                 // END NO NETWORK
-                Pop();
+                if(CurrentState == m_noInternetInstance)
+                {
+                    Pop();
+                }
+                m_noInternetInstance = null;
                 NoNetworkAvailable = false;
             }
         }
