@@ -10,6 +10,8 @@ public class WorkoutAccountHandler : MonoBehaviour
 	public CanvasGroup NoAccountPanel;
 	public CanvasGroup HasAccountPanel;
 	UIManager m_UIManager;
+	ChangeVariableButton m_UsernameButton;
+	ChangeVariableButton m_PassButton;
 
 	void Start ()
 	{
@@ -23,6 +25,9 @@ public class WorkoutAccountHandler : MonoBehaviour
 		if(usernameButton)
 		{
 			usernameButton.StringResult(FitnessUser.Instance.LoggedIntoAccount ? FitnessUser.Instance.ActiveUsername : "No Account");
+			bool addUsernameHandler = usernameButton != m_UsernameButton;
+			m_UsernameButton = usernameButton;
+			if (addUsernameHandler)
 			usernameButton.OnValueChanged += (a, b)=>
 			{
 				UpdateButtons();
@@ -42,6 +47,9 @@ public class WorkoutAccountHandler : MonoBehaviour
 			// ignore it.
 			passButton.StringResult ( FitnessUser.Instance.LoggedIntoAccount ? "••••••" : string.Empty);
 
+			bool addPassHandler = passButton != m_PassButton;
+			m_PassButton = passButton;
+			if (addPassHandler)
 			passButton.OnValueChanged += (a, b)=>
 			{
 				UpdateButtons();
