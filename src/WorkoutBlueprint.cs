@@ -93,7 +93,7 @@ public class WorkoutBlueprint : SaveableSyncObject
     {
         foreach (ExerciseBlueprint ex in Exercises)
         {
-            if (ex.MyBaseExerciseID == baseExID_)
+            if (ex != null && ex.MyBaseExerciseID == baseExID_)
                 return true;
         }
         return false;
@@ -215,7 +215,7 @@ public class WorkoutBlueprint : SaveableSyncObject
     {
         foreach (ExerciseBlueprint ex in Exercises)
         {
-            if (ex.MyBaseExerciseID == newBase_.ID)
+            if (ex != null && ex.MyBaseExerciseID == newBase_.ID)
                 return true;
         }
         return false;
