@@ -85,7 +85,7 @@ public class WorkoutGrid : UIState
 
 		// An unfinished log means all notifications are replaced with a reminder. It is sent every
 		// time this screen returns from suppression.
-		if (!ExercisesComplete ()) {
+		if (LocalUser.Instance.CurrentExerciseLog != null && LocalUser.Instance.CurrentExerciseLog.ExerciseLogActive && !ExercisesComplete ()) {
 			/// the current exercise has already been showed, so long as we don't show it again (as we might not make it back)
 			/// you should send another notification about getting back to work.
 			/// Do this per the WorkoutToolbar just to be safe the user gets notification
@@ -275,7 +275,7 @@ public class WorkoutGrid : UIState
 	public void SaveWorkoutBlueprint(){
 		// This compares the number of logged instances with the number of exercises in the plan.
 		// More instances means exercises were added during the session.
-		if(m_ExerciseLog.ExerciseInstanceIDs.Length > LocalUser.Instance.CurrentWorkout.Exercises.Count){
+		if(m_ExerciseLog != null && m_ExerciseLog.ExerciseInstanceIDs.Length > LocalUser.Instance.CurrentWorkout.Exercises.Count){
 			WorkoutToolbar.Instance.ShowYesNoDialog("Would you like to save your new Exercises to this Workout Plan?", SaveWorkoutResponse, "Save Workout?");
 		}
 		else{
@@ -390,8 +390,8 @@ public class WorkoutGrid : UIState
 		}
 		ExerciseLogManager.Instance.LatestExerciseLog.SavedCaloriesBurned = totalCaloriesBurned;
 		ExerciseLogManager.Instance.LatestExerciseLog.Dirty = true;
-		// Clearing the log here means a later SaveWorkoutBlueprint would throw until the log is
-		// rebuilt.
+		// Clearing the log here means a later SaveWorkoutBlueprint finds nothing new to save until
+		// the log is rebuilt.
 		m_ExerciseLog = null;
 		
 		/// NO LONGER AUTOMATICALLY SAVING, instead want user to have to hit an option and save an exercise blueprint.
@@ -419,15 +419,16 @@ public class WorkoutGrid : UIState
 			/// check individual reps in instance
 			bool repsSatisfied = true;
 			for(int i = 0 ; i < exInst_.Reps.Length ; i++){
-				// This throws if a rep entry is not a number.
-				if(int.Parse(exInst_.Reps[i]) < exBlue_.GoalReps){
+				// A rep entry that is not a number counts as not reaching the goal.
+				int reps;
+				if(!int.TryParse(exInst_.Reps[i], out reps) || reps < exBlue_.GoalReps){
 					repsSatisfied = false;
 					break;
 				}
 			}
 				
-			// The weight goal is checked only when UsesBodyWeight is true.
-			if(repsSatisfied == false || exInst_.Reps.Length < exBlue_.GoalSets || (exInst_.UsesBodyWeight && exInst_.Weight < exBlue_.GoalWeight)){
+			// The weight goal is checked only when UsesBodyWeight is false.
+			if(repsSatisfied == false || exInst_.Reps.Length < exBlue_.GoalSets || (!exInst_.UsesBodyWeight && exInst_.Weight < exBlue_.GoalWeight)){
 				return; /// don't increment, didn't hit goals
 			}
 		}
