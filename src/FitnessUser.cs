@@ -293,6 +293,7 @@ public class FitnessUser : MonoBehaviour
 		{
 			ParseException.ErrorCode errorCode = ParseException.ErrorCode.OtherCause;
 			
+			if(createTask.Exception != null)
 			foreach(Exception e in createTask.Exception.InnerExceptions)
 			{
 				if(e is ParseException)
@@ -514,6 +515,7 @@ public class FitnessUser : MonoBehaviour
 			m_loggingIn = false;
 			ParseException.ErrorCode errorCode = ParseException.ErrorCode.OtherCause;
 			
+			if(task.Exception != null)
 			foreach(Exception e in task.Exception.InnerExceptions)
 			{
 				if(e is ParseException)
