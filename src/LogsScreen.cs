@@ -458,7 +458,7 @@ public class LogsScreen : UIState
 				// used.
 				if(float.Parse(AllFasts[CurrentLog].Get("StartWeight", 150).ToString()) > 0f)
 				{
-					startNPop.StartingValue = float.Parse(AllFasts[CurrentLog].Get("StartWeight", 150).ToString());
+					startNPop.StartingValue = GoalWindow.LbsToLocal(float.Parse(AllFasts[CurrentLog].Get("StartWeight", 150).ToString()));
 				}
 				else
 				{
@@ -475,7 +475,7 @@ public class LogsScreen : UIState
 
 				if(float.Parse(AllFasts[CurrentLog].Get("EndWeight", 150).ToString()) > 0f)
 				{
-					endNPop.StartingValue = float.Parse(AllFasts[CurrentLog].Get("EndWeight", 150).ToString());
+					endNPop.StartingValue = GoalWindow.LbsToLocal(float.Parse(AllFasts[CurrentLog].Get("EndWeight", 150).ToString()));
 				}
 				else
 				{
