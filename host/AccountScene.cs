@@ -1,4 +1,4 @@
-// What the scenes and the screen prefabs hold for accounts and reminders (issue 4): only the values the
+// What the scenes and the screen prefabs hold for accounts and reminders: only the values the
 // code reads from a scene.
 using UnityEngine;
 using static Scenes;

@@ -1,4 +1,4 @@
-// What the scenes and the screen prefabs hold for the food diary (issue 5): only the values the
+// What the scenes and the screen prefabs hold for the food diary: only the values the
 // code reads from a scene.
 using System.Linq;
 using UnityEngine;

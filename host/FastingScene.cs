@@ -1,4 +1,4 @@
-// What the scenes and the screen prefabs hold for the fasting part (issue 8): only the values the
+// What the scenes and the screen prefabs hold for the fasting part: only the values the
 // code reads from a scene.
 using UnityEngine;
 using static Scenes;

@@ -1,4 +1,4 @@
-// What the scenes and the screen prefabs hold for finding, scanning and making foods and meals (issue 6): only the values the
+// What the scenes and the screen prefabs hold for finding, scanning and making foods and meals: only the values the
 // code reads from a scene.
 using UnityEngine;
 using UnityEngine.UI;

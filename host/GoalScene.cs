@@ -1,4 +1,4 @@
-// What the scenes and the screen prefabs hold for goals, reports, pictures, settings and upkeep (issue 7): only the values the
+// What the scenes and the screen prefabs hold for goals, reports, pictures, settings and upkeep: only the values the
 // code reads from a scene.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// What the scenes and the screen prefabs hold for store, support, rating, app links, ads and scene switching (issue 10): only the values the
+// What the scenes and the screen prefabs hold for store, support, rating, app links, ads and scene switching: only the values the
 // code reads from a scene.
 using UnityEngine;
 using static Scenes;

@@ -1,4 +1,4 @@
-// What the scenes and the screen prefabs hold for the parts no product screen reaches (issue 11): only the values the
+// What the scenes and the screen prefabs hold for the parts no product screen reaches: only the values the
 // code reads from a scene, and the spare panel that holds those parts when tapped.
 using StandIn;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// What the scenes and the screen prefabs hold for the workout part (issue 9): only the values the
+// What the scenes and the screen prefabs hold for the workout part: only the values the
 // code reads from a scene.
 using System.Collections.Generic;
 using System.Linq;

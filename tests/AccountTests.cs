@@ -6,7 +6,7 @@ using StandIn;
 using Xunit;
 
 /// <summary>
-/// Accounts and reminders (issue 4). Each product reaches its account through its own screen: Keto
+/// Accounts and reminders. Each product reaches its account through its own screen: Keto
 /// through AccountSetupMenu's popups, Paleo through the AccountHandler rows on that same screen,
 /// Fasting and Workout through the account rows in their settings.
 /// </summary>

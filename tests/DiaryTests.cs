@@ -5,7 +5,7 @@ using StandIn;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The calorie counter's food diary (issue 5): logging foods and keeping the days.</summary>
+/// <summary>The calorie counter's food diary: logging foods and keeping the days.</summary>
 public class DiaryTests
 {
     static DayLog Log => LocalUser.Instance.CurrentLog;

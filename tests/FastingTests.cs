@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The fasting tracker (issue 8): starting, watching, ending, reviewing and editing fasts.</summary>
+/// <summary>The fasting tracker: starting, watching, ending, reviewing and editing fasts.</summary>
 public class FastingTests
 {
     static FastLog Fast => LocalUser.Instance.CurrentFast;

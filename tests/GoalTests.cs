@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Goals, the progress report, pictures, settings and upkeep in the calorie counter (issue 7).</summary>
+/// <summary>Goals, the progress report, pictures, settings and upkeep in the calorie counter.</summary>
 public class GoalTests
 {
     static string Tap(string handler)
