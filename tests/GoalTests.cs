@@ -83,8 +83,9 @@ public class GoalTests
         Tap("GoalWindow.StartCalculator");
         Press(1);
         Tap("NumericPopup.ButtonPressed 1");
-        // An age under 13 is raised to the popup's minimum.
+        // An age under 13 is raised to the popup's minimum, which is also the number shown.
         Screen<NumericPopup>().Value = 5;
+        Assert.Equal("13", Commands.Texts(Screen<NumericPopup>()).First());
         Tap("NumericPopup.ButtonPressed 1");
         Screen<NumericPopup>().Value = 180;
         Tap("NumericPopup.ButtonPressed 1");
@@ -110,6 +111,26 @@ public class GoalTests
         Assert.Equal(160f, row.Get<float>("GoalWeight"));
         // The exercise level chosen in the calculator is what the next recommendation reads.
         Assert.Equal(1.175f, row.Get<float>("ExerciseMultiplier"));
+
+        // In kilograms the calculator offers the goal of 160 lbs as 73 kg; height, age, weight and
+        // goal are kept as offered.
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.SettingsMenuTapped");
+        TapRow("metric");
+        Tap("SettingsMenu.PopFromStack");
+        Tap("Toolbar.PushMainMenu");
+        Tap("MainMenu.GoalsClicked");
+        Press(1);
+        Tap("GoalWindow.StartCalculator");
+        for (int popup = 0; popup < 4; popup++)
+        {
+            Tap("NumericPopup.ButtonPressed 1");
+        }
+        AppRun.Run("give 1");
+        Press(1);
+        Tap("GoalWindow.Save");
+        Screen<CalculatorWindow>();
+        Assert.Equal(160.94f, LocalUser.Instance.GoalWeightInLbs, 0.01f);
     }
 
     [Fact]
