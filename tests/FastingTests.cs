@@ -334,6 +334,9 @@ public class FastingTests
         Tap("FastScreen.ActivateEndGoal");
         Enter("168");
         GoalScreen goal = On<GoalScreen>();
+        // The zero hours and minutes draw empty bars (-500 empty, 20 full).
+        Assert.InRange(goal.ElapsedBar_01.offsetMax.x, -500f, -490f);
+        Assert.InRange(goal.ElapsedBar_02.offsetMax.x, -500f, -490f);
         Tap("GoalScreen.EndElapsedGrow");
         Assert.Equal("00 Hours", goal.ElapsedText_01.text);
         Assert.Equal("00 Minutes", goal.ElapsedText_02.text);
@@ -405,6 +408,19 @@ public class FastingTests
         Assert.Equal(start.ToUniversalTime(), row.Get<DateTime>("StartDate"));
         Assert.Equal(175f, Convert.ToSingle(row["StartWeight"]));
         Assert.Equal(2.5f, Convert.ToSingle(row["WaterGlasses"]));
+
+        // In metric the popup starts at the weight in kilograms: accepting it keeps the weight.
+        Tap("SplashManager.PushSettingsMenu");
+        On<FastingSettings>();
+        Tap(Row("metric") + ".Tapped");
+        Tap("SplashManager.PushFastOrSelect");
+        On<SelectScreen>();
+        Tap("SelectScreen.ActivateLogsWindow");
+        logs = On<LogsScreen>();
+        Tap("LogsScreen.ChangeFastWeight true");
+        On<NumericPopup>();
+        Tap("NumericPopup.ButtonPressed 1");
+        Assert.Equal("79 KG", logs.StartWeightText.text);
     }
 
     [Fact]

@@ -151,6 +151,11 @@ public class GoalTests
         Tap("BMRCalculator.UpdateAgeVal");
         Assert.Equal("AGE 40", bmr.AgeText.text);
         Assert.Equal("1500 CALORIES", bmr.CalorieGoalText.text);
+        // In metric the goal weight is in kilograms.
+        AppRun.Run("type BMRCalculator.GoalWeight 70");
+        bmr.MetricToggle.isOn = true;
+        Tap("BMRCalculator.MetricChanged");
+        Assert.Equal("1600 CALORIES", bmr.CalorieGoalText.text);
         Tap("IntroTutorial.Next");
         Screen<SettingsMenu>();
     }

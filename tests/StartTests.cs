@@ -115,6 +115,15 @@ public class StartTests
         Assert.True(AppRun.Until(() => Commands.CurrentScreen is StringPopup));
         AppRun.Run("wait 1.5");
         Assert.Contains("Please enter your password for " + email, Commands.Texts(Commands.CurrentScreen));
+        // So do a second and a third; a fourth sends a reset mail and asks again 5 s later.
+        for (int wrong = 2; wrong <= 4; wrong++)
+        {
+            AppRun.Run("type StringPopup.TextField wrong-password");
+            AppRun.Run("tap StringPopup.ButtonPressed 1");
+            Assert.True(AppRun.Until(() => Commands.CurrentScreen is StringPopup, 8), "no prompt after wrong password " + wrong);
+            AppRun.Run("wait 1.5");
+        }
+        Assert.Contains("Password Reset Email Sent", Commands.Texts(AppRun.Find<StartupDirector>()));
 
         AppRun.Run("type StringPopup.TextField secret1");
         AppRun.Run("tap StringPopup.ButtonPressed 1");
