@@ -310,6 +310,8 @@ public class WorkoutTests
         string row = Instance(log, 0).StoredServerID;
         Until(() => Count("ExerciseInstance", row, "Reps") == 3);
         Assert.Equal(new object[] { "5", "5", "4" }, Row("ExerciseInstance", row).Get<IList<object>>("Reps"));
+        // The set count is the number of sets, not the reps of the last one.
+        Assert.Equal(3, Row("ExerciseInstance", row).Get<int>("Sets"));
         Until(() => Row("ExerciseInstance", Instance(log, 1).StoredServerID).Get<float>("Time") == 10f);
         // Typed values outlast closing the app; the popup rebuilds the rows, running first.
         Taps("SetRecorder#3.Tap", 2);
@@ -396,6 +398,13 @@ public class WorkoutTests
         Tap("WorkoutGrid.EndWorkout");
         Answer(2);
         On<ExerciseLogsWindow>();
+        // The session's buttons, on their way out: saving the plan finds nothing new, and ending
+        // again raises no goal, as the bench press was lifted below its new goal.
+        Assert.Equal(string.Empty, Tap("WorkoutGrid.SaveWorkoutBlueprint"));
+        Assert.Contains("If you add new Exercises", Answer(1));
+        Tap("WorkoutGrid.EndWorkout");
+        Answer(2);
+        AppRun.Run("wait 0.2");
         Shows("EST. CALORIES BURNED");
         Assert.Contains(log.SavedCaloriesBurned.ToString(), Shown());
         Until(() => !Row("ExerciseLog", log.StoredServerID).Get<bool>("ExerciseLogActive"));
@@ -403,6 +412,7 @@ public class WorkoutTests
         // Only bench press met its goals, so only it moves up by its step.
         List<ExerciseBlueprint> goals = Db.Workouts.Single().Exercises;
         Assert.Equal(1f, goals[1].GoalDistance);
+        Assert.Equal(50f, goals[0].GoalWeight);
         Until(() => Row("ExerciseBlueprint", goals[0].StoredServerID).Get<float>("GoalWeight") == 50f);
         Assert.Contains(Kept.Of("android"), c => c.Contains(", Workout Time!, Are you ready to get pumped up?,"));
     }
@@ -420,6 +430,15 @@ public class WorkoutTests
         Shows("Weight: 45 Lbs");
         Tap("ExerciseLogsWindow.NextLog");
         Assert.Equal("Exercise Log 2", history.CurrentDayText.text);
+        // Two logs moved to the same time are both still listed.
+        Tap("ExerciseLogsWindow.EditDate");
+        AppRun.Run("give 2026-12-10 08:30");
+        Tap("ExerciseLogsWindow.PreviousLog");
+        Tap("ExerciseLogsWindow.EditDate");
+        AppRun.Run("give 2026-12-10 08:30");
+        Tap("WorkoutToolbar.PushDayLogReview");
+        On<ExerciseLogsWindow>();
+        Assert.Equal("Exercise Log 2", AppRun.Find<ExerciseLogsWindow>().CurrentDayText.text);
     }
 
     [Fact]
