@@ -307,12 +307,7 @@ public class ExerciseReport : MonoBehaviour {
 
 		for (int i = 0; i < exerciseList.Count; i++)
 		{
-			// Skip exercises that could not be found.
 			ExerciseInstance ex = exerciseList[i];
-			if (ex == null)
-			{
-				continue;
-			}
 
 			// Points are numbered from 1 in list order.
 			int graphChartPosition = i + 1;
