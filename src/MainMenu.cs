@@ -464,7 +464,7 @@ public class MainMenu : UIState
 		}
 		else if(response_ == 2)
 		{
-			string appLink = "https://play.google.com/store/apps/details?id=com.example.ssfasting";
+			string appLink = "https://play.google.com/store/apps/details?id=com.example.ssworkout";
 			Application.OpenURL(appLink);
 			Debug.LogError("Go to app store");
 			Toolbar.Instance.PopToDefault();

@@ -257,6 +257,12 @@ public class SharedTests
         AppRun.Run("tap Popup.ButtonPressed 2");
         Assert.Equal("https://play.google.com/store/apps/details?id=com.example.ssfasting", LastUrl());
 
+        // Without Workout Pro the workout app is offered, at its own store page.
+        AppRun.Run("tap Toolbar.PushMainMenu");
+        AppRun.Run("tap MainMenu.SelectedSwitchWorkout");
+        AppRun.Run("tap Popup.ButtonPressed 2");
+        Assert.Equal("https://play.google.com/store/apps/details?id=com.example.ssworkout", LastUrl());
+
         // Bought: the fasting part opens, and its menu leads back.
         AppRun.Run("tap Toolbar.PushMainMenu");
         Store.Approve("com.example.keto.fasting_pro");
