@@ -174,12 +174,14 @@ public class AccountSetupMenu : UIState
 	{
 		if ( email == string.Empty )
 		{
+			OnCancel();
 			return;
 		}
 
 		if ( !IsEmailValid( email ) )
 		{
 			Toolbar.Instance.ShowMessage( "Please enter a valid email address.", "OK", string.Empty );
+			OnCancel();
 			return;
 		}
 
@@ -218,6 +220,7 @@ public class AccountSetupMenu : UIState
 		if ( password.Length < 6 )
 		{
 			Toolbar.Instance.ShowMessage( "Your password needs to be at least 6 characters.", "OK", string.Empty );
+			OnCancel();
 			return;
 		}
 

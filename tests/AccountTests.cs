@@ -107,6 +107,11 @@ public class AccountTests
         string email = NewEmail();
         if (product == "Keto")
         {
+            // A log-in given up at a short password leaves Create Account making an account.
+            AppRun.Run("tap AccountSetupMenu.Login");
+            Enter(email);
+            Enter("abc");
+            Answer(1);
             AppRun.Run("tap AccountSetupMenu.CreateAccount");
             Enter(email);
             Enter(Password);
