@@ -303,7 +303,7 @@ public class CalculatorWindow : UIState
                 continue;
             }
 
-			if (f.ID.StartsWith ("Quick"))
+			if (f.ID.StartsWith ("quick", StringComparison.OrdinalIgnoreCase))
             {
                 continue;
             }
@@ -488,7 +488,7 @@ public class CalculatorWindow : UIState
 		// The sender is taken as the new food. A sender that is not a BaseFood makes cf null, and
 		// reading cf.ID then throws.
 		var cf = sender as BaseFood;
-        if(cf.ID.StartsWith("quick"))
+        if(cf.ID.StartsWith("quick", StringComparison.OrdinalIgnoreCase))
         {
             return;
         }

@@ -140,6 +140,15 @@ public class DiaryTests
         Assert.Equal(2000 - 108, LocalUser.Instance.CaloriesLeft);
         EatenFood fat = Assert.Single(SavedFoods());
         Assert.Equal(("quickfat", 12f, ""), (fat.FoodID, fat.Portion, fat.MealLabel));
+
+        // Quick items in the food database get no grid cell of their own, whatever the case of their id.
+        FoodDatabase.Instance.AddObjectLocal(new BaseFood { UniqueID = "QuickSoup", DisplayName = "Soup", Category = "Dairy" });
+        FoodDatabase.Instance.AddObjectLocal(new BaseFood { UniqueID = "quicktea", DisplayName = "Tea", Category = "Dairy" });
+        Assert.Null(Cell("QuickSoup"));
+        CalculatorWindow.Instance.ReloadFood();
+        Assert.True(AppRun.Until(() => Cell("bacon") != null));
+        Assert.Null(Cell("QuickSoup"));
+        Assert.Null(Cell("quicktea"));
     }
 
     [Fact]
