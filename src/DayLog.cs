@@ -512,11 +512,11 @@ public class DayLog : SaveableSyncObject
 			// add up food items for lagacy support.
 			if (FoodToday == null) return (int)totalWater;
 
-			// Legacy water entries are counted, then removed from the deserialized copy; the
-			// removal is not written back to SerializedFood, so the same entries are found again
-			// on every read.
+			// Legacy water entries are counted, then removed from the food list and written back
+			// with their cups added to the stored water, so each is counted once.
+			List<EatenFood> foods = FoodToday;
 			List<EatenFood> migrationList = null;
-			foreach(EatenFood food in FoodToday)
+			foreach(EatenFood food in foods)
 			{
 				if (food == null) continue;
 				if (food.FoodID == "quickwater")
@@ -530,7 +530,9 @@ public class DayLog : SaveableSyncObject
 			if (migrationList != null)
 			{
 				for (int i = migrationList.Count - 1; i >= 0; i--)
-					FoodToday.Remove(migrationList[i]);
+					foods.Remove(migrationList[i]);
+				SerializeFoodList(foods);
+				Set("WaterDrankOz", totalWater);
 				Dirty = true;
 			}
 
@@ -1161,8 +1163,8 @@ public class FastLogManager : SaveableManager<FastLog>
 
 	public float CalculateFastedHoursForDay(DateTime matchDay)
 	{
-		// Log dates are compared as stored, so this treats them as UTC.
-		matchDay = matchDay.ToUniversalTime().Date;
+		// Fasts are stored in UTC and compared in local time, as the food log's days are.
+		matchDay = matchDay.ToLocalTime().Date;
 		double fastedTime = 0.0f;
 		List<FastLog> list = GetAll();
 		foreach (FastLog log in list)
@@ -1170,17 +1172,18 @@ public class FastLogManager : SaveableManager<FastLog>
 			// An active fast is measured up to now, so the hours for today keep growing until
 			// FastActive is cleared; the comparison below mixes this full timestamp with date-only
 			// values.
-			DateTime logDate = log.FastActive ? DateTime.UtcNow : log.EndDate;
+			DateTime logDate = log.FastActive ? DateTime.Now : log.EndDate.ToLocalTime();
+			DateTime startDate = log.StartDate.ToLocalTime();
 			
 			// don't bother if the day isn't even relevant
-			if (matchDay < log.StartDate.Date || matchDay > logDate)
+			if (matchDay < startDate.Date || matchDay > logDate)
 			{
 				continue;
 			}
-			if (log.StartDate.Date == logDate.Date)
+			if (startDate.Date == logDate.Date)
 			{
 				// this fast was completed or active in a single matching day
-				fastedTime += logDate.Subtract(log.StartDate).TotalHours;
+				fastedTime += logDate.Subtract(startDate).TotalHours;
 				
 			}
 			else if (logDate.Date == matchDay)
@@ -1190,12 +1193,12 @@ public class FastLogManager : SaveableManager<FastLog>
 				// count from the start of the day to the end of the fast.
 				fastedTime += logDate.Subtract(matchDay).TotalHours;
 			}
-			else if (log.StartDate.Date == matchDay)
+			else if (startDate.Date == matchDay)
 			{
 				// this is a multi-day fast that started today
 				
 				// count from the fast start to the end of the day.
-				fastedTime += matchDay.AddDays(1).Subtract(log.StartDate).TotalHours;
+				fastedTime += matchDay.AddDays(1).Subtract(startDate).TotalHours;
 			}
 			else
 			{
@@ -1208,17 +1211,18 @@ public class FastLogManager : SaveableManager<FastLog>
 
 	public List<FastLog> FindLogsForDay(DateTime matchDay)
 	{
-		matchDay = matchDay.ToUniversalTime().Date;
+		matchDay = matchDay.ToLocalTime().Date;
 		List<FastLog> found = new List<FastLog>();
 		List<FastLog> list = GetAll();
 		foreach (FastLog log in list)
 		{
-			// Unlike the hours calculation, this compares whole dates, so a fast counts for every
+			// Unlike the hours calculation, this compares whole local dates, so a fast counts for every
 			// day from its start date to its end date (or today while active), both ends included.
-			DateTime logDate = log.FastActive ? DateTime.UtcNow.Date : log.EndDate.Date;
+			DateTime logDate = log.FastActive ? DateTime.Today : log.EndDate.ToLocalTime().Date;
+			DateTime startDate = log.StartDate.ToLocalTime().Date;
 
-			if (matchDay == log.StartDate.Date || matchDay == logDate || 
-				(matchDay > log.StartDate.Date && matchDay < logDate))
+			if (matchDay == startDate || matchDay == logDate || 
+				(matchDay > startDate && matchDay < logDate))
 			{
 				found.Add(log);
 			}

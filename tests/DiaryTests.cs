@@ -160,6 +160,33 @@ public class DiaryTests
         Assert.Equal(3f, System.Convert.ToSingle(SavedLog()["WaterDrankOz"]));
         Tap("Toolbar.PushFoodReview");
         Assert.Contains("3 Cups  (.7 Liters)", AppRun.Run("show"));
+
+        // A day kept by an older version holds water as food rows: each counts once, then as stored cups.
+        Log.Set("SerializedFood", new[] { new EatenFood("quickwater", 2f).Serialize() });
+        Log.AddFood(new EatenFood("quickwater", 1f));
+        Assert.Equal(6f, Log.WaterDrankCups);
+        Assert.Equal(6f, System.Convert.ToSingle(SavedLog()["WaterDrankOz"]));
+
+        // East of UTC a fast's water counts on the local day the fast was on.
+        Store.Approve("com.example.keto.fasting_pro");
+        Assert.True(AppRun.Until(() => LocalUser.Instance.HasFastingPro));
+        string zone = System.Environment.GetEnvironmentVariable("TZ");
+        try
+        {
+            System.Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            System.TimeZoneInfo.ClearCachedData();
+            System.DateTime day = System.DateTime.SpecifyKind(Log.LogDate.Date, System.DateTimeKind.Utc);
+            // From 19:00 the evening before, and from 09:30 that morning, Tokyo time.
+            FastLogManager.Instance.AddObjectLocal(new FastLog { StartDate = day.AddHours(-14), EndDate = day.AddHours(-13), WaterGlasses = 4f, FastActive = false });
+            FastLogManager.Instance.AddObjectLocal(new FastLog { StartDate = day.AddHours(0.5), EndDate = day.AddHours(1), WaterGlasses = 2f, FastActive = false });
+            Assert.Equal(8f, Log.WaterDrankCups);
+            Assert.Equal(0.5f, FastLogManager.Instance.CalculateFastedHoursForDay(Log.LogDate));
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("TZ", zone);
+            System.TimeZoneInfo.ClearCachedData();
+        }
     }
 
     [Fact]
