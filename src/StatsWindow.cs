@@ -38,6 +38,18 @@ public class StatsWindow : UIState
 
 	private Dictionary<int, DayLog> m_logs = new Dictionary<int, DayLog>();
 
+	// Each field's format template as the window opened with it, so that every Refresh formats it anew.
+	private Dictionary<Text, string> m_templates = new Dictionary<Text, string>();
+
+	string Template(Text field)
+	{
+		if (!m_templates.ContainsKey(field))
+		{
+			m_templates.Add(field, field.text);
+		}
+		return m_templates[field];
+	}
+
 	protected override void OnUnsupressed()
 	{
 		base.OnUnsupressed();
@@ -78,9 +90,8 @@ public class StatsWindow : UIState
 		
 		IsLoading = false;
 
-		// Field texts are format templates such as "{0} {1}" and are overwritten by string.Format;
-		// a second Refresh finds no placeholders unless a caller resets the template first, as the
-		// weight setters do.
+		// Field texts are format templates such as "{0} {1}"; Refresh formats the templates it kept
+		// the first time, so a second Refresh shows the new values.
 		PieChart.Init();
 		
 		Refresh();
@@ -278,16 +289,16 @@ public class StatsWindow : UIState
 			{
 				label = "Kg";
 				weightChange = GoalWindow.PoundsToKG(weightChange);
-				StartingWeightField.text = string.Format(StartingWeightField.text, GoalWindow.PoundsToKG(weight).ToString("###0.00"), label);
-	        	CurrentWeightField.text = string.Format(CurrentWeightField.text, GoalWindow.PoundsToKG(LocalUser.Instance.CurrentWeightInLbs).ToString("###0.00"), label);
+				StartingWeightField.text = string.Format(Template(StartingWeightField), GoalWindow.PoundsToKG(weight).ToString("###0.00"), label);
+	        	CurrentWeightField.text = string.Format(Template(CurrentWeightField), GoalWindow.PoundsToKG(LocalUser.Instance.CurrentWeightInLbs).ToString("###0.00"), label);
 			}
 			else
 			{
-				CurrentWeightField.text = string.Format(CurrentWeightField.text, LocalUser.Instance.CurrentWeightInLbs.ToString("####0.#"), label);
-				StartingWeightField.text = string.Format(StartingWeightField.text, weight.ToString("####0.#"), label);
+				CurrentWeightField.text = string.Format(Template(CurrentWeightField), LocalUser.Instance.CurrentWeightInLbs.ToString("####0.#"), label);
+				StartingWeightField.text = string.Format(Template(StartingWeightField), weight.ToString("####0.#"), label);
 			}
 	
-	        DaysField.text = string.Format(DaysField.text, (int)(LocalUser.DayCount - 1), missingDays);
+	        DaysField.text = string.Format(Template(DaysField), (int)(LocalUser.DayCount - 1), missingDays);
 			CaloriesEatenField.text = string.Format("{0}", calories);
 			Text t = CaloriesEatenField.transform.GetChild(0).GetComponent<Text>();
 			if (t)
@@ -407,8 +418,8 @@ public class StatsWindow : UIState
 			SetupWeightChart();
 	
 	        //Percent Compliance
-	        ComplianceField.text = string.Format(ComplianceField.text, daysDone.ToString("#0.#"));
-	        WeightChangeField.text = string.Format(WeightChangeField.text, weightAdjust, weightChange.ToString("###0.##"), label);
+	        ComplianceField.text = string.Format(Template(ComplianceField), daysDone.ToString("#0.#"));
+	        WeightChangeField.text = string.Format(Template(WeightChangeField), weightAdjust, weightChange.ToString("###0.##"), label);
 			
 			// Set when weight moved away from the goal since the start; that case, like at least
 			// 80% compliance, shows the keep-going message.
@@ -508,7 +519,7 @@ public class StatsWindow : UIState
 			LocalUser.Instance.StartWeightInLbs = value;
 		}
 		
-		// Templates are restored because the previous Refresh replaced them with formatted text.
+		// Refresh formats the templates it kept, so these only put the same templates back.
 		StartingWeightField.text = "<b>{0}</b> {1}";
 		WeightChangeField.text = "You've {0} <color=yellow><b>{1}</b> {2}</color>!";
 		

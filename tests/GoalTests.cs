@@ -232,6 +232,10 @@ public class GoalTests
         Assert.Equal("Avg. Calories", Commands.Texts(stats.CaloriesEatenField)[1]);
         Assert.Equal("100%", stats.ComplianceField.text);
         Assert.Contains(Kept.Items, k => k.Kind == "graph" && k.Text.StartsWith("graph WeightChart: series 1: (1,150) (2,150)"));
+        // A day begun while the report is open shows once the report is back on top.
+        CalculatorWindow.Instance.ForceNewDay();
+        Press(2);
+        Assert.True(AppRun.Until(() => stats.DaysField.text == "2 Days Logged, 0 Missing"));
         Tap("StatsWindow.ToggleView");
         Assert.Equal("Calories Today", Commands.Texts(stats.CaloriesEatenField)[1]);
         Tap("StatsWindow.ShowEstimatedTimePopup");
