@@ -445,6 +445,7 @@ public class Server : MonoBehaviour {
 		if(pObj != null) {
 			pObj.DeleteAsync();
 		}
+		m_syncList.Remove(appObject);
 		m_cachedObjects.Remove(appObject.ServerID);
 		appObject.ServerID = String.Empty;
 		appObject.Registered = false;
@@ -480,6 +481,7 @@ public class Server : MonoBehaviour {
 			yield break;
 		}
 		// Local state is reset only after the server confirms the delete.
+		m_syncList.Remove(appObject);
 		m_cachedObjects.Remove(appObject.ServerID);
 		appObject.ServerID = String.Empty;
 		appObject.Registered = false;
@@ -516,6 +518,7 @@ public class Server : MonoBehaviour {
 		if(task.IsFaulted || task.IsCanceled) {
 			System.AggregateException error = task.Exception.Flatten();
 			Debug.LogError(appObject.ServerClassName + " Syncing to server failed on ID '" + pObj.ObjectId + "' " + error.InnerExceptions[0].Message);
+			appObject.Syncing = false;
 			if(cb != null) {
 				cb(appObject, true);
 			}
@@ -656,8 +659,9 @@ public class Server : MonoBehaviour {
 					}
 				}
 				// FastSync skips object and file fields so only plain values are uploaded. It is
-				// reset to false at the end of every save.
-				if(!appObject.FastSync) {
+				// reset to false at the end of every save. A reference with no server object (its
+				// fetch failed, or it links no app object) leaves the server's pointer as it is.
+				if(!appObject.FastSync && objRef.ServerObject != null) {
 					if(serverObject.ContainsKey(key))
 						serverObject[key] = objRef.ServerObject;
 					else
@@ -679,6 +683,10 @@ public class Server : MonoBehaviour {
 							var savetask = file.SaveAsync();
 							while(!savetask.IsCompleted) {
 								yield return null;
+							}
+							// A failed upload leaves the file unsent, so the next save of this object tries it again.
+							if(savetask.IsFaulted || savetask.IsCanceled) {
+								continue;
 							}
 							fileRef.ServerFile = file;
 							fileRef.URL = file.Url.AbsoluteUri;

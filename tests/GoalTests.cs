@@ -382,6 +382,24 @@ public class GoalTests
         Restart("Keto");
         OpenSelfie();
         Assert.Contains("How would you like to take your selfie?", Commands.Texts(Screen<Popup>()));
+
+        // Taken while the server cannot be reached, the picture goes up with the day's next change.
+        DayLog today = LocalUser.Instance.CurrentLog;
+        string server = Settings.ServerUrl;
+        try
+        {
+            Settings.ServerUrl = "http://127.0.0.1:9/parse";
+            PickSelfie(Picture("offline.png"));
+            Tap("SelfieWindow.ApproveImage");
+            Assert.True(AppRun.Until(() => !today.Dirty && !today.Syncing));
+        }
+        finally
+        {
+            Settings.ServerUrl = server;
+        }
+        today.AddFood(new EatenFood(Food()));
+        Assert.True(AppRun.Until(() => !today.Dirty && !today.Syncing));
+        Assert.True(ParseObject.GetQuery("DayLog").GetAsync(today.ServerID).Result.ContainsKey("Selfie"));
     }
 
     [Fact]

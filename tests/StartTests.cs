@@ -75,6 +75,13 @@ public class StartTests
         AppRun.Run("wait 2.2");
         AppRun.Run("resume");
         Assert.True(AppRun.Until(() => day.Notes == "written on the tablet"));
+
+        // The day erased on another device: the refresh of it fails, and the app does not stay loading.
+        Parse.ParseObject.CreateWithoutData("DayLog", day.StoredServerID).DeleteAsync().Wait();
+        AppRun.Run("pause");
+        AppRun.Run("wait 2.2");
+        AppRun.Run("resume");
+        Assert.True(AppRun.Until(() => !UIManager.ManagerInstance.IsLoading && !day.Syncing));
     }
 
     [Theory]
