@@ -69,6 +69,12 @@ public class FitnessUser : MonoBehaviour
 		StartCoroutine(DoRefresh(callback, timeout));
 	}
 	
+	// The retry that a failed save starts with Invoke, which calls only a method without parameters.
+	private void Refresh()
+	{
+		Refresh(null);
+	}
+	
 	private IEnumerator DoRefresh(TaskCompleteCallback callback, float timeout)
 	{	
 		if(ParseUser.CurrentUser != null)

@@ -605,6 +605,23 @@ public class GoalTests
         Assert.Equal(176.37f, row.Get<float>("CurrentWeightInLbs"), 0.01f);
         Assert.Equal(1.35f, row.Get<float>("ExerciseMultiplier"));
         Assert.True(row.Get<bool>("UsesOneTouchEat"));
+
+        // Changed while the server cannot be reached, the age goes up when the app retries.
+        AppRun.Run("wait 1");
+        string server = Settings.ServerUrl;
+        try
+        {
+            Settings.ServerUrl = "http://127.0.0.1:9/parse";
+            TapRow("age");
+            Screen<NumericPopup>().Value = 42;
+            Tap("NumericPopup.ButtonPressed 1");
+            AppRun.Run("wait 0.2");
+        }
+        finally
+        {
+            Settings.ServerUrl = server;
+        }
+        Assert.True(AppRun.Until(() => UserRow().Get<int>("Age") == 42));
     }
 
     [Fact]
