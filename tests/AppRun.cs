@@ -85,6 +85,21 @@ public static class AppRun
         return output;
     }
 
+    /// <summary>Runs the steps with the server address pointing where nothing answers, then puts it back.</summary>
+    public static void WithServerUnreachable(Action steps)
+    {
+        string server = Settings.ServerUrl;
+        try
+        {
+            Settings.ServerUrl = "http://127.0.0.1:9/parse";
+            steps();
+        }
+        finally
+        {
+            Settings.ServerUrl = server;
+        }
+    }
+
     public static bool Until(Func<bool> condition, float timeout = 20f)
     {
         return Engine.RunUntil(condition, timeout);

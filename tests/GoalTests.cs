@@ -250,20 +250,14 @@ public class GoalTests
         DayLog first = FoodLogManager.Instance.GetLog(1);
         Assert.True(AppRun.Until(() => !first.Dirty && !first.Syncing));
         File.Delete(Path.Combine(Application.persistentDataPath, "DayLog", first.UniqueID + ".json"));
-        string server = Settings.ServerUrl;
-        try
+        AppRun.WithServerUnreachable(() =>
         {
-            Settings.ServerUrl = "http://127.0.0.1:9/parse";
             Restart("Keto");
             Tap("Toolbar.PushStatsWindow");
             StatsWindow stats = Screen<StatsWindow>();
             Assert.True(AppRun.Until(() => !stats.IsLoading));
             Assert.Equal("Please connect to the internet so we can retrieve your day logs.", Commands.Texts(stats.Day1Message.transform)[0]);
-        }
-        finally
-        {
-            Settings.ServerUrl = server;
-        }
+        });
     }
 
     /// <summary>A small picture file for the gallery to hand back.</summary>
@@ -385,18 +379,12 @@ public class GoalTests
 
         // Taken while the server cannot be reached, the picture goes up with the day's next change.
         DayLog today = LocalUser.Instance.CurrentLog;
-        string server = Settings.ServerUrl;
-        try
+        AppRun.WithServerUnreachable(() =>
         {
-            Settings.ServerUrl = "http://127.0.0.1:9/parse";
             PickSelfie(Picture("offline.png"));
             Tap("SelfieWindow.ApproveImage");
             Assert.True(AppRun.Until(() => !today.Dirty && !today.Syncing));
-        }
-        finally
-        {
-            Settings.ServerUrl = server;
-        }
+        });
         today.AddFood(new EatenFood(Food()));
         Assert.True(AppRun.Until(() => !today.Dirty && !today.Syncing));
         Assert.True(ParseObject.GetQuery("DayLog").GetAsync(today.ServerID).Result.ContainsKey("Selfie"));
@@ -608,19 +596,13 @@ public class GoalTests
 
         // Changed while the server cannot be reached, the age goes up when the app retries.
         AppRun.Run("wait 1");
-        string server = Settings.ServerUrl;
-        try
+        AppRun.WithServerUnreachable(() =>
         {
-            Settings.ServerUrl = "http://127.0.0.1:9/parse";
             TapRow("age");
             Screen<NumericPopup>().Value = 42;
             Tap("NumericPopup.ButtonPressed 1");
             AppRun.Run("wait 0.2");
-        }
-        finally
-        {
-            Settings.ServerUrl = server;
-        }
+        });
         Assert.True(AppRun.Until(() => UserRow().Get<int>("Age") == 42));
     }
 

@@ -104,20 +104,14 @@ public class SharedTests
         Assert.StartsWith("To: support@company.example\nSubject: Fasting Support Request", Kept.Of("mail").Last());
 
         // Offline, the workout part composes nothing.
-        string server = Settings.ServerUrl;
-        try
+        AppRun.WithServerUnreachable(() =>
         {
-            Settings.ServerUrl = "http://127.0.0.1:9/parse";
             Start("Workout");
             AppRun.Run("tap WorkoutToolbar.PushCustomerSupport");
             Assert.Equal(string.Empty, AppRun.Run("tap WorkoutCustomerSupport.TappedEmailCustomerSupport"));
             Assert.False(ConnectionMonitor.IsOnline);
             Assert.Empty(Kept.Of("mail"));
-        }
-        finally
-        {
-            Settings.ServerUrl = server;
-        }
+        });
     }
 
     [Fact]

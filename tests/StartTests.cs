@@ -26,21 +26,15 @@ public class StartTests
     [Fact]
     public void A1_WithTheServerDownTheStartWorksOffline()
     {
-        string server = Settings.ServerUrl;
-        try
+        AppRun.WithServerUnreachable(() =>
         {
-            Settings.ServerUrl = "http://127.0.0.1:9/parse";
             AppRun.StartToMainScreen("Keto");
             Assert.True(AppRun.Until(() => Commands.CurrentScreen is SettingsMenu));
             AppRun.Run("tap SettingsMenu.PopFromStack");
             Assert.True(AppRun.Until(() => Commands.CurrentScreen is CalculatorWindow));
             Assert.False(ConnectionMonitor.IsOnline);
             Assert.Contains("Sync Not Available", Commands.Texts(Commands.CurrentScreen));
-        }
-        finally
-        {
-            Settings.ServerUrl = server;
-        }
+        });
     }
 
     [Theory]
